@@ -1,0 +1,20 @@
+using ErpEntityLibrary;
+using RenraLix.CariIslemleriServisi;
+using RenraLix.Helpers;
+using RenraLix.Models.Erp;
+using RenraLix.Services;
+using RenraLix.Services.Iban;
+using RenraLix.Utilities;
+using System.Data.Entity;
+using System.Net.Http;
+using System.Web.Http;
+
+namespace RenraLix.Controllers
+{
+    public class TahsilatController : ApiController
+    {
+       
+
+    }
+
+}

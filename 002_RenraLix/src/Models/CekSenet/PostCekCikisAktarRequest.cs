@@ -1,0 +1,40 @@
+using System;
+
+namespace RenraLix.Models.CekSenet
+{
+    /// <summary>
+    /// Outgoing cheque transfer; every value type is non-nullable, so omitted numbers arrive as
+    /// zero and omitted dates as DateTime.MinValue.
+    /// </summary>
+    public class PostCekCikisAktarRequest
+    {
+        public int BordroId { get; set; }
+        public int CariId { get; set; }
+        public int PlasiyerId { get; set; }
+        public int ProjeId { get; set; }
+        public DateTime Tarih { get; set; }
+        public string No { get; set; }
+        public string BelgeNo { get; set; }
+        public string Ozelkod { get; set; }
+        public string BorcluAdi { get; set; }
+        public string BorcluVkno { get; set; }
+        public string SeriNo { get; set; }
+        public string Banka { get; set; }
+        public int BankaId { get; set; }
+        public string BankaHesap { get; set; }
+        public string BankaIban { get; set; }
+        public string OdemeYeri { get; set; }
+        public DateTime Vade { get; set; }
+        public decimal Tutar { get; set; }
+        public decimal DovizTutar { get; set; }
+        public int DovizTuru { get; set; }
+        public decimal DovizKuru { get; set; }
+        public string Aciklama { get; set; }
+        public bool GizliBelge { get; set; }
+        /// <summary>
+        /// Non-nullable int, so zero stands for "no card" and cannot be told apart from an omitted
+        /// value.
+        /// </summary>
+        public int GirisCekSenetId { get; set; }
+    }
+}
