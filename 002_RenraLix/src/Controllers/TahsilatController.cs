@@ -1,9 +1,6 @@
 using ErpEntityLibrary;
-using RenraLix.CariIslemleriServisi;
 using RenraLix.Helpers;
 using RenraLix.Models.Erp;
-using RenraLix.Services;
-using RenraLix.Services.Iban;
 using RenraLix.Utilities;
 using System.Data.Entity;
 using System.Net.Http;

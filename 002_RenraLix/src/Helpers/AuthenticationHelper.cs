@@ -20,7 +20,7 @@ namespace RenraLix.Helpers
 
         public static TokenValidationParameters GetTokenValidationParameters()
         {
-            var key = Encoding.UTF8.GetBytes("YOUR_JWT_SIGNING_KEY");
+            var key = Encoding.UTF8.GetBytes(TokenGenerator.SigningKey);
             return new TokenValidationParameters
             {
                 ValidateIssuer = true,

@@ -1,6 +1,5 @@
 using System;
 using System.Web;
-using ErpEntityLibrary.Model;
 
 namespace RenraLix.Utilities
 {

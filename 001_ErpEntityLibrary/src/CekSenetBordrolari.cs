@@ -1,0 +1,35 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ErpEntityLibrary
+{
+    public partial class CekSenetBordrolari
+    {
+        [Key]
+        public int ID { get; set; }
+        public DateTime EklemeZamani { get; set; }
+        public int EkleyenKullaniciId { get; set; }
+        public string EkleyenKullaniciAdiSoyadi { get; set; }
+        public string SirketKodu { get; set; }
+        public DateTime DuzeltmeZamani { get; set; }
+        public int DuzeltenKullaniciId { get; set; }
+        public string DuzeltenKullaniciAdiSoyadi { get; set; }
+        public string No { get; set; }
+        public bool? GizliBelge { get; set; }
+        public short? Turu { get; set; }
+        public int? IslemBordroTuru { get; set; }
+        public string BolumKodu { get; set; }
+        public DateTime? Tarih { get; set; }
+        public int? BankaId { get; set; }
+        public string Aciklama { get; set; }
+        public string BelgeNo { get; set; }
+        public int Durumu { get; set; }
+        public int? ProjeId { get; set; }
+        public int? CariId { get; set; }
+        public int? PlasiyerId { get; set; }
+        public int? Tutar { get; set; }
+        public string Ozelkod { get; set; }
+        public int? MuhasebeFisId { get; set; }
+        public bool? Muhasebelesti { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ErpEntityLibrary
+{
+    public partial class Fiyatlar
+    {
+        [Key]
+        public int ID { get; set; }
+        public int? MalzemeId { get; set; }
+        public string SirketKodu { get; set; }
+        public string AmbarKodu { get; set; }
+        public string OdemeKodu { get; set; }
+        public int? DovizTuru { get; set; }
+        public int? Turu { get; set; }
+        public decimal? Fiyat { get; set; }
+        public bool? KdvDahil { get; set; }
+        public bool? Aktif { get; set; }
+        public DateTime BaslangicTarihi { get; set; }
+        public DateTime BitisTarihi { get; set; }
+        public string CariKodu { get; set; }
+        public string CariGrupKodu { get; set; }
+        public string CariAltGrupKodu { get; set; }
+        public string No { get; set; }
+        public string Aciklama { get; set; }
+        public DateTime DuzenlemeTarihi { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ErpEntityLibrary
+{
+    public partial class Makineler
+    {
+        [Key]
+        public int ID { get; set; }
+        public string SirketKodu { get; set; }
+        public bool? Aktif { get; set; }
+        public string Bolumu { get; set; }
+        public string Adi { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace ErpEntityLibrary
+{
+    public partial class MaliMusavirler { }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ErpEntityLibrary
+{
+    public partial class MalzemeOzellikOpsiyonSetDetayi
+    {
+        [Key]
+        public int Id { get; set; }
+        public int? OzellikSetId { get; set; }
+        public string Ozellik { get; set; }
+        public int? ExtraFiyatDovizTuru { get; set; }
+        public int? ExtraFiyat { get; set; }
+        public int? ExtraFiyatAlimDovizTuru { get; set; }
+        public int? ExtraFiyatAlim { get; set; }
+    }
+}

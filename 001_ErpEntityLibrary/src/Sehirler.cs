@@ -1,0 +1,13 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ErpEntityLibrary
+{
+    public partial class Sehirler
+    {
+        [Key]
+        public int ID { get; set; }
+        public string SehirAdi { get; set; }
+        public string PlakaNo { get; set; }
+    }
+}

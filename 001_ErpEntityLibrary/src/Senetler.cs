@@ -1,0 +1,39 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ErpEntityLibrary
+{
+    public partial class Senetler
+    {
+        [Key]
+        public int Id { get; set; }
+        public short? Durumu { get; set; }
+        public int? DovizTuru { get; set; }
+        public string Aciklama { get; set; }
+        public string BorcluAdi { get; set; }
+        public bool? GizliBelge { get; set; }
+        public string BorcluVergiNoTckNo { get; set; }
+        public bool Ciro { get; set; }
+        public int? DovizTutari { get; set; }
+        public decimal? DovizKuru { get; set; }
+        public short? Tur { get; set; }
+        public int? VerenCariId { get; set; }
+        public string No { get; set; }
+        public int? ProjeId { get; set; }
+        public string OdemeYeri { get; set; }
+        public string Ozelkod { get; set; }
+        public string SeriNo { get; set; }
+        public string SirketKodu { get; set; }
+        public decimal? Tutar { get; set; }
+        public DateTime? Vade { get; set; }
+        public int VerilenCariId { get; set; }
+        public int DuzeltenKullaniciId { get; set; }
+        public string DuzeltenKullaniciAdiSoyadi { get; set; }
+        public DateTime DuzeltmeZamani { get; set; }
+        public int? TahsileCikilanBankaHesapId { get; set; }
+        public string Kefil1 { get; set; }
+        public string Kefil2 { get; set; }
+        public decimal? Pul { get; set; }
+        public decimal ParcaliTahsilati { get; set; }
+    }
+}

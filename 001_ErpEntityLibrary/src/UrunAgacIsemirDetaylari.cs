@@ -1,0 +1,20 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ErpEntityLibrary
+{
+    public partial class UrunAgacIsemirDetaylari
+    {
+        [Key]
+        public int ID { get; set; }
+        public int? MalzemeId { get; set; }
+        public string UrunAgaciIsEmriId { get; set; }
+        public int? TuketimOperasyonId { get; set; }
+        public int? Miktar { get; set; }
+        public string AmbarKodu { get; set; }
+        public int? BrmCarpani { get; set; }
+        public string Brm { get; set; }
+        public int? BrmSira { get; set; }
+        public string Aciklama { get; set; }
+    }
+}

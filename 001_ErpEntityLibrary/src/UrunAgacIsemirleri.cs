@@ -1,0 +1,19 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace ErpEntityLibrary
+{
+    public partial class UrunAgacIsemirleri
+    {
+        [Key]
+        public string Id { get; set; }
+        public string SirketKodu { get; set; }
+        public decimal? Miktar { get; set; }
+        public string No { get; set; }
+        public int UrunAgaciId { get; set; }
+        public string Brm { get; set; }
+        public int? MalzemeId { get; set; }
+        public int? BrmCarpani { get; set; }
+        public int? BrmSira { get; set; }
+    }
+}

@@ -1,0 +1,104 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Web.Http;
+using ErpEntityLibrary;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RenraLix.Tests
+{
+    /// <summary>
+    /// Each test gets a fresh SQLite database made from the schema, and an HttpClient on the
+    /// program's own Web API pipeline (WebApiConfig.Register), in process.
+    /// </summary>
+    public abstract class ApiTestBase : IDisposable
+    {
+        protected const string Sirket = "001";
+        protected readonly HttpClient Client;
+        private readonly HttpServer server;
+
+        protected ApiTestBase()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            AppDomain.CurrentDomain.SetData("DataDirectory", dir);
+            string file = Path.Combine(dir, "erp-test.db");
+            File.Delete(file);
+            using (var connection = new SQLiteConnection("data source=" + file))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = File.ReadAllText(Path.Combine(dir, "Erp.sqlite.sql"));
+                    command.ExecuteNonQuery();
+                }
+            }
+
+            var config = new HttpConfiguration();
+            WebApiConfig.Register(config);
+            config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Always;
+            server = new HttpServer(config);
+            Client = new HttpClient(server) { BaseAddress = new Uri("http://localhost/") };
+        }
+
+        public void Dispose()
+        {
+            Client.Dispose();
+            server.Dispose();
+        }
+
+        protected static void Seed(params object[] rows)
+        {
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                foreach (var row in rows)
+                    erp.Set(row.GetType()).Add(row);
+                erp.SaveChanges();
+            }
+        }
+
+        /// <summary>A company, an admin user with password "1234" and a section right in it.</summary>
+        protected Kullanicilar SeedAdmin(string kullaniciAdi = "admin", bool admin = true)
+        {
+            var user = new Kullanicilar
+            {
+                KullaniciAdi = kullaniciAdi,
+                ParolaKey = new Kutuphanem._CryptoEngine(kullaniciAdi).Encrypt("1234", true),
+                AdiSoyadi = "Test Kullanıcı",
+                AktifSirket = Sirket,
+                AdminYetki = admin
+            };
+            Seed(new Sirketler { SirketKodu = Sirket, Adi = "Test A.Ş." }, user);
+            Seed(new KullaniciBolumYetki { KullaniciId = user.ID, SirketNo = Sirket, BolumNo = "1", YetkiVar = true });
+            return user;
+        }
+
+        protected HttpResponseMessage Send(HttpMethod method, string url, object body = null, string token = null)
+        {
+            var request = new HttpRequestMessage(method, url);
+            if (body != null)
+                request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+            if (token != null)
+                request.Headers.Add("Auth", token);
+            return Client.SendAsync(request).Result;
+        }
+
+        protected HttpResponseMessage Post(string url, object body, string token = null) => Send(HttpMethod.Post, url, body, token);
+
+        protected HttpResponseMessage Get(string url, string token = null) => Send(HttpMethod.Get, url, null, token);
+
+        protected static JToken Json(HttpResponseMessage response) => JToken.Parse(response.Content.ReadAsStringAsync().Result);
+
+        protected string Token(string kullaniciAdi = "admin")
+        {
+            var response = Post("api/RestLogin/Login", new { Email = kullaniciAdi, Parola = "1234", SirketNo = Sirket });
+            Assert.True(response.IsSuccessStatusCode, response.Content.ReadAsStringAsync().Result);
+            return (string)Json(response);
+        }
+    }
+}
