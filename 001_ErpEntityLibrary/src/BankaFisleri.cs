@@ -24,7 +24,7 @@ namespace ErpEntityLibrary
         public string DuzeltenKullaniciAdiSoyadi { get; set; }
         public DateTime DuzeltmeZamani { get; set; }
         public int DuzeltenKullaniciId { get; set; }
-        public int? Tutar { get; set; }
+        public decimal? Tutar { get; set; }
         public int SozlesmeOdemePlaniId { get; set; }
         public int Durumu { get; set; }
         public string BelgeNo { get; set; }

@@ -11,11 +11,11 @@ namespace ErpEntityLibrary
         public string AmbarKodu { get; set; }
         public int? MalzemeId { get; set; }
         public int? MalzemeSeriId { get; set; }
-        public int? BelgeId { get; set; }
+        public int BelgeId { get; set; }
         public int? BelgeDetayId { get; set; }
         public int KalemSira { get; set; }
         public string GuidTemp { get; set; }
-        public short? GirisCikisKodu { get; set; }
-        public int? Turu { get; set; }
+        public int GirisCikisKodu { get; set; }
+        public int Turu { get; set; }
     }
 }

@@ -20,15 +20,15 @@ namespace ErpEntityLibrary
         public string AmbarKodu { get; set; }
         public int MiktarBrutKg { get; set; }
         public decimal Isk1 { get; set; }
-        public decimal? Isk1Tutar { get; set; }
+        public decimal Isk1Tutar { get; set; }
         public decimal Isk2 { get; set; }
-        public decimal? Isk2Tutar { get; set; }
+        public decimal Isk2Tutar { get; set; }
         public decimal Isk3 { get; set; }
-        public decimal? Isk3Tutar { get; set; }
+        public decimal Isk3Tutar { get; set; }
         public decimal Isk4 { get; set; }
-        public decimal? Isk4Tutar { get; set; }
+        public decimal Isk4Tutar { get; set; }
         public decimal Isk5 { get; set; }
-        public decimal? Isk5Tutar { get; set; }
+        public int Isk5Tutar { get; set; }
         public int Isk6 { get; set; }
         public int Isk6Tutar { get; set; }
         public decimal Isk7 { get; set; }
@@ -42,7 +42,7 @@ namespace ErpEntityLibrary
         public decimal TevfikatPayda { get; set; }
         public decimal? TevfikatTutar { get; set; }
         public int IhracKayitliKdv { get; set; }
-        public bool? GizliBelge { get; set; }
+        public bool GizliBelge { get; set; }
         public decimal? Net { get; set; }
         public decimal? BrmFiyati { get; set; }
         public decimal? Brut { get; set; }
@@ -54,7 +54,7 @@ namespace ErpEntityLibrary
         public int EkKdv { get; set; }
         public int EkVergiOrani { get; set; }
         public int EkVergiTutari { get; set; }
-        public short? GirisCikisKodu { get; set; }
+        public int? GirisCikisKodu { get; set; }
         public int? PlasiyerId { get; set; }
         public string No { get; set; }
         public short? Turu { get; set; }
@@ -68,7 +68,7 @@ namespace ErpEntityLibrary
         public DateTime DuzeltmeZamani { get; set; }
         public string Aciklama { get; set; }
         public int PersonelId { get; set; }
-        public int? CariHesapId { get; set; }
+        public int CariHesapId { get; set; }
         public int CariHesapSubeId { get; set; }
         public int TeklifId { get; set; }
         public string DetayAciklama { get; set; }
@@ -85,8 +85,8 @@ namespace ErpEntityLibrary
         public int IsTanimKalemDetayId { get; set; }
         public int? DovizKuru { get; set; }
         public short? DovizTuru { get; set; }
-        public decimal? DovizBirimFiyat { get; set; }
-        public decimal? DovizGenelTutar { get; set; }
+        public decimal DovizBirimFiyat { get; set; }
+        public decimal DovizGenelTutar { get; set; }
         public int OdemeId { get; set; }
         public bool AmbarFisAltSatiri { get; set; }
         public string MalzemeSeriGuid { get; set; }

@@ -9,7 +9,7 @@ namespace ErpEntityLibrary
         public int BelgeId { get; set; }
         public string SirketKodu { get; set; }
         public string Aciklama { get; set; }
-        public int? AmbarId { get; set; }
+        public int AmbarId { get; set; }
         public bool? Arsivlendi { get; set; }
         public bool? Banka { get; set; }
         public int BankaFisId { get; set; }
@@ -27,7 +27,7 @@ namespace ErpEntityLibrary
         public DateTime EklemeZamani { get; set; }
         public string EkleyenKullaniciAdiSoyadi { get; set; }
         public int EkleyenKullaniciId { get; set; }
-        public DateTime Vade { get; set; }
+        public DateTime? Vade { get; set; }
         public decimal Isk { get; set; }
         public int GenelIsk1 { get; set; }
         public int GenelIsk2 { get; set; }
@@ -50,16 +50,16 @@ namespace ErpEntityLibrary
         public int MeraFonuTutari { get; set; }
         public decimal TevfikatTutar { get; set; }
         public int SgkPrimKesintisiTutari { get; set; }
-        public decimal? DovizKuru { get; set; }
+        public decimal DovizKuru { get; set; }
         public short? DovizTuru { get; set; }
-        public int? DovizGenelToplam { get; set; }
-        public int? PlasiyerId { get; set; }
-        public int? GenelToplam { get; set; }
+        public decimal DovizGenelToplam { get; set; }
+        public int PlasiyerId { get; set; }
+        public decimal? GenelToplam { get; set; }
         public decimal Net { get; set; }
         public decimal Brut { get; set; }
         public decimal Kdv { get; set; }
-        public bool GizliBelge { get; set; }
-        public int? PesinKasaId { get; set; }
+        public bool? GizliBelge { get; set; }
+        public int PesinKasaId { get; set; }
         public int KasaHareketId { get; set; }
         public int BankaHareketId { get; set; }
         public bool? Personel { get; set; }
@@ -94,7 +94,7 @@ namespace ErpEntityLibrary
         public string OdemeNotu { get; set; }
         public string OdemeIban { get; set; }
         public bool IhracKayitli { get; set; }
-        public int IhracKayitliKdv { get; set; }
+        public decimal IhracKayitliKdv { get; set; }
         public bool Pesin { get; set; }
         public int GvStopajTutari { get; set; }
         public int OdemeGun { get; set; }

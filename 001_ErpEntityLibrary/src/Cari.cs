@@ -45,7 +45,6 @@ namespace ErpEntityLibrary
         public string VergiDaire { get; set; }
         public short Turu { get; set; }
         public int SirketTuru { get; set; }
-        public short? CariHareketTuru { get; set; }
         public string Ilgili { get; set; }
         public int? DovizTuru { get; set; }
         public int EIrsaliyeSenaryo { get; set; }
@@ -56,7 +55,7 @@ namespace ErpEntityLibrary
         public string SahisCinsiyet { get; set; }
         public string OdemeTipiYazi { get; set; }
         public bool MobildenKayitEdildi { get; set; }
-        public bool? IletisimOnayi { get; set; }
+        public bool IletisimOnayi { get; set; }
         public string Tel2 { get; set; }
         public string CepTel { get; set; }
         public string AltGrupKodu { get; set; }

@@ -22,7 +22,7 @@ namespace ErpEntityLibrary
         public DateTime EklemeZamani { get; set; }
         public string EkleyenKullaniciAdiSoyadi { get; set; }
         public int EkleyenKullaniciId { get; set; }
-        public int? CariId { get; set; }
+        public int CariId { get; set; }
         public int? MuhasebeFisId { get; set; }
         public bool? Muhasebelesti { get; set; }
     }

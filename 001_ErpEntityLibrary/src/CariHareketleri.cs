@@ -20,7 +20,7 @@ namespace ErpEntityLibrary
         public decimal? Borc { get; set; }
         public decimal? Alacak { get; set; }
         public string Aciklama { get; set; }
-        public int? Tutar { get; set; }
+        public decimal? Tutar { get; set; }
         public decimal? DovizKuru { get; set; }
         public short? DovizTuru { get; set; }
         public decimal? DovizTutar { get; set; }

@@ -27,7 +27,7 @@ namespace ErpEntityLibrary
         public int? ProjeId { get; set; }
         public int? CariId { get; set; }
         public int? PlasiyerId { get; set; }
-        public int? Tutar { get; set; }
+        public decimal? Tutar { get; set; }
         public string Ozelkod { get; set; }
         public int? MuhasebeFisId { get; set; }
         public bool? Muhasebelesti { get; set; }

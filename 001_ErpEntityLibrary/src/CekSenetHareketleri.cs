@@ -9,10 +9,11 @@ namespace ErpEntityLibrary
         public int ID { get; set; }
         public int? BordroId { get; set; }
         public string SirketKodu { get; set; }
-        public string Aciklama { get; set; }
         public int? CekSenetId { get; set; }
-        public short? OncekiDurum { get; set; }
+        public bool? Cek { get; set; }
         public int SonrakiDurumu { get; set; }
+        public short? OncekiDurum { get; set; }
+        public string Aciklama { get; set; }
         public string Banka { get; set; }
         public string BankaHesapNo { get; set; }
         public string BankaIBAN { get; set; }
@@ -21,11 +22,10 @@ namespace ErpEntityLibrary
         public string BorcluVergiNoTckNo { get; set; }
         public DateTime? Tarih { get; set; }
         public int CariId { get; set; }
-        public int? PlasiyerId { get; set; }
+        public int PlasiyerId { get; set; }
         public string BolumKodu { get; set; }
-        public int? CekSenetTuru { get; set; }
+        public short? CekSenetTuru { get; set; }
         public bool? Senet { get; set; }
-        public bool? Cek { get; set; }
         public int ProjeId { get; set; }
         public decimal Tutar { get; set; }
         public int? DovizTutari { get; set; }

@@ -7,7 +7,7 @@ namespace ErpEntityLibrary
     {
         [Key]
         public int Id { get; set; }
-        public short? Durumu { get; set; }
+        public int? Durumu { get; set; }
         public string SirketKodu { get; set; }
         public decimal? Tutar { get; set; }
         public int? BankaId { get; set; }
@@ -26,9 +26,9 @@ namespace ErpEntityLibrary
         public string BorcluAdi { get; set; }
         public string BorcluVergiNoTckNo { get; set; }
         public int? DovizTuru { get; set; }
-        public int? DovizTutari { get; set; }
+        public decimal? DovizTutari { get; set; }
         public decimal? DovizKuru { get; set; }
-        public short? Tur { get; set; }
+        public int? Tur { get; set; }
         public int? VerenCariId { get; set; }
         public string No { get; set; }
         public string SeriNo { get; set; }

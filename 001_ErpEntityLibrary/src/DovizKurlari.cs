@@ -11,7 +11,7 @@ namespace ErpEntityLibrary
         public string SirketKodu { get; set; }
         public DateTime Tarih { get; set; }
         public decimal? SatisKuru { get; set; }
-        public decimal AlisKuru { get; set; }
+        public decimal? AlisKuru { get; set; }
         public string MerkezBankasiKodu { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace ErpEntityLibrary
         public int Id { get; set; }
         public string SirketKodu { get; set; }
         public bool? Kapandi { get; set; }
-        public int? BankaHesapId { get; set; }
+        public int BankaHesapId { get; set; }
         public decimal? Tutar { get; set; }
         public int? DovizTuru { get; set; }
     }

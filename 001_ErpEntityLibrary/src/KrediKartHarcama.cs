@@ -14,7 +14,7 @@ namespace ErpEntityLibrary
         public string EkleyenKullaniciAdiSoyadi { get; set; }
         public int EkleyenKullaniciId { get; set; }
         public int KrediKartId { get; set; }
-        public int? CariId { get; set; }
+        public int CariId { get; set; }
         public int? TaksitSayisi { get; set; }
         public DateTime? Tarih { get; set; }
         public string Aciklama { get; set; }

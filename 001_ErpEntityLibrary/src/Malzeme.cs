@@ -10,7 +10,7 @@ namespace ErpEntityLibrary
         public string SirketKodu { get; set; }
         public string Kodu { get; set; }
         public string Adi { get; set; }
-        public int? Kdv { get; set; }
+        public decimal? Kdv { get; set; }
         public decimal? AlisKdv { get; set; }
         public bool? Aktif { get; set; }
         public short Turu { get; set; }
@@ -20,12 +20,12 @@ namespace ErpEntityLibrary
         public int Brm1Hacim { get; set; }
         public int Brm1NetKg { get; set; }
         public int Brm2BrutKg { get; set; }
-        public int? Brm2Carpan { get; set; }
+        public decimal? Brm2Carpan { get; set; }
         public int Brm2Hacim { get; set; }
         public int Brm2NetKg { get; set; }
         public string Brm3 { get; set; }
         public int Brm3BrutKg { get; set; }
-        public int? Brm3Carpan { get; set; }
+        public decimal? Brm3Carpan { get; set; }
         public int Brm3Hacim { get; set; }
         public int Brm3NetKg { get; set; }
         public string Brm4 { get; set; }

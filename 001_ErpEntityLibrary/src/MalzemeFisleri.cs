@@ -23,7 +23,7 @@ namespace ErpEntityLibrary
         public bool? Eirsaliye { get; set; }
         public bool GizliBelge { get; set; }
         public int Maliyet { get; set; }
-        public int? CariId { get; set; }
+        public int CariId { get; set; }
         public int TasiciPersonelId { get; set; }
         public int TasiyiciFirmaId { get; set; }
         public string TasiyiciAdi { get; set; }
@@ -52,10 +52,10 @@ namespace ErpEntityLibrary
         public int? PlasiyerId { get; set; }
         public int OdemeGun { get; set; }
         public int AmbarId { get; set; }
-        public decimal? Brut { get; set; }
+        public decimal Brut { get; set; }
         public decimal Isk { get; set; }
-        public decimal? Net { get; set; }
-        public decimal? Kdv { get; set; }
+        public decimal Net { get; set; }
+        public decimal Kdv { get; set; }
         public decimal GenelToplam { get; set; }
         public decimal DovizKuru { get; set; }
         public decimal DovizGenelToplam { get; set; }

@@ -11,7 +11,7 @@ namespace ErpEntityLibrary
         public DateTime? Tarih { get; set; }
         public int? HesapId { get; set; }
         public bool? GizliBelge { get; set; }
-        public int FisId { get; set; }
+        public int? FisId { get; set; }
         public int KaynakBelgeTuru { get; set; }
         public int KaynakBelgeReferans { get; set; }
     }

@@ -7,7 +7,7 @@ namespace ErpEntityLibrary
     {
         [Key]
         public int Id { get; set; }
-        public int? CariHareketId { get; set; }
+        public int CariHareketId { get; set; }
         public decimal? KapananTutar { get; set; }
         public decimal? KapananDovizTutar { get; set; }
         public int TaksitOdemeKasaFisId { get; set; }

@@ -33,7 +33,7 @@ namespace ErpEntityLibrary
         public decimal? IadeMiktari { get; set; }
         public string IadeNotu { get; set; }
         public string IkramIadeEdenKullaniciAdi { get; set; }
-        public int? IkramIadeEdenKullaniciId { get; set; }
+        public int IkramIadeEdenKullaniciId { get; set; }
         public string MutfakYazdiran { get; set; }
         public string AdisyonYazdiran { get; set; }
         public string IkramNotu { get; set; }

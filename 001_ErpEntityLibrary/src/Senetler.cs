@@ -14,7 +14,7 @@ namespace ErpEntityLibrary
         public bool? GizliBelge { get; set; }
         public string BorcluVergiNoTckNo { get; set; }
         public bool Ciro { get; set; }
-        public int? DovizTutari { get; set; }
+        public decimal? DovizTutari { get; set; }
         public decimal? DovizKuru { get; set; }
         public short? Tur { get; set; }
         public int? VerenCariId { get; set; }

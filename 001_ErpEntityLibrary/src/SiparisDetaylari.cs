@@ -23,12 +23,12 @@ namespace ErpEntityLibrary
         public decimal KdvOran { get; set; }
         public int BrmSira { get; set; }
         public string Aciklama { get; set; }
-        public decimal Brut { get; set; }
+        public int Brut { get; set; }
         public int EkKdv { get; set; }
         public DateTime KayitTarihi { get; set; }
         public decimal? GerceklesenMiktar { get; set; }
         public decimal? GerceklesenAnaMiktar { get; set; }
-        public int? PlasiyerId { get; set; }
+        public int PlasiyerId { get; set; }
         public int GirisCikisKodu { get; set; }
         public decimal Isk1 { get; set; }
         public decimal Isk1Tutar { get; set; }
@@ -51,7 +51,7 @@ namespace ErpEntityLibrary
         public int GenelIskTutar1 { get; set; }
         public decimal GenelTutar { get; set; }
         public int IsTanimId { get; set; }
-        public short? Turu { get; set; }
+        public short Turu { get; set; }
         public decimal TevfikatPay { get; set; }
         public decimal TevfikatPayda { get; set; }
         public decimal TevfikatTutar { get; set; }

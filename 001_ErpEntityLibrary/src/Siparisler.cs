@@ -42,7 +42,7 @@ namespace ErpEntityLibrary
         public int CariSubeId { get; set; }
         public DateTime Vade { get; set; }
         public string BolumKodu { get; set; }
-        public int? PlasiyerId { get; set; }
+        public int PlasiyerId { get; set; }
         public int OdemeTipId { get; set; }
         public decimal Brut { get; set; }
         public decimal Isk { get; set; }
@@ -50,7 +50,6 @@ namespace ErpEntityLibrary
         public decimal Kdv { get; set; }
         public decimal GenelToplam { get; set; }
         public decimal DovizGenelToplam { get; set; }
-        public short? GerceklesmeDurumuTuru { get; set; }
         public int GerceklesmeDurumu { get; set; }
     }
 }

@@ -19,24 +19,24 @@ namespace ErpEntityLibrary
         public string Brm { get; set; }
         public decimal BrmCarpani { get; set; }
         public decimal? BrmFiyati { get; set; }
-        public decimal? AnaMiktari { get; set; }
+        public decimal AnaMiktari { get; set; }
         public decimal? KdvOran { get; set; }
         public int BrmSira { get; set; }
         public string Aciklama { get; set; }
         public decimal? Brut { get; set; }
         public int EkKdv { get; set; }
-        public int? PlasiyerId { get; set; }
+        public int PlasiyerId { get; set; }
         public int GirisCikisKodu { get; set; }
         public decimal? Isk1 { get; set; }
-        public decimal? Isk1Tutar { get; set; }
+        public decimal Isk1Tutar { get; set; }
         public decimal? Isk2 { get; set; }
-        public decimal? Isk2Tutar { get; set; }
+        public decimal Isk2Tutar { get; set; }
         public decimal? Isk3 { get; set; }
-        public decimal? Isk3Tutar { get; set; }
+        public decimal Isk3Tutar { get; set; }
         public decimal Isk4 { get; set; }
-        public decimal? Isk4Tutar { get; set; }
+        public decimal Isk4Tutar { get; set; }
         public decimal Isk5 { get; set; }
-        public decimal? Isk5Tutar { get; set; }
+        public decimal Isk5Tutar { get; set; }
         public int Isk6 { get; set; }
         public int Isk6Tutar { get; set; }
         public decimal? IskTutari { get; set; }
@@ -46,17 +46,17 @@ namespace ErpEntityLibrary
         public decimal? Kdv { get; set; }
         public int GenelIsk1 { get; set; }
         public int GenelIskTutar1 { get; set; }
-        public decimal? GenelTutar { get; set; }
+        public int? GenelTutar { get; set; }
         public int IsTanimId { get; set; }
-        public short? Turu { get; set; }
+        public short Turu { get; set; }
         public decimal TevfikatPay { get; set; }
         public decimal TevfikatPayda { get; set; }
         public decimal? TevfikatTutar { get; set; }
         public string TevkifatKodu { get; set; }
-        public decimal? DovizKuru { get; set; }
+        public int? DovizKuru { get; set; }
         public short? DovizTuru { get; set; }
         public decimal? DovizBirimFiyat { get; set; }
-        public decimal? DovizGenelTutar { get; set; }
+        public int? DovizGenelTutar { get; set; }
         public int OdemeId { get; set; }
         public int? MalzemeSeriNoId { get; set; }
     }

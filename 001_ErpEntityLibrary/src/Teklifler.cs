@@ -20,7 +20,7 @@ namespace ErpEntityLibrary
         public int EkleyenKullaniciId { get; set; }
         public string BelgeNo { get; set; }
         public decimal Maliyet { get; set; }
-        public int? CariId { get; set; }
+        public int CariId { get; set; }
         public decimal? DovizKuru { get; set; }
         public int Durumu { get; set; }
         public int EkKdv { get; set; }
@@ -38,7 +38,7 @@ namespace ErpEntityLibrary
         public short? DovizTuru { get; set; }
         public DateTime? Vade { get; set; }
         public string BolumKodu { get; set; }
-        public int? PlasiyerId { get; set; }
+        public int PlasiyerId { get; set; }
         public int? AmbarId { get; set; }
         public int OdemeTipId { get; set; }
         public decimal Brut { get; set; }

@@ -9,7 +9,7 @@ namespace ErpEntityLibrary
         public int PosId { get; set; }
         public string SirketKodu { get; set; }
         public string Kodu { get; set; }
-        public int? BankaHesapId { get; set; }
+        public int BankaHesapId { get; set; }
         public decimal KomisyonOrani { get; set; }
         public bool? VadeHesabaGecmeGunu { get; set; }
         public string Adi { get; set; }

@@ -4,9 +4,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RenraLix.Helpers;
 using RenraLix.Models.Cari;
-using RenraLix.Models.Events;
-using RenraLix.Models.Fatura;
-using RenraLix.Models.Stok;
 using RenraLix.Models.Kasa;
 using RenraLix.Models.Tahsilat;
 using RenraLix.Utilities;
@@ -86,7 +83,7 @@ namespace RenraLix.Controllers
                     }
                     if (m.Sifre == login.Parola.Trim())
                     {
-                        string token = new TokenGenerator().CreateToken();
+                        string token = new TokenGenerator().CreateToken(login.SirketNo);
                         m.TokenKey = token;
                         erp.SaveChanges();
 

@@ -16,7 +16,7 @@ using RenraLix.Helpers;
 
 namespace RenraLix.Utilities
 {
-    public class Erp
+    public partial class Erp
     {
 
         public enum Modul
@@ -59,7 +59,12 @@ namespace RenraLix.Utilities
             Kooperatif = 39,
             YakitIstasyonu = 40,
             Talep = 42,
-            Restaurant = 45
+            Restaurant = 45,
+            // Aliases used by the delete helpers (ErpSil).
+            Belgeler = FaturaIrsaliye,
+            KasaIslemleri = Kasa,
+            CekSenetIslemleri = CekSenet,
+            BankaIslemleri = Banka
 
         }
 

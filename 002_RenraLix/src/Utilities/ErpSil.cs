@@ -5,7 +5,7 @@ using System.Web;
 using ErpEntityLibrary;
 using System.Data.Entity;
 using RenraLix.Helpers;
-using Erp = RenraLix.Helpers.Erp;
+using Erp = RenraLix.Utilities.Erp;
 namespace RenraLix.Utilities
 {
     internal class ErpSil
