@@ -63,6 +63,7 @@ namespace RenraLix.Stubs
 
         protected override DbCommandDefinition CreateDbCommandDefinition(DbProviderManifest providerManifest, DbCommandTree commandTree)
         {
+            commandTree = SQLiteApplyRewriter.Rewrite(commandTree);
             return (DbCommandDefinition)Call("CreateDbCommandDefinition", new[] { typeof(DbProviderManifest), typeof(DbCommandTree) }, providerManifest, commandTree);
         }
 

@@ -8,6 +8,6 @@ namespace ErpEntityLibrary
         [Key]
         public int ID { get; set; }
         public string SehirAdi { get; set; }
-        public string PlakaNo { get; set; }
+        public int? PlakaNo { get; set; }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Configuration;
+using System.Reflection;
 using System.Data.SQLite;
 using System.IO;
 using System.Net.Http;
@@ -22,6 +24,17 @@ namespace RenraLix.Tests
         protected const string Sirket = "001";
         protected readonly HttpClient Client;
         private readonly HttpServer server;
+
+        static ApiTestBase()
+        {
+            // Mono's System.Web takes over the configuration when EF first looks for an ASP.NET
+            // host, which leaves an unhosted process without its app.config. Let it do that now,
+            // then hand the application's configuration back, as a host's Web.config would be.
+            var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            object applicationConfiguration = field.GetValue(null);
+            bool hosted = System.Web.Hosting.HostingEnvironment.IsHosted;
+            field.SetValue(null, applicationConfiguration);
+        }
 
         protected ApiTestBase()
         {

@@ -801,7 +801,7 @@ namespace RenraLix.Controllers
                             {
                                 action = "InvoiceAdd",
                                 controller = "Erp",
-                                hata = true,
+                                hata = false,
                                 mesaj = "Fatura Kaydet Başarılı",
                                 Data = b.No
                             };
@@ -861,7 +861,7 @@ namespace RenraLix.Controllers
                         {
                             action = "InvoiceCancel",
                             controller = "Erp",
-                            hata = true,
+                            hata = false,
                             mesaj = "Fatura İptal Başarılı",
                             Data = belgem.No // Dönücek Data.
                         };
@@ -921,7 +921,7 @@ namespace RenraLix.Controllers
                         {
                             action = "InvoiceGetDocumentXml",
                             controller = "Erp",
-                            hata = true,
+                            hata = false,
                             mesaj = "Fatura Xml Alma Başarılı",
                             Data = gel.XmlUbl // Dönücek Data.
                         };
@@ -1046,7 +1046,7 @@ namespace RenraLix.Controllers
                         {
                             action = "CustomersAccotunGetAll",
                             controller = "Erp",
-                            hata = true,
+                            hata = false,
                             mesaj = " Cari Hesaplar Alma Başarılı",
                             Data = Cari.ToList() // Dönücek Data.
                         };

@@ -1,0 +1,213 @@
+// Part of the SQL Server stand-in: SQLite has no OUTER/CROSS APPLY, which EF writes for a
+// FirstOrDefault() inside a projection. This rewrites such an APPLY over a single-row subquery into
+// correlated scalar subqueries, one per column read, which SQLite runs. Other APPLYs stay as they are.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Data.Entity.Core.Common.CommandTrees;
+using System.Data.Entity.Core.Common.CommandTrees.ExpressionBuilder;
+
+namespace RenraLix.Stubs
+{
+    internal sealed class SQLiteApplyRewriter : DefaultExpressionVisitor
+    {
+        internal static DbCommandTree Rewrite(DbCommandTree tree)
+        {
+            var query = tree as DbQueryCommandTree;
+            if (query == null || !new ApplyFinder().Has(query.Query))
+                return tree;
+            var rewritten = query.Query.Accept(new SQLiteApplyRewriter());
+            return new DbQueryCommandTree(query.MetadataWorkspace, query.DataSpace, rewritten, true, query.UseDatabaseNullSemantics);
+        }
+
+        public override DbExpression Visit(DbProjectExpression expression)
+        {
+            var e = (DbProjectExpression)base.Visit(expression);
+            var chain = Chain.Of(e.Input);
+            return chain == null ? e : chain.BaseBinding.Project(chain.Substitute(e.Projection));
+        }
+
+        public override DbExpression Visit(DbFilterExpression expression)
+        {
+            var e = (DbFilterExpression)base.Visit(expression);
+            var chain = Chain.Of(e.Input);
+            return chain == null ? e : chain.Rebuild(chain.BaseBinding.Filter(chain.Substitute(e.Predicate)));
+        }
+
+        public override DbExpression Visit(DbSortExpression expression)
+        {
+            var e = (DbSortExpression)base.Visit(expression);
+            var chain = Chain.Of(e.Input);
+            return chain == null ? e : chain.Rebuild(chain.BaseBinding.Sort(chain.SubstituteKeys(e.SortOrder)));
+        }
+
+        public override DbExpression Visit(DbSkipExpression expression)
+        {
+            var e = (DbSkipExpression)base.Visit(expression);
+            var chain = Chain.Of(e.Input);
+            return chain == null ? e : chain.Rebuild(chain.BaseBinding.Skip(chain.SubstituteKeys(e.SortOrder), e.Count));
+        }
+
+        /// <summary>
+        /// A binding over a chain of APPLYs whose applied sides give at most one row each: the
+        /// input under them (BaseBinding) and how a column path read through the binding's
+        /// variable is written over that input.
+        /// </summary>
+        private sealed class Chain
+        {
+            private readonly string variable;
+            private readonly DbApplyExpression apply;
+            private readonly Chain inner;
+            internal DbExpressionBinding BaseBinding { get; private set; }
+
+            private Chain(string variable, DbApplyExpression apply, Chain inner, DbExpressionBinding baseBinding)
+            {
+                this.variable = variable;
+                this.apply = apply;
+                this.inner = inner;
+                BaseBinding = baseBinding;
+            }
+
+            internal static Chain Of(DbExpressionBinding binding)
+            {
+                var apply = binding.Expression as DbApplyExpression;
+                if (apply == null || !SingleRow(apply.Apply.Expression))
+                    return null;
+                var input = apply.Input;
+                Chain inner = null;
+                DbExpressionBinding baseBinding = input;
+                if (input.Expression is DbApplyExpression)
+                {
+                    inner = Of(input);
+                    if (inner == null)
+                        return null;
+                    baseBinding = inner.BaseBinding;
+                }
+                if (apply.ExpressionKind == DbExpressionKind.CrossApply)
+                {
+                    // CROSS APPLY drops the rows for which the applied side is empty.
+                    var exists = inner == null ? apply.Apply.Expression : inner.Substitute(apply.Apply.Expression);
+                    baseBinding = baseBinding.Filter(exists.IsEmpty().Not()).BindAs(baseBinding.VariableName);
+                }
+                return new Chain(binding.VariableName, apply, inner, baseBinding);
+            }
+
+            private static bool SingleRow(DbExpression e)
+            {
+                switch (e.ExpressionKind)
+                {
+                    case DbExpressionKind.Limit:
+                        var limit = ((DbLimitExpression)e).Limit as DbConstantExpression;
+                        return limit != null && Convert.ToInt64(limit.Value) == 1;
+                    case DbExpressionKind.Project:
+                        return SingleRow(((DbProjectExpression)e).Input.Expression);
+                    case DbExpressionKind.Filter:
+                        return SingleRow(((DbFilterExpression)e).Input.Expression);
+                    default:
+                        return false;
+                }
+            }
+
+            /// <summary>Puts the APPLYs back above an input that was filtered or sorted below them.</summary>
+            internal DbExpression Rebuild(DbExpression newBase)
+            {
+                if (apply.ExpressionKind == DbExpressionKind.CrossApply)
+                    throw new NotSupportedException("APPLY joins are not supported");
+                DbExpression input = inner == null ? newBase : inner.Rebuild(newBase);
+                var inputBinding = input.BindAs(apply.Input.VariableName);
+                return inputBinding.OuterApply(apply.Apply);
+            }
+
+            internal DbExpression Substitute(DbExpression e)
+            {
+                return e.Accept(new Substitution(variable, Resolve));
+            }
+
+            internal IList<DbSortClause> SubstituteKeys(IList<DbSortClause> keys)
+            {
+                return keys.Select(k => k.Ascending
+                    ? (string.IsNullOrEmpty(k.Collation) ? Substitute(k.Expression).ToSortClause() : Substitute(k.Expression).ToSortClause(k.Collation))
+                    : (string.IsNullOrEmpty(k.Collation) ? Substitute(k.Expression).ToSortClauseDescending() : Substitute(k.Expression).ToSortClauseDescending(k.Collation)))
+                    .ToList();
+            }
+
+            /// <summary>Writes path (read through this chain's variable) over the base input.</summary>
+            private DbExpression Resolve(IList<string> path)
+            {
+                if (path.Count == 0)
+                    throw new NotSupportedException("APPLY joins are not supported");
+                if (path[0] == apply.Input.VariableName)
+                {
+                    var rest = path.Skip(1).ToList();
+                    if (inner != null)
+                        return inner.Resolve(rest);
+                    DbExpression result = BaseBinding.Variable;
+                    foreach (var name in rest)
+                        result = result.Property(name);
+                    return result;
+                }
+                if (path[0] == apply.Apply.VariableName && path.Count > 1)
+                {
+                    var applied = inner == null ? apply.Apply.Expression : inner.Substitute(apply.Apply.Expression);
+                    var row = applied.BindAs("applied" + Guid.NewGuid().ToString("N"));
+                    DbExpression column = row.Variable;
+                    foreach (var name in path.Skip(1))
+                        column = column.Property(name);
+                    return row.Project(column).Element();
+                }
+                throw new NotSupportedException("APPLY joins are not supported");
+            }
+        }
+
+        /// <summary>Replaces every property path read through one variable.</summary>
+        private sealed class Substitution : DefaultExpressionVisitor
+        {
+            private readonly string variable;
+            private readonly Func<IList<string>, DbExpression> resolve;
+
+            internal Substitution(string variable, Func<IList<string>, DbExpression> resolve)
+            {
+                this.variable = variable;
+                this.resolve = resolve;
+            }
+
+            public override DbExpression Visit(DbPropertyExpression expression)
+            {
+                var path = new List<string>();
+                DbExpression current = expression;
+                while (current is DbPropertyExpression property)
+                {
+                    path.Insert(0, property.Property.Name);
+                    current = property.Instance;
+                }
+                var reference = current as DbVariableReferenceExpression;
+                if (reference == null || reference.VariableName != variable)
+                    return base.Visit(expression);
+                return resolve(path);
+            }
+
+            public override DbExpression Visit(DbVariableReferenceExpression expression)
+            {
+                if (expression.VariableName == variable)
+                    return resolve(new List<string>());
+                return base.Visit(expression);
+            }
+        }
+
+        private sealed class ApplyFinder : BasicExpressionVisitor
+        {
+            private bool found;
+
+            internal bool Has(DbExpression e)
+            {
+                e.Accept(this);
+                return found;
+            }
+
+            public override void Visit(DbApplyExpression expression)
+            {
+                found = true;
+            }
+        }
+    }
+}
