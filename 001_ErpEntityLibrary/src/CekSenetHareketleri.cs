@@ -33,6 +33,6 @@ namespace ErpEntityLibrary
         public int KasaFisId { get; set; }
         public int Tur { get; set; }
         public int CariHesapFisId { get; set; }
-        public int BankHarId { get; set; }
+        public int? BankHarId { get; set; }
     }
 }

@@ -1051,7 +1051,7 @@ CREATE TABLE IF NOT EXISTS "CekSenetHareketleri" (
   "KasaFisId" INT NOT NULL,
   "Tur" INT NOT NULL,
   "CariHesapFisId" INT NOT NULL,
-  "BankHarId" INT NOT NULL
+  "BankHarId" INT
 );
 CREATE TABLE IF NOT EXISTS "CariSube" (
   "CariSubeId" INTEGER PRIMARY KEY AUTOINCREMENT,

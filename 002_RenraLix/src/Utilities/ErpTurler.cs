@@ -101,7 +101,7 @@ namespace RenraLix.Utilities
         {
             KrediKartiHarcamaOdemesi = 13,
             VisaPosIlePos = 22,
-            DekontHareketi = 38
+            DekontHareketi = 80
         }
 
         /// <summary>Account slip types (CariHareketFisleri.Turu), as CariFisi_Turu_SozelGetir.</summary>
