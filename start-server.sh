@@ -36,5 +36,8 @@ mkdir -p "$run/C:"
 cd "$run"
 fastcgi-mono-server4 --applications=/:"$app" --socket=tcp:127.0.0.1:$fcgi > "$run/fastcgi.log" 2>&1 &
 fcgi_pid=$!
-trap 'kill $fcgi_pid 2>/dev/null' EXIT
+# The price-notification service that FiyatBildirimProxy forwards to (stand-in, stubs/).
+python3 "$root/stubs/fiyat_bildirim_servisi.py" 5001 > "$run/fiyat-bildirim.log" 2>&1 &
+stub_pid=$!
+trap 'kill $fcgi_pid $stub_pid 2>/dev/null' EXIT
 nginx -c "$run/nginx.conf"

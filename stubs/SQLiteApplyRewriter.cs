@@ -1,6 +1,9 @@
 // Part of the SQL Server stand-in: SQLite has no OUTER/CROSS APPLY, which EF writes for a
 // FirstOrDefault() inside a projection. This rewrites such an APPLY over a single-row subquery into
 // correlated scalar subqueries, one per column read, which SQLite runs. Other APPLYs stay as they are.
+// It also folds a CASE nested in another CASE's ELSE into one CASE (a chain of ?: in LINQ), and a
+// projection over another row projection into one: EF nests one SELECT per subquery column, and
+// SQLite's parser, with its bounded stack, refuses SQL nested that deep.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,17 +17,57 @@ namespace RenraLix.Stubs
         internal static DbCommandTree Rewrite(DbCommandTree tree)
         {
             var query = tree as DbQueryCommandTree;
-            if (query == null || !new ApplyFinder().Has(query.Query))
+            if (query == null)
                 return tree;
             var rewritten = query.Query.Accept(new SQLiteApplyRewriter());
             return new DbQueryCommandTree(query.MetadataWorkspace, query.DataSpace, rewritten, true, query.UseDatabaseNullSemantics);
+        }
+
+        public override DbExpression Visit(DbCaseExpression expression)
+        {
+            var e = (DbCaseExpression)base.Visit(expression);
+            var nested = e.Else as DbCaseExpression;
+            if (nested == null)
+                return e;
+            return DbExpressionBuilder.Case(e.When.Concat(nested.When), e.Then.Concat(nested.Then), nested.Else);
         }
 
         public override DbExpression Visit(DbProjectExpression expression)
         {
             var e = (DbProjectExpression)base.Visit(expression);
             var chain = Chain.Of(e.Input);
-            return chain == null ? e : chain.BaseBinding.Project(chain.Substitute(e.Projection));
+            if (chain != null)
+                e = chain.BaseBinding.Project(chain.Substitute(e.Projection));
+            return Merge(e);
+        }
+
+        /// <summary>Project(Project(x, row), f(row)) becomes Project(x, f(row's columns)).</summary>
+        private static DbProjectExpression Merge(DbProjectExpression e)
+        {
+            var inner = e.Input.Expression as DbProjectExpression;
+            var row = inner?.Projection as DbNewInstanceExpression;
+            if (row == null || !(row.ResultType.EdmType is System.Data.Entity.Core.Metadata.Edm.RowType rowType))
+                return e;
+            var columns = new Dictionary<string, DbExpression>();
+            for (int i = 0; i < rowType.Properties.Count; i++)
+                columns[rowType.Properties[i].Name] = row.Arguments[i];
+            try
+            {
+                var projection = e.Projection.Accept(new Substitution(e.Input.VariableName, path =>
+                {
+                    if (path.Count == 0)
+                        throw new NotSupportedException();
+                    DbExpression column = columns[path[0]];
+                    foreach (var name in path.Skip(1))
+                        column = column.Property(name);
+                    return column;
+                }));
+                return Merge(inner.Input.Project(projection));
+            }
+            catch (NotSupportedException)
+            {
+                return e;
+            }
         }
 
         public override DbExpression Visit(DbFilterExpression expression)
@@ -191,22 +234,6 @@ namespace RenraLix.Stubs
                 if (expression.VariableName == variable)
                     return resolve(new List<string>());
                 return base.Visit(expression);
-            }
-        }
-
-        private sealed class ApplyFinder : BasicExpressionVisitor
-        {
-            private bool found;
-
-            internal bool Has(DbExpression e)
-            {
-                e.Accept(this);
-                return found;
-            }
-
-            public override void Visit(DbApplyExpression expression)
-            {
-                found = true;
             }
         }
     }

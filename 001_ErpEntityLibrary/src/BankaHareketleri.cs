@@ -29,7 +29,7 @@ namespace ErpEntityLibrary
         public string CariHesapNo { get; set; }
         public string CariIban { get; set; }
         public bool GizliBelge { get; set; }
-        public int GirisCikisKodu { get; set; }
+        public decimal GirisCikisKodu { get; set; }
         public int KasaId { get; set; }
         public decimal? Komisyon { get; set; }
         public int PlasiyerId { get; set; }

@@ -15,7 +15,7 @@ namespace ErpEntityLibrary
         public int? BelgeDetayId { get; set; }
         public int KalemSira { get; set; }
         public string GuidTemp { get; set; }
-        public int GirisCikisKodu { get; set; }
+        public decimal GirisCikisKodu { get; set; }
         public int Turu { get; set; }
     }
 }

@@ -18,7 +18,7 @@ namespace ErpEntityLibrary
         public decimal BrmCarpani { get; set; }
         public decimal? AnaMiktari { get; set; }
         public string AmbarKodu { get; set; }
-        public int MiktarBrutKg { get; set; }
+        public decimal MiktarBrutKg { get; set; }
         public decimal Isk1 { get; set; }
         public decimal Isk1Tutar { get; set; }
         public decimal Isk2 { get; set; }
@@ -28,20 +28,20 @@ namespace ErpEntityLibrary
         public decimal Isk4 { get; set; }
         public decimal Isk4Tutar { get; set; }
         public decimal Isk5 { get; set; }
-        public int Isk5Tutar { get; set; }
-        public int Isk6 { get; set; }
-        public int Isk6Tutar { get; set; }
+        public decimal Isk5Tutar { get; set; }
+        public decimal Isk6 { get; set; }
+        public decimal Isk6Tutar { get; set; }
         public decimal Isk7 { get; set; }
-        public int Isk7Tutar { get; set; }
+        public decimal Isk7Tutar { get; set; }
         public decimal Isk8 { get; set; }
-        public int Isk8Tutar { get; set; }
+        public decimal Isk8Tutar { get; set; }
         public decimal? IskTutari { get; set; }
         public DateTime KayitTarihi { get; set; }
         public int BrmSira { get; set; }
         public decimal TevfikatPay { get; set; }
         public decimal TevfikatPayda { get; set; }
         public decimal? TevfikatTutar { get; set; }
-        public int IhracKayitliKdv { get; set; }
+        public decimal IhracKayitliKdv { get; set; }
         public bool GizliBelge { get; set; }
         public decimal? Net { get; set; }
         public decimal? BrmFiyati { get; set; }
@@ -50,10 +50,10 @@ namespace ErpEntityLibrary
         public decimal? Kdv { get; set; }
         public decimal KdvOran { get; set; }
         public decimal? GenelTutar { get; set; }
-        public int Masraf { get; set; }
-        public int EkKdv { get; set; }
-        public int EkVergiOrani { get; set; }
-        public int EkVergiTutari { get; set; }
+        public decimal Masraf { get; set; }
+        public decimal EkKdv { get; set; }
+        public decimal EkVergiOrani { get; set; }
+        public decimal EkVergiTutari { get; set; }
         public int? GirisCikisKodu { get; set; }
         public int? PlasiyerId { get; set; }
         public string No { get; set; }
@@ -76,14 +76,14 @@ namespace ErpEntityLibrary
         public string TevkifatKodu { get; set; }
         public string EkVergiKodu { get; set; }
         public string KapCinsi { get; set; }
-        public int BorsaTescilUcretOrani { get; set; }
-        public int SgkPrimKesintisiOrani { get; set; }
-        public int GvStopajOrani { get; set; }
-        public int GenelIsk1 { get; set; }
-        public int GenelIskTutar1 { get; set; }
+        public decimal BorsaTescilUcretOrani { get; set; }
+        public decimal SgkPrimKesintisiOrani { get; set; }
+        public decimal GvStopajOrani { get; set; }
+        public decimal GenelIsk1 { get; set; }
+        public decimal GenelIskTutar1 { get; set; }
         public int IsTanimId { get; set; }
         public int IsTanimKalemDetayId { get; set; }
-        public int? DovizKuru { get; set; }
+        public decimal? DovizKuru { get; set; }
         public short? DovizTuru { get; set; }
         public decimal DovizBirimFiyat { get; set; }
         public decimal DovizGenelTutar { get; set; }

@@ -29,27 +29,27 @@ namespace ErpEntityLibrary
         public int EkleyenKullaniciId { get; set; }
         public DateTime? Vade { get; set; }
         public decimal Isk { get; set; }
-        public int GenelIsk1 { get; set; }
-        public int GenelIsk2 { get; set; }
-        public int GenelIsk3 { get; set; }
-        public int GenelIskTutar1 { get; set; }
-        public int GenelIskTutar2 { get; set; }
-        public int GenelIskTutar3 { get; set; }
-        public int Masraf { get; set; }
-        public int EkKdv { get; set; }
-        public int EkVergiTutari { get; set; }
-        public int? MiktarBrutKg { get; set; }
-        public int? MiktarHacimDs { get; set; }
-        public int? MiktarNetKg { get; set; }
+        public decimal GenelIsk1 { get; set; }
+        public decimal GenelIsk2 { get; set; }
+        public decimal GenelIsk3 { get; set; }
+        public decimal GenelIskTutar1 { get; set; }
+        public decimal GenelIskTutar2 { get; set; }
+        public decimal GenelIskTutar3 { get; set; }
+        public decimal Masraf { get; set; }
+        public decimal EkKdv { get; set; }
+        public decimal EkVergiTutari { get; set; }
+        public decimal? MiktarBrutKg { get; set; }
+        public decimal? MiktarHacimDs { get; set; }
+        public decimal? MiktarNetKg { get; set; }
         public bool? GibeGonderildi { get; set; }
         public bool? Earsivfatura { get; set; }
         public bool? Efatura { get; set; }
         public int? EfaturaSenaryo { get; set; }
         public string EfaturaSenaryoText { get; set; }
-        public int BorsaTescilUcretTutari { get; set; }
-        public int MeraFonuTutari { get; set; }
+        public decimal BorsaTescilUcretTutari { get; set; }
+        public decimal MeraFonuTutari { get; set; }
         public decimal TevfikatTutar { get; set; }
-        public int SgkPrimKesintisiTutari { get; set; }
+        public decimal SgkPrimKesintisiTutari { get; set; }
         public decimal DovizKuru { get; set; }
         public short? DovizTuru { get; set; }
         public decimal DovizGenelToplam { get; set; }
@@ -86,9 +86,9 @@ namespace ErpEntityLibrary
         public string PerakendeCariVknoTck { get; set; }
         public string PerakendeSahisAdi { get; set; }
         public string PerakendeSahisSoyadi { get; set; }
-        public int YuvarlamaTutari { get; set; }
+        public decimal YuvarlamaTutari { get; set; }
         public bool TuccarPlasiyerFaturasiCariEtkisiz { get; set; }
-        public int Maliyet { get; set; }
+        public decimal Maliyet { get; set; }
         public string IadeFaturaNo { get; set; }
         public DateTime? IadeFaturaTarihi { get; set; }
         public string OdemeNotu { get; set; }
@@ -96,7 +96,7 @@ namespace ErpEntityLibrary
         public bool IhracKayitli { get; set; }
         public decimal IhracKayitliKdv { get; set; }
         public bool Pesin { get; set; }
-        public int GvStopajTutari { get; set; }
+        public decimal GvStopajTutari { get; set; }
         public int OdemeGun { get; set; }
         public int MuhasebeFisId { get; set; }
         public bool? KontrolEdildi { get; set; }

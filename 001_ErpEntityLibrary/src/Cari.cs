@@ -49,7 +49,7 @@ namespace ErpEntityLibrary
         public int? DovizTuru { get; set; }
         public int EIrsaliyeSenaryo { get; set; }
         public string EIrsaliyeSenaryoText { get; set; }
-        public int SevkGunu { get; set; }
+        public decimal SevkGunu { get; set; }
         public int BildirimGunu { get; set; }
         public int HesapKapatmaTipi { get; set; }
         public string SahisCinsiyet { get; set; }

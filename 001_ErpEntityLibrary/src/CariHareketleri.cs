@@ -32,7 +32,7 @@ namespace ErpEntityLibrary
         public int? PlasiyerId { get; set; }
         public string BelgeOzelKodu { get; set; }
         public int? AmbarId { get; set; }
-        public int YuvarlamaTutari { get; set; }
+        public decimal YuvarlamaTutari { get; set; }
         public bool OdemePlanlandi { get; set; }
         public string KaydedenKullanici { get; set; }
         public int PosId { get; set; }

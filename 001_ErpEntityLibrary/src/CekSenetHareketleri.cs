@@ -28,7 +28,7 @@ namespace ErpEntityLibrary
         public bool? Senet { get; set; }
         public int ProjeId { get; set; }
         public decimal Tutar { get; set; }
-        public int? DovizTutari { get; set; }
+        public decimal? DovizTutari { get; set; }
         public int? DovizTuru { get; set; }
         public int KasaFisId { get; set; }
         public int Tur { get; set; }

@@ -14,7 +14,7 @@ namespace ErpEntityLibrary
         public bool? Aktif { get; set; }
         public DateTime? AlimTarihi { get; set; }
         public string OmurAy { get; set; }
-        public int? AlisFiyati { get; set; }
+        public decimal? AlisFiyati { get; set; }
         public int? NetDegeri { get; set; }
         public string SeriNo { get; set; }
         public string Aciklama1 { get; set; }

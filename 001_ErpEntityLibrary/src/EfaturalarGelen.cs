@@ -33,7 +33,7 @@ namespace ErpEntityLibrary
         public bool YoneticiOnayi { get; set; }
         public string YoneticiOnaylayan { get; set; }
         public DateTime YoneticiOnayTarihi { get; set; }
-        public int? NetTutarYerel { get; set; }
-        public int? KdvTutarYerel { get; set; }
+        public decimal? NetTutarYerel { get; set; }
+        public decimal? KdvTutarYerel { get; set; }
     }
 }

@@ -11,7 +11,7 @@ namespace ErpEntityLibrary
         public string SirketKodu { get; set; }
         public string AmbarKodu { get; set; }
         public string OdemeKodu { get; set; }
-        public int? DovizTuru { get; set; }
+        public short? DovizTuru { get; set; }
         public int? Turu { get; set; }
         public decimal? Fiyat { get; set; }
         public bool? KdvDahil { get; set; }

@@ -11,6 +11,6 @@ namespace ErpEntityLibrary
         public bool? Kapandi { get; set; }
         public int BankaHesapId { get; set; }
         public decimal? Tutar { get; set; }
-        public int? DovizTuru { get; set; }
+        public short? DovizTuru { get; set; }
     }
 }

@@ -18,6 +18,6 @@ namespace ErpEntityLibrary
         public int ProjeId { get; set; }
         public int OdemeKasaId { get; set; }
         public int OdemeBankaFisId { get; set; }
-        public int OdenenTutar { get; set; }
+        public decimal OdenenTutar { get; set; }
     }
 }

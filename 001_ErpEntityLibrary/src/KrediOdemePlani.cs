@@ -10,12 +10,12 @@ namespace ErpEntityLibrary
         public int? KrediId { get; set; }
         public int? TaksitNo { get; set; }
         public DateTime? Vade { get; set; }
-        public int? TaksitTutari { get; set; }
-        public int? AnaParaTutar { get; set; }
-        public int? VergiTutari { get; set; }
-        public int? OdenenTutar { get; set; }
+        public decimal? TaksitTutari { get; set; }
+        public decimal? AnaParaTutar { get; set; }
+        public decimal? VergiTutari { get; set; }
+        public decimal? OdenenTutar { get; set; }
         public string SirketKodu { get; set; }
         public string Aciklama { get; set; }
-        public int? FaizTutari { get; set; }
+        public decimal? FaizTutari { get; set; }
     }
 }

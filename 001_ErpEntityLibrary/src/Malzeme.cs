@@ -16,23 +16,23 @@ namespace ErpEntityLibrary
         public short Turu { get; set; }
         public string Brm1 { get; set; }
         public string Brm2 { get; set; }
-        public int Brm1BrutKg { get; set; }
-        public int Brm1Hacim { get; set; }
-        public int Brm1NetKg { get; set; }
-        public int Brm2BrutKg { get; set; }
+        public decimal Brm1BrutKg { get; set; }
+        public decimal Brm1Hacim { get; set; }
+        public decimal Brm1NetKg { get; set; }
+        public decimal Brm2BrutKg { get; set; }
         public decimal? Brm2Carpan { get; set; }
-        public int Brm2Hacim { get; set; }
-        public int Brm2NetKg { get; set; }
+        public decimal Brm2Hacim { get; set; }
+        public decimal Brm2NetKg { get; set; }
         public string Brm3 { get; set; }
-        public int Brm3BrutKg { get; set; }
+        public decimal Brm3BrutKg { get; set; }
         public decimal? Brm3Carpan { get; set; }
-        public int Brm3Hacim { get; set; }
-        public int Brm3NetKg { get; set; }
+        public decimal Brm3Hacim { get; set; }
+        public decimal Brm3NetKg { get; set; }
         public string Brm4 { get; set; }
-        public int Brm4BrutKg { get; set; }
+        public decimal Brm4BrutKg { get; set; }
         public int? Brm4Carpan { get; set; }
-        public int Brm4Hacim { get; set; }
-        public int Brm4NetKg { get; set; }
+        public decimal Brm4Hacim { get; set; }
+        public decimal Brm4NetKg { get; set; }
         public int DevirId { get; set; }
         public DateTime EklemeZamani { get; set; }
         public string EkleyenKullaniciAdiSoyadi { get; set; }
@@ -63,7 +63,7 @@ namespace ErpEntityLibrary
         public decimal MalFazlasiHediyesi3 { get; set; }
         public bool HksAnalizeGonderilir { get; set; }
         public int HksUrunCinsId { get; set; }
-        public int HksUrunMiktarBrm1Id { get; set; }
+        public decimal HksUrunMiktarBrm1Id { get; set; }
         public string MuhasebeHesapAlis { get; set; }
         public string MuhasebeHesapAlisKdv { get; set; }
         public string MuhasebeHesapAlimIade { get; set; }
@@ -119,7 +119,7 @@ namespace ErpEntityLibrary
         public string Yukseklik { get; set; }
         public string OlcuBrm { get; set; }
         public string EkVergiKodu { get; set; }
-        public int EkVergiOrani { get; set; }
+        public decimal EkVergiOrani { get; set; }
         public string UretimYeriUlke { get; set; }
         public string EtiketBolen { get; set; }
         public string EtiketCarpan { get; set; }
@@ -128,7 +128,7 @@ namespace ErpEntityLibrary
         public int? TedarikTuru { get; set; }
         public decimal? FiyatM1 { get; set; }
         public string YetkiKodu { get; set; }
-        public int? Brm4Bolen { get; set; }
+        public decimal? Brm4Bolen { get; set; }
         public bool? TeknikServisTakipli { get; set; }
         public bool? SeriNoZorunlu { get; set; }
         public string Katalog { get; set; }

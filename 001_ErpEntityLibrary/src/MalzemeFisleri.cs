@@ -22,7 +22,7 @@ namespace ErpEntityLibrary
         public string BelgeNo { get; set; }
         public bool? Eirsaliye { get; set; }
         public bool GizliBelge { get; set; }
-        public int Maliyet { get; set; }
+        public decimal Maliyet { get; set; }
         public int CariId { get; set; }
         public int TasiciPersonelId { get; set; }
         public int TasiyiciFirmaId { get; set; }
@@ -35,17 +35,17 @@ namespace ErpEntityLibrary
         public string EirsaliyeTipiText { get; set; }
         public int PersonelId { get; set; }
         public short? Durumu { get; set; }
-        public int EkKdv { get; set; }
+        public decimal EkKdv { get; set; }
         public string Aciklama { get; set; }
-        public int GenelIskTutar1 { get; set; }
-        public int GenelIsk1 { get; set; }
+        public decimal GenelIskTutar1 { get; set; }
+        public decimal GenelIsk1 { get; set; }
         public decimal TevfikatTutar { get; set; }
-        public int Masraf { get; set; }
+        public decimal Masraf { get; set; }
         public string Ozelkod { get; set; }
         public DateTime? Tarih { get; set; }
-        public int MiktarBrutKg { get; set; }
-        public int MiktarNetKg { get; set; }
-        public int MiktarHacimDs { get; set; }
+        public decimal MiktarBrutKg { get; set; }
+        public decimal MiktarNetKg { get; set; }
+        public decimal MiktarHacimDs { get; set; }
         public int CariSubeId { get; set; }
         public DateTime Vade { get; set; }
         public string BolumKodu { get; set; }

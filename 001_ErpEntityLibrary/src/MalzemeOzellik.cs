@@ -11,9 +11,9 @@ namespace ErpEntityLibrary
         public string OzellikSoru { get; set; }
         public string OzellikSecimi { get; set; }
         public decimal ExtraFiyat { get; set; }
-        public int ExtraFiyatDovizTuru { get; set; }
+        public decimal ExtraFiyatDovizTuru { get; set; }
         public decimal ExtraFiyatAlim { get; set; }
-        public int ExtraFiyatAlimDovizTuru { get; set; }
+        public decimal ExtraFiyatAlimDovizTuru { get; set; }
         public int? MalzemeId { get; set; }
         public string Ozellik { get; set; }
         public string OzellikDeger { get; set; }

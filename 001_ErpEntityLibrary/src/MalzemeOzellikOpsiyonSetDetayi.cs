@@ -10,8 +10,8 @@ namespace ErpEntityLibrary
         public int? OzellikSetId { get; set; }
         public string Ozellik { get; set; }
         public int? ExtraFiyatDovizTuru { get; set; }
-        public int? ExtraFiyat { get; set; }
+        public decimal? ExtraFiyat { get; set; }
         public int? ExtraFiyatAlimDovizTuru { get; set; }
-        public int? ExtraFiyatAlim { get; set; }
+        public decimal? ExtraFiyatAlim { get; set; }
     }
 }

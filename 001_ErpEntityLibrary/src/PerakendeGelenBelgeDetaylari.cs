@@ -8,5 +8,7 @@ namespace ErpEntityLibrary
         [Key]
         public int ID { get; set; }
         public int? PerakendeBelgeId { get; set; }
+        public int? MalzemeId { get; set; }
+        public decimal? AnaMiktar { get; set; }
     }
 }

@@ -7,5 +7,8 @@ namespace ErpEntityLibrary
     {
         [Key]
         public int Id { get; set; }
+        public DateTime? Tarih { get; set; }
+        public short? BelgeTuru { get; set; }
+        public string AmbarKodu { get; set; }
     }
 }

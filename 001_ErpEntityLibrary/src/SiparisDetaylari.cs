@@ -24,12 +24,12 @@ namespace ErpEntityLibrary
         public int BrmSira { get; set; }
         public string Aciklama { get; set; }
         public int Brut { get; set; }
-        public int EkKdv { get; set; }
+        public decimal EkKdv { get; set; }
         public DateTime KayitTarihi { get; set; }
         public decimal? GerceklesenMiktar { get; set; }
         public decimal? GerceklesenAnaMiktar { get; set; }
         public int PlasiyerId { get; set; }
-        public int GirisCikisKodu { get; set; }
+        public decimal GirisCikisKodu { get; set; }
         public decimal Isk1 { get; set; }
         public decimal Isk1Tutar { get; set; }
         public decimal Isk2 { get; set; }
@@ -40,15 +40,15 @@ namespace ErpEntityLibrary
         public decimal Isk4Tutar { get; set; }
         public decimal Isk5 { get; set; }
         public decimal Isk5Tutar { get; set; }
-        public int Isk6 { get; set; }
-        public int Isk6Tutar { get; set; }
+        public decimal Isk6 { get; set; }
+        public decimal Isk6Tutar { get; set; }
         public decimal IskTutari { get; set; }
         public decimal Net { get; set; }
-        public int Masraf { get; set; }
+        public decimal Masraf { get; set; }
         public string DetayAciklama { get; set; }
         public decimal Kdv { get; set; }
-        public int GenelIsk1 { get; set; }
-        public int GenelIskTutar1 { get; set; }
+        public decimal GenelIsk1 { get; set; }
+        public decimal GenelIskTutar1 { get; set; }
         public decimal GenelTutar { get; set; }
         public int IsTanimId { get; set; }
         public short Turu { get; set; }

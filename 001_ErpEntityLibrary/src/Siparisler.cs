@@ -18,27 +18,27 @@ namespace ErpEntityLibrary
         public short? Turu { get; set; }
         public int CariId { get; set; }
         public string No { get; set; }
-        public int Maliyet { get; set; }
+        public decimal Maliyet { get; set; }
         public decimal DovizKuru { get; set; }
         public short? DovizTuru { get; set; }
         public int Durumu { get; set; }
-        public int EkKdv { get; set; }
+        public decimal EkKdv { get; set; }
         public bool GizliBelge { get; set; }
         public string Aciklama { get; set; }
-        public int GenelIskTutar1 { get; set; }
-        public int GenelIsk1 { get; set; }
+        public decimal GenelIskTutar1 { get; set; }
+        public decimal GenelIsk1 { get; set; }
         public decimal TevfikatTutar { get; set; }
         public int AmbarId { get; set; }
         public bool Onaylandi { get; set; }
         public bool YonetimOnayladi { get; set; }
         public string Onaylayan { get; set; }
         public DateTime OnayTarihi { get; set; }
-        public int Masraf { get; set; }
+        public decimal Masraf { get; set; }
         public string Ozelkod { get; set; }
         public DateTime? Tarih { get; set; }
-        public int MiktarBrutKg { get; set; }
-        public int MiktarNetKg { get; set; }
-        public int MiktarHacimDs { get; set; }
+        public decimal MiktarBrutKg { get; set; }
+        public decimal MiktarNetKg { get; set; }
+        public decimal MiktarHacimDs { get; set; }
         public int CariSubeId { get; set; }
         public DateTime Vade { get; set; }
         public string BolumKodu { get; set; }

@@ -11,7 +11,7 @@ namespace ErpEntityLibrary
         public int? MalzemeID { get; set; }
         public decimal ANAMIKTAR { get; set; }
         public decimal BIRIMMIKTARI { get; set; }
-        public int CIKANANAMIKTAR { get; set; }
+        public decimal CIKANANAMIKTAR { get; set; }
         public string BELGENO { get; set; }
         public int TURU { get; set; }
         public int BOLUMID { get; set; }

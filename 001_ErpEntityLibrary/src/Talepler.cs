@@ -8,7 +8,7 @@ namespace ErpEntityLibrary
         [Key]
         public int Id { get; set; }
         public string SirketKodu { get; set; }
-        public int OnaylananMiktar { get; set; }
+        public decimal OnaylananMiktar { get; set; }
         public string Aciklama { get; set; }
         public int AmbarId { get; set; }
         public string Birim { get; set; }

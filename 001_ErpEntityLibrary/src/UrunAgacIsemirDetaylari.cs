@@ -10,9 +10,9 @@ namespace ErpEntityLibrary
         public int? MalzemeId { get; set; }
         public string UrunAgaciIsEmriId { get; set; }
         public int? TuketimOperasyonId { get; set; }
-        public int? Miktar { get; set; }
+        public decimal? Miktar { get; set; }
         public string AmbarKodu { get; set; }
-        public int? BrmCarpani { get; set; }
+        public decimal? BrmCarpani { get; set; }
         public string Brm { get; set; }
         public int? BrmSira { get; set; }
         public string Aciklama { get; set; }

@@ -13,7 +13,7 @@ namespace ErpEntityLibrary
         public int UrunAgaciId { get; set; }
         public string Brm { get; set; }
         public int? MalzemeId { get; set; }
-        public int? BrmCarpani { get; set; }
+        public decimal? BrmCarpani { get; set; }
         public int? BrmSira { get; set; }
     }
 }

@@ -10,6 +10,24 @@ namespace RenraLix.Controllers
     public partial class ItemsController : ApiController
     {
         /// <summary>
+        /// Result envelope of the item actions: hata tells failure, mesaj carries the message.
+        /// </summary>
+        public class IslemResultMalzeme
+        {
+            public string controller { get; set; }
+            public string action { get; set; }
+            public bool hata { get; set; }
+            public string mesaj { get; set; }
+        }
+        /// <summary>
+        /// Typed form of the envelope, which also carries the items in Malzemeler.
+        /// </summary>
+        public class IslemResultMalzeme<T> : IslemResultMalzeme
+        {
+            public T Malzemeler { get; set; }
+        }
+
+        /// <summary>
         /// Returns the active materials of the caller's current company, with stock balance,
         /// current prices, VAT rate, type name, units and unit conversion factors.
         /// </summary>

@@ -5,7 +5,6 @@ using System.Web.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ErpEntityLibrary;
-using RenraLix.Taslaklar;
 using RenraLix.Utilities;
 
 
@@ -132,9 +131,9 @@ namespace RenraLix.Controllers
 
                     // If no category row of the company matches, the result is an empty string
                     // rather than null.
-                    m.KategoriAdi = kategoriler.Where(x => x.Adi == malz.Kategorikodu).Select(x => x.Adi).FirstOrDefault() ?? "";
-                    m.AltKategoriAdi = altkategoriler.Where(x => x.Adi == malz.AltKategorikodu).Select(x => x.Adi).FirstOrDefault() ?? "";
-                    m.GrupAdi = gruplar.Where(x => x.Adi == malz.GrupKodu).Select(x => x.Adi).FirstOrDefault() ?? "";
+                    m.KategoriAdi = kategoriler.Where(x => x.Kategorikodu == malz.Kategorikodu).Select(x => x.Adi).FirstOrDefault() ?? "";
+                    m.AltKategoriAdi = altkategoriler.Where(x => x.AltKategorikodu == malz.AltKategorikodu).Select(x => x.Adi).FirstOrDefault() ?? "";
+                    m.GrupAdi = gruplar.Where(x => x.GrupKodu == malz.GrupKodu).Select(x => x.Adi).FirstOrDefault() ?? "";
 
                     // When resimgoster is false, the picture query is skipped entirely and Resim
                     // stays unset.

@@ -21,7 +21,7 @@ namespace RenraLix.Controllers
             var authResult = AuthenticationHelper.AuthenticateAndSetupDatabase(this);
             if (!authResult.IsSuccess)
             {
-                return authResult.ToAuthErrorResponse();
+                return AuthenticationHelper.ToAuthErrorResponse(authResult);
             }
 
             var erp = authResult.Erp;

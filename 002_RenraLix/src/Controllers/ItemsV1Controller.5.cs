@@ -166,7 +166,7 @@ namespace RenraLix.Controllers
                         AltKategori = malz.AltKategorikodu,
                         KategoriAdi = (malz.KategoriAdi == null ? "" : malz.KategoriAdi),
                         AltKategoriAdi = (malz.AltKategoriAdi == null ? "" : malz.AltKategoriAdi),
-                        GrupAdi = (malzemeler.Where(x=>x.MalzemeGrupId==malz.GrupKodu).Select(x=>x.Adi).FirstOrDefault() ?? "")
+                        GrupAdi = (malzemeler.Where(x=>x.GrupKodu==malz.GrupKodu).Select(x=>x.Adi).FirstOrDefault() ?? "")
                     };
 
                     if (resimgoster)

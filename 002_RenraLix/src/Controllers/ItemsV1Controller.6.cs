@@ -3,10 +3,7 @@ using ErpEntityLibrary;
 using RenraLix.Helpers;
 using RenraLix.Models;
 using RenraLix.Models.Cari;
-using RenraLix.Models.Items;
 using RenraLix.Models.Malzeme;
-using RenraLix.Models.Ortak;
-using RenraLix.Models.ProjectClasses;
 using RenraLix.Utilities;
 
 using System;

@@ -1,10 +1,7 @@
 using ErpEntityLibrary;
-using Kutuphanem.Models;
 using Newtonsoft.Json;
-using RenraLix.Controllers.V2;
 using RenraLix.Helpers;
 using RenraLix.Models;
-using RenraLix.Models.Genel;
 using RenraLix.Models.Malzeme;
 using System;
 using System.Linq;
@@ -31,7 +28,7 @@ namespace RenraLix.Controllers
             // at the end of the inner using, and the system object after it.
             using (var hls = authResult.ErpSistem)
             {
-                using (var erp = hls.authResult.Erp)
+                using (var erp = authResult.Erp)
                 {
                     // Entities are read only through the projection, so proxies and lazy loading
                     // are turned off. This stops related data from being loaded after the query
@@ -43,7 +40,7 @@ namespace RenraLix.Controllers
                     // large companies.
                     erp.Database.CommandTimeout = 300;
 
-                    var kullanici = hls.authResult.User;
+                    var kullanici = authResult.User;
                     // A missing user means no valid token came with the request, so the call ends
                     // before any data is read.
                     if (kullanici == null)
@@ -70,7 +67,7 @@ namespace RenraLix.Controllers
                     // listelenecekturler are returned.
                     var hizmetkartlaridata = (from malzeme in erp.Malzemeler
                                               where listelenecekturler.Contains(malzeme.Turu)
-                                              && malzeme.SirketKodu == hls.authResult.Company.SirketKodu
+                                              && malzeme.SirketKodu == authResult.Company.SirketKodu
                                               && malzeme.Aktif == true
                                               select new
                                               {
@@ -118,7 +115,7 @@ namespace RenraLix.Controllers
                                                              (int)malzeme.Turu == 10 ? "Taslak Malzeme" : "",
                                                   Bakiye = stokgoster
                                 ? erp.BelgeDetaylari
-                                    .Where(har => har.SirketKodu == hls.authResult.Company.SirketKodu &&
+                                    .Where(har => har.SirketKodu == authResult.Company.SirketKodu &&
                                                   har.MalzemeId == malzeme.MalzemeId)
                                     .Sum(har => har.AnaMiktari * har.GirisCikisKodu)
                                 : 0,
@@ -165,13 +162,13 @@ namespace RenraLix.Controllers
       .FirstOrDefault().Fiyat * ((1 + malzeme.Kdv / 100))
 : 0,
                                                   GelirTutari = erp.BelgeDetaylari
-                                    .Where(har => har.SirketKodu == hls.authResult.Company.SirketKodu &&
+                                    .Where(har => har.SirketKodu == authResult.Company.SirketKodu &&
                                                   har.MalzemeId == malzeme.MalzemeId &&
                                                   har.GirisCikisKodu != 0 &&
                                                   gelirTurleri.Contains(har.Turu ?? 0))
                                     .Sum(har => (decimal?)har.Net),
                                                   GiderTutari = erp.BelgeDetaylari
-                                    .Where(har => har.SirketKodu == hls.authResult.Company.SirketKodu &&
+                                    .Where(har => har.SirketKodu == authResult.Company.SirketKodu &&
                                                   har.MalzemeId == malzeme.MalzemeId &&
                                                   har.GirisCikisKodu != 0 &&
                                                   giderTurleri.Contains(har.Turu ?? 0))

@@ -9,9 +9,6 @@ using System.Web.Http;
 using System.Net.Http;
 using System.Net.Http.Headers;
 
-using static ErpEntityLibrary.enums;
-using ErpEntityLibrary.Global;
-using ErpEntityLibrary.GlobalModels;
 using RenraLix.Helpers;
 using RenraLix.Models.Uretim;
 

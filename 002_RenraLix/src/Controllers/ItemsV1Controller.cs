@@ -137,9 +137,9 @@ namespace RenraLix.Controllers
                     atama.AltKategori = malz.AltKategorikodu;
                     // A code with no matching row gives an empty name instead of null. When
                     // several rows share a code, the first one found wins.
-                    atama.KategoriAdi = malzemekategorileri.Where(m => m.Kodu == malz.Kategorikodu).Select(x => x.Adi).FirstOrDefault() ?? "";
-                    atama.AltKategoriAdi = malzemealtkategorileri.Where(m => m.Kodu == malz.AltKategorikodu).Select(x => x.Adi).FirstOrDefault() ?? "";
-                    atama.GrupAdi = malzemegruplari.Where(m => m.Kodu == malz.GrupKodu).Select(x => x.Adi).FirstOrDefault() ?? "";
+                    atama.KategoriAdi = malzemekategorileri.Where(m => m.Kategorikodu == malz.Kategorikodu).Select(x => x.Adi).FirstOrDefault() ?? "";
+                    atama.AltKategoriAdi = malzemealtkategorileri.Where(m => m.AltKategorikodu == malz.AltKategorikodu).Select(x => x.Adi).FirstOrDefault() ?? "";
+                    atama.GrupAdi = malzemegruplari.Where(m => m.GrupKodu == malz.GrupKodu).Select(x => x.Adi).FirstOrDefault() ?? "";
                     if (resimgoster == true)
                     {
                         // This runs one query per item, and only the first picture row is used. A

@@ -191,6 +191,24 @@ namespace RenraLix.Utilities
             Fatuta = Modul.FaturaIrsaliye
         }
 
+        /// <summary>Stock slip types (MalzemeFisleri.Turu), as MalzemeFisi_Turu_SozelGetir.</summary>
+        public enum MalzemeFisleriTurleri
+        {
+            AmbarTransferi = 20
+        }
+
+        /// <summary>Log operations.</summary>
+        public enum IslemIdleri
+        {
+            Ekleme = 1
+        }
+
+        /// <summary>Log modules of the system (the Modul numbers).</summary>
+        public enum SistemModulId
+        {
+            Malzemeler = Modul.Malzeme
+        }
+
         /// <summary>Item types (Malzeme.Turu).</summary>
         public enum MalzemeTurleri
         {
