@@ -3,6 +3,7 @@ using System.Configuration;
 using System.Reflection;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Web.Http;
@@ -106,6 +107,13 @@ namespace RenraLix.Tests
         protected HttpResponseMessage Get(string url, string token = null) => Send(HttpMethod.Get, url, null, token);
 
         protected static JToken Json(HttpResponseMessage response) => JToken.Parse(response.Content.ReadAsStringAsync().Result);
+
+        /// <summary>The text of a PDF given as Base64 (the report endpoints' answer).</summary>
+        protected static string PdfText(string base64)
+        {
+            using (var pdf = UglyToad.PdfPig.PdfDocument.Open(Convert.FromBase64String(base64)))
+                return string.Join("\n", pdf.GetPages().Select(p => p.Text));
+        }
 
         protected string Token(string kullaniciAdi = "admin")
         {

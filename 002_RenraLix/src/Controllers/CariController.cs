@@ -8,10 +8,8 @@ using RenraLix.Utilities;
 using System.Data.Entity;
 using System.Data.Entity.Core.Objects;
 using System.Data.SqlClient;
-using DevExpress.XtraPrinting.Shape.Native;
 using Microsoft.SqlServer.Server;
 using System.Transactions;
-using ErpEntityLibrary.Helpers;
 using System.Security.Claims;
 
 namespace RenraLix.Controllers
@@ -38,7 +36,7 @@ namespace RenraLix.Controllers
                     // Size 0 or below means 99999, and larger values are capped, so 200000 becomes
                     // 99999.
                     size = size < 1 ? 99999 : Math.Min(size, 99999);
-                    short sirketKodu = authResult.Company.SirketKodu;
+                    string sirketKodu = authResult.Company.SirketKodu;
 
                     // CariId breaks ties on Kodu, which keeps the page order stable. A null
                     // prospect flag counts as a normal account.

@@ -1,18 +1,8 @@
 using ErpEntityLibrary;
 using Newtonsoft.Json;
-using RenraLix.Dtos;
-using RenraLix.Dtos.Category;
-using RenraLix.Dtos.ComDtos;
-using RenraLix.Dtos.ComDtos.Main;
-using RenraLix.Dtos.ReportsInformations;
 using RenraLix.Helpers;
-using RenraLix.Helpers.ReportQueryHelpers;
-using RenraLix.Helpers.UygulamaIslemleri;
 using RenraLix.Models.Cari;
 using RenraLix.Models.Common;
-using RenraLix.Models.Inquiries;
-using RenraLix.Models.Product;
-using RenraLix.Models.RequestHead;
 using RenraLix.Utilities;
 using System;
 using System.Collections;
@@ -218,7 +208,7 @@ namespace RenraLix.Controllers
             using (authResult.ErpSistem)
             using (authResult.Erp)
             {
-                SmartDonusum.EfaturaSmart eFatura = new SmartDonusum.EfaturaSmart();
+                Helpers.SmartDonusum.EfaturaSmart eFatura = new Helpers.SmartDonusum.EfaturaSmart();
                 // The company must have an integrator user name before the external query is
                 // attempted.
                 if (string.IsNullOrWhiteSpace(authResult.Company.EntegratorKullaniciAdi))
@@ -371,8 +361,8 @@ namespace RenraLix.Controllers
                 // Movements are expected in date order. The running balances and the one-time
                 // opening-balance rows depend on that order.
                 var rawHareketler = CariExtreHelper.LoadRawHareketler(authResult.Erp, cariid, authResult.Company.SirketKodu, gizliBelgeTuru);
-                var lookups = CariExtreHelper.BuildLookupCache(authResult.Erp, carim, rawHareketler, includePersonelBakiyeHesapla: false, includeReportTotals: true, startLocal, endLocal, cariid, authResult.Company.SirketKodu);
-                var hareketler = CariExtreHelper.MapHareketler(rawHareketler, lookups, carim, hesaplaFaturaMiktarlari: true);
+                var lookups = CariExtreHelper.BuildLookupCache(authResult.Erp, carim, rawHareketler, includeBelgeDetaylari: false, includeFaturaOzetleri: true, startLocal, endLocal, cariid, authResult.Company.SirketKodu);
+                var hareketler = CariExtreHelper.MapHareketler(rawHareketler, lookups, carim, extendedTuruSozel: true);
 
                 // Accounts without a currency in the lookups are treated as TRY.
                 string cariDovizTuru = lookups.CariDovizTuru ?? "TRY";

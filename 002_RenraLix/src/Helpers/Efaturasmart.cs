@@ -6,9 +6,9 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml.Serialization;
 
-namespace RenraLix.Helpers
+namespace RenraLix.Helpers.SmartDonusum
 {
-    public class EfaturaSmart
+    public partial class EfaturaSmart
     {
         public IslemResult<ResponseUser[]> EfaturaKullanicilariGetir(Sirketler sirket, string vknofiltresi, DateTime SorguTarihi)
         {

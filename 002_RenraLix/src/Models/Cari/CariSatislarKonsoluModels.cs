@@ -81,4 +81,14 @@ namespace RenraLix.Models.Cari
         public decimal YillikGenel { get; set; }
         public List<CariSatislarAyViewModel> Aylar { get; set; } = new List<CariSatislarAyViewModel>();
     }
+
+    /// <summary>One month of the customer's sales in the console.</summary>
+    public class CariSatislarAyViewModel
+    {
+    }
+
+    /// <summary>One month of the customer's documents of one type in the console.</summary>
+    public class CariSatislarAylikBelgeViewModel
+    {
+    }
 }
