@@ -39,5 +39,8 @@ fcgi_pid=$!
 # The price-notification service that FiyatBildirimProxy forwards to (stand-in, stubs/).
 python3 "$root/stubs/fiyat_bildirim_servisi.py" 5001 > "$run/fiyat-bildirim.log" 2>&1 &
 stub_pid=$!
-trap 'kill $fcgi_pid $stub_pid 2>/dev/null' EXIT
+# The e-invoice integrator (stand-in, stubs/), at the address Web.config's serviceModel client names.
+python3 "$root/stubs/entegrator_servisi.py" 5002 > "$run/entegrator.log" 2>&1 &
+integrator_pid=$!
+trap 'kill $fcgi_pid $stub_pid $integrator_pid 2>/dev/null' EXIT
 nginx -c "$run/nginx.conf"

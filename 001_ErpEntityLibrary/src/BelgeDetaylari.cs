@@ -20,15 +20,15 @@ namespace ErpEntityLibrary
         public string AmbarKodu { get; set; }
         public decimal MiktarBrutKg { get; set; }
         public decimal Isk1 { get; set; }
-        public decimal Isk1Tutar { get; set; }
+        public decimal? Isk1Tutar { get; set; }
         public decimal Isk2 { get; set; }
-        public decimal Isk2Tutar { get; set; }
+        public decimal? Isk2Tutar { get; set; }
         public decimal Isk3 { get; set; }
-        public decimal Isk3Tutar { get; set; }
+        public decimal? Isk3Tutar { get; set; }
         public decimal Isk4 { get; set; }
-        public decimal Isk4Tutar { get; set; }
+        public decimal? Isk4Tutar { get; set; }
         public decimal Isk5 { get; set; }
-        public decimal Isk5Tutar { get; set; }
+        public decimal? Isk5Tutar { get; set; }
         public decimal Isk6 { get; set; }
         public decimal Isk6Tutar { get; set; }
         public decimal Isk7 { get; set; }
@@ -38,11 +38,11 @@ namespace ErpEntityLibrary
         public decimal? IskTutari { get; set; }
         public DateTime KayitTarihi { get; set; }
         public int BrmSira { get; set; }
-        public decimal TevfikatPay { get; set; }
-        public decimal TevfikatPayda { get; set; }
+        public decimal? TevfikatPay { get; set; }
+        public decimal? TevfikatPayda { get; set; }
         public decimal? TevfikatTutar { get; set; }
         public decimal IhracKayitliKdv { get; set; }
-        public bool GizliBelge { get; set; }
+        public bool? GizliBelge { get; set; }
         public decimal? Net { get; set; }
         public decimal? BrmFiyati { get; set; }
         public decimal? Brut { get; set; }
@@ -68,8 +68,8 @@ namespace ErpEntityLibrary
         public DateTime DuzeltmeZamani { get; set; }
         public string Aciklama { get; set; }
         public int PersonelId { get; set; }
-        public int CariHesapId { get; set; }
-        public int CariHesapSubeId { get; set; }
+        public int? CariHesapId { get; set; }
+        public int? CariHesapSubeId { get; set; }
         public int TeklifId { get; set; }
         public string DetayAciklama { get; set; }
         public int SiparisId { get; set; }
@@ -85,8 +85,8 @@ namespace ErpEntityLibrary
         public int IsTanimKalemDetayId { get; set; }
         public decimal? DovizKuru { get; set; }
         public short? DovizTuru { get; set; }
-        public decimal DovizBirimFiyat { get; set; }
-        public decimal DovizGenelTutar { get; set; }
+        public decimal? DovizBirimFiyat { get; set; }
+        public decimal? DovizGenelTutar { get; set; }
         public int OdemeId { get; set; }
         public bool AmbarFisAltSatiri { get; set; }
         public string MalzemeSeriGuid { get; set; }

@@ -52,8 +52,8 @@ namespace ErpEntityLibrary
         public decimal SgkPrimKesintisiTutari { get; set; }
         public decimal DovizKuru { get; set; }
         public short? DovizTuru { get; set; }
-        public decimal DovizGenelToplam { get; set; }
-        public int PlasiyerId { get; set; }
+        public decimal? DovizGenelToplam { get; set; }
+        public int? PlasiyerId { get; set; }
         public decimal? GenelToplam { get; set; }
         public decimal Net { get; set; }
         public decimal Brut { get; set; }

@@ -17,9 +17,9 @@ namespace ErpEntityLibrary
         public string AliciVkno { get; set; }
         public DateTime TarihSaat { get; set; }
         public string TypeCode { get; set; }
-        public decimal TaxInclusiveAmount { get; set; }
-        public int? TaxExclusiveAmount { get; set; }
-        public short DurumKodu { get; set; }
+        public decimal? TaxInclusiveAmount { get; set; }
+        public decimal? TaxExclusiveAmount { get; set; }
+        public string DurumKodu { get; set; }
         public string DurumYazi { get; set; }
         public byte[] Pdf { get; set; }
         public byte[] XmlUbl { get; set; }

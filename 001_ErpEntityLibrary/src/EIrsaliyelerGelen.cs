@@ -11,8 +11,8 @@ namespace ErpEntityLibrary
         public DateTime IssueDate { get; set; }
         public string IrsaliyeNo { get; set; }
         public string UUID { get; set; }
-        public decimal TaxInclusiveAmount { get; set; }
-        public int? TaxExclusiveAmount { get; set; }
+        public decimal? TaxInclusiveAmount { get; set; }
+        public decimal? TaxExclusiveAmount { get; set; }
         public string GonderenVkno { get; set; }
         public string GonderenUnvani { get; set; }
         public string TypeCode { get; set; }

@@ -16,15 +16,15 @@ namespace ErpEntityLibrary
         public string InvoiceTypeCode { get; set; }
         public bool? Earsiv { get; set; }
         public DateTime? IssueDate { get; set; }
-        public decimal TaxInclusiveAmount { get; set; }
-        public int? TaxExclusiveAmount { get; set; }
+        public decimal? TaxInclusiveAmount { get; set; }
+        public decimal? TaxExclusiveAmount { get; set; }
         public string AliciUnvani { get; set; }
         public string AliciVkno { get; set; }
         public bool? YoneticiOnayi { get; set; }
         public DateTime YoneticiOnayTarihi { get; set; }
         public string YoneticiOnaylayan { get; set; }
         public bool? GibeGonderildi { get; set; }
-        public short DurumKodu { get; set; }
+        public string DurumKodu { get; set; }
         public string DurumYazi { get; set; }
         public bool Yazdirildi { get; set; }
         public bool DosylarVar { get; set; }

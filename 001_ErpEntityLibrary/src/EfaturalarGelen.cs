@@ -22,15 +22,15 @@ namespace ErpEntityLibrary
         public string InvoiceTypeCode { get; set; }
         public string CurrencyCode { get; set; }
         public string AliciUnvani { get; set; }
-        public decimal PayableAmount { get; set; }
+        public decimal? PayableAmount { get; set; }
         public decimal? TaxExclusiveAmount { get; set; }
-        public decimal TaxInclusiveAmount { get; set; }
+        public decimal? TaxInclusiveAmount { get; set; }
         public string Aciklamalar { get; set; }
-        public int? EnvelopeUUID { get; set; }
+        public string EnvelopeUUID { get; set; }
         public DateTime TarihSaat { get; set; }
         public bool DosylarVar { get; set; }
         public byte[] XmlUbl { get; set; }
-        public bool YoneticiOnayi { get; set; }
+        public bool? YoneticiOnayi { get; set; }
         public string YoneticiOnaylayan { get; set; }
         public DateTime YoneticiOnayTarihi { get; set; }
         public decimal? NetTutarYerel { get; set; }

@@ -13,7 +13,7 @@ namespace ErpEntityLibrary
         public string Aciklama { get; set; }
         public decimal? Alacak { get; set; }
         public decimal? Borc { get; set; }
-        public int PlasiyerId { get; set; }
+        public int? PlasiyerId { get; set; }
         public string SirketKodu { get; set; }
         public string BolumKodu { get; set; }
         public string BelgeNo { get; set; }

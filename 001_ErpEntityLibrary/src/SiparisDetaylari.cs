@@ -52,8 +52,8 @@ namespace ErpEntityLibrary
         public decimal GenelTutar { get; set; }
         public int IsTanimId { get; set; }
         public short Turu { get; set; }
-        public decimal TevfikatPay { get; set; }
-        public decimal TevfikatPayda { get; set; }
+        public decimal? TevfikatPay { get; set; }
+        public decimal? TevfikatPayda { get; set; }
         public decimal TevfikatTutar { get; set; }
         public string TevkifatKodu { get; set; }
         public decimal DovizKuru { get; set; }

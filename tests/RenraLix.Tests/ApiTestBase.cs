@@ -35,6 +35,9 @@ namespace RenraLix.Tests
             object applicationConfiguration = field.GetValue(null);
             bool hosted = System.Web.Hosting.HostingEnvironment.IsHosted;
             field.SetValue(null, applicationConfiguration);
+            // The server runs under Turkish culture (Web.config's globalization), as the code expects.
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("tr-TR");
+            System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
         }
 
         protected ApiTestBase()
@@ -108,11 +111,49 @@ namespace RenraLix.Tests
 
         protected static JToken Json(HttpResponseMessage response) => JToken.Parse(response.Content.ReadAsStringAsync().Result);
 
+        /// <summary>
+        /// Starts a stand-in of stubs/ on its port unless something already listens there; the
+        /// returned handle stops it again (the server's start command starts them beside it).
+        /// </summary>
+        protected static IDisposable StartStub(string script, int port)
+        {
+            if (Listening(port))
+                return new System.IO.MemoryStream();
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "stubs", script);
+            var stub = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("python3", "\"" + path + "\" " + port) { UseShellExecute = false });
+            for (int i = 0; i < 100 && !Listening(port); i++)
+                System.Threading.Thread.Sleep(100);
+            return new StubProcess(stub);
+        }
+
+        private sealed class StubProcess : IDisposable
+        {
+            private readonly System.Diagnostics.Process process;
+            internal StubProcess(System.Diagnostics.Process process) { this.process = process; }
+            public void Dispose() { process.Kill(); process.WaitForExit(); }
+        }
+
+        private static bool Listening(int port)
+        {
+            try
+            {
+                using (var client = new System.Net.Sockets.TcpClient())
+                {
+                    client.Connect("127.0.0.1", port);
+                    return true;
+                }
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+                return false;
+            }
+        }
+
         /// <summary>The text of a PDF given as Base64 (the report endpoints' answer).</summary>
         protected static string PdfText(string base64)
         {
             using (var pdf = UglyToad.PdfPig.PdfDocument.Open(Convert.FromBase64String(base64)))
-                return string.Join("\n", pdf.GetPages().Select(p => p.Text));
+                return System.Text.RegularExpressions.Regex.Replace(string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text)), @"\s+", " ");
         }
 
         protected string Token(string kullaniciAdi = "admin")

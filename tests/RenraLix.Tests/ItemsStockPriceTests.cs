@@ -1,9 +1,6 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using ErpEntityLibrary;
 using Xunit;
 
@@ -162,15 +159,7 @@ namespace RenraLix.Tests
         [Fact]
         public void The_price_notification_proxy_reaches_the_service()
         {
-            Process stub = null;
-            if (!Listening(5001))
-            {
-                string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "fiyat_bildirim_servisi.py");
-                stub = Process.Start(new ProcessStartInfo("python3", "\"" + script + "\" 5001") { UseShellExecute = false });
-                for (int i = 0; i < 50 && !Listening(5001); i++)
-                    System.Threading.Thread.Sleep(100);
-            }
-            try
+            using (StartStub("fiyat_bildirim_servisi.py", 5001))
             {
                 Assert.Equal(HttpStatusCode.OK, Get("webhook?barkod=8690001&fiyat=12").StatusCode);
                 Assert.Equal(HttpStatusCode.OK, Post("webhook", new { barkod = "8690002", fiyat = 15 }).StatusCode);
@@ -178,27 +167,6 @@ namespace RenraLix.Tests
                 Assert.Contains(kayitlar, k => (string)k["sorgu"]["barkod"] == "8690001");
                 Assert.Contains(kayitlar, k => ((string)k["govde"]).Contains("8690002"));
                 Assert.Contains("Fiyat bildirimleri", Get("panel").Content.ReadAsStringAsync().Result);
-            }
-            finally
-            {
-                if (stub != null)
-                    stub.Kill();
-            }
-        }
-
-        private static bool Listening(int port)
-        {
-            try
-            {
-                using (var client = new TcpClient())
-                {
-                    client.Connect("127.0.0.1", port);
-                    return true;
-                }
-            }
-            catch (SocketException)
-            {
-                return false;
             }
         }
     }

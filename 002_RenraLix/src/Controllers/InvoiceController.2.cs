@@ -1,5 +1,4 @@
 using ErpEntityLibrary;
-using Quantum.EInvoiceUBLv1_13;
 using RenraLix.Helpers;
 using RenraLix.Utilities;
 using System.Collections.Generic;
@@ -226,7 +225,7 @@ namespace RenraLix.Controllers
 
                         // Missing option values fall back to 0 for ids and prices and to 1 for
                         // currency types.
-                        var olist = malzSeriNumOzell.Select(oz => new MalzemeOzellik
+                        var olist = malzSeriNumOzell.Select(oz => new Utilities.MalzemeOzellik
                         {
                             Id = oz.OzellikOpsiyonSetId ?? 0,
                             OzellikSetId = Erp.MalzemeOzellikOpsiyonSetDetayi.FirstOrDefault(x => x.Id == (oz.OzellikOpsiyonSetId ?? 0)).OzellikSetId ?? 0,

@@ -66,7 +66,7 @@ namespace RenraLix.Controllers
                     }
 
                     string xmlContent = System.Text.Encoding.UTF8.GetString(efaturaContents.XmlUbl);
-                    byte[] bb = entegratorAdapter.PdfSharpConvertFatura(xmlContent, efaturaContents.UUID, false, 1, efaturaContents.FaturaNo);
+                    byte[] bb = IrsaliyeController.PdfSharpConvertFatura(xmlContent, efaturaContents.UUID, false, 1, efaturaContents.FaturaNo);
                     // Persists the XML fetched above. When it was already stored, this save has
                     // nothing to write.
                     _erp.SaveChanges();
@@ -192,7 +192,7 @@ namespace RenraLix.Controllers
                     string xmlContent = System.Text.Encoding.UTF8.GetString(blobXmlObj);
                     // Rendering always happens from XML. This covers stored XML, provider XML and
                     // locally built XML alike.
-                    byte[] bb = entegrator.PdfSharpConvertFatura(xmlContent, nttFatura.UUID, false, 1, nttFatura.FaturaNo);
+                    byte[] bb = IrsaliyeController.PdfSharpConvertFatura(xmlContent, nttFatura.UUID, false, 1, nttFatura.FaturaNo);
 
                     return Ok(bb);
                 }

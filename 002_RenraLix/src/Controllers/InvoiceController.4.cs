@@ -5,7 +5,6 @@ using System.Linq;
 using System.Web.Http;
 using ErpEntityLibrary;
 using RenraLix.Models;
-using RenraLix.Models.Paged;
 using RenraLix.Models.Invoice;
 using System.Net.Http;
 using RenraLix.Utilities;
@@ -189,17 +188,17 @@ namespace RenraLix.Controllers
                     var baslik = "Gelen E-Fatura Durum Güncelledi. Fatura No : " + request.FaturaNo;
                     var detay = $"Gelen E-Fatura Durum Güncelledi. Fatura No : {request.FaturaNo} Onaylandi: {request.Onaylandi}";
                     Erp.LogEkle(
-                        Baslik: baslik,
-                        Detay: detay,
-                        LogTuru: 16,
-                        IslemTuru: 1,
-                        Etkilenen: efatura.Id,
-                        LogPersonel: false,
-                        WebService: true,
-                        Yeni: false,
-                        User: authResult.User,
-                        SirketKodu: authResult.Company.SirketKodu,
-                        Database: authResult.Erp
+                        baslik,
+                        detay,
+                        16,
+                        1,
+                        efatura.Id,
+                        false,
+                        true,
+                        false,
+                        authResult.User,
+                        authResult.Company.SirketKodu,
+                        authResult.Erp
                     );
                 }
                 catch { }
@@ -260,17 +259,17 @@ namespace RenraLix.Controllers
                     var baslik = "E-Fatura Durum Güncelledi. Fatura No : " + request.FaturaNo;
                     var detay = $"E-Fatura Durum Güncelledi. Fatura No : {request.FaturaNo} Onaylandi: {request.Onaylandi}";
                     Erp.LogEkle(
-                        Baslik: baslik,
-                        Detay: detay,
-                        LogTuru: 16,
-                        IslemTuru: 1,
-                        Etkilenen: efatura.Id,
-                        LogPersonel: false,
-                        WebService: true,
-                        Yeni: false,
-                        User: authResult.User,
-                        SirketKodu: authResult.Company.SirketKodu,
-                        Database: authResult.Erp
+                        baslik,
+                        detay,
+                        16,
+                        1,
+                        efatura.Id,
+                        false,
+                        true,
+                        false,
+                        authResult.User,
+                        authResult.Company.SirketKodu,
+                        authResult.Erp
                     );
                 }
                 catch { }

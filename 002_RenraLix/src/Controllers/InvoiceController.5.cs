@@ -5,7 +5,6 @@ using System.Web;
 using System.Web.Http;
 using ErpEntityLibrary;
 using RenraLix.Helpers;
-using RenraLix.Models.CommonModels;
 using System.Data.Entity;
 using RenraLix.Utilities;
 using RenraLix.Models.Invoice;
@@ -23,6 +22,7 @@ namespace RenraLix.Controllers
             var authResult = Helpers.AuthenticationHelper.AuthenticateAndSetupDatabase(this);
             if (!authResult.IsSuccess)
                 return Helpers.AuthenticationHelper.ToAuthErrorResponse(authResult);
+            erp = authResult.Erp;
 
             int belgeId = 0;
 

@@ -132,7 +132,7 @@ namespace RenraLix.Controllers
                 var smart = new Helpers.SmartDonusum.EfaturaSmart();
                 var gonderSonuc = smart.hizliFaturaGonderEfaturaQuantum(authResult.Company, authResult.ErpSistem, authResult.Erp, belge.EfaturaSenaryoText, efaturalar.FaturaNo, efaturalar.UUID, false, belge.BelgeId, false, true);
                 smart = null;
-                if (!gonderSonuc.hata)
+                if (gonderSonuc.hata)
                 {
                     return BadRequest(gonderSonuc.mesaj);
                 }

@@ -1,12 +1,8 @@
-using DevExpress.XtraPrinting.Preview;
-using Ent.SBT;
 using ErpEntityLibrary;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Quantum.EIrsaliyeWSService;
 using RenraLix.EArchiveInvoiceWSService;
-using RenraLix.EReceiptInvoiceWSService;
 using RenraLix.Helpers;
 using RenraLix.InvoiceWSService;
 using Serilog;
@@ -83,7 +79,7 @@ namespace RenraLix.Helpers.SmartDonusum
                     return IslemResult<bool>.Fail( ollusturma.mesaj);
 
                 }
-                var xmlicerik = "";
+                var xmlicerik = ollusturma.Data;
                 var belge = erp.Belgeler.Where(f => f.BelgeId == FaturaId).FirstOrDefault();
                 var cari = erp.Cariler.Where(c => c.CariId == belge.CariId).FirstOrDefault();
                
