@@ -5,6 +5,7 @@ It answers the operations the ERP calls on its three services:
   /EArchiveInvoiceService/EArchiveInvoiceWS  controlInvoiceXML, sendInvoice, QueryInvoice
   /QueryInvoiceService/QueryDocumentWS       QueryUsers, QueryOutboxDocument, QueryInboxDocument,
                                              QueryInboxDocumentsWithDocumentDate
+  /DespatchService/DespatchWS                controlDespatchXML, sendDespatch
 It keeps each sent document by UUID (XML, and a PDF made from it with wkhtmltopdf), delivers an
 e-invoice to the inbox of the receiving taxpayer when that taxpayer is registered with it, and keeps
 the register of e-invoice users that QueryUsers answers from. The caller is the HTTP header Username.
@@ -17,7 +18,8 @@ from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
 NAMESPACES = {'/InvoiceService/InvoiceWS': 'http://invoiceservice.entegrator.com/',
               '/EArchiveInvoiceService/EArchiveInvoiceWS': 'http://earchiveinvoiceservice.entegrator.com/',
-              '/QueryInvoiceService/QueryDocumentWS': 'http://queryinvoiceservice.entegrator.com/'}
+              '/QueryInvoiceService/QueryDocumentWS': 'http://queryinvoiceservice.entegrator.com/',
+              '/DespatchService/DespatchWS': 'http://despatchservice.entegrator.com/'}
 CBC = '{urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2}'
 CAC = '{urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2}'
 
@@ -43,18 +45,20 @@ def children(element, name):
 
 
 def parse_invoice(xml):
-    """The fields of a UBL invoice that the lists show."""
+    """The fields of a UBL invoice or despatch advice that the lists show."""
     root = ET.fromstring(xml.encode('utf-8'))
+    despatch = local(root.tag) == 'DespatchAdvice'
+    supplier, customer = ('DespatchSupplierParty', 'DeliveryCustomerParty') if despatch else ('AccountingSupplierParty', 'AccountingCustomerParty')
     def text(path):
         e = root.find(path)
         return e.text if e is not None and e.text else ''
-    lines = [(text_of(l, CAC + 'Item/' + CBC + 'Name'), text_of(l, CBC + 'InvoicedQuantity'), text_of(l, CBC + 'LineExtensionAmount'))
-             for l in root.findall(CAC + 'InvoiceLine')]
+    lines = [(text_of(l, CAC + 'Item/' + CBC + 'Name'), text_of(l, CBC + 'InvoicedQuantity') or text_of(l, CBC + 'DeliveredQuantity'),
+              text_of(l, CBC + 'LineExtensionAmount')) for l in root.findall(CAC + ('DespatchLine' if despatch else 'InvoiceLine'))]
     return {'id': text(CBC + 'ID'), 'uuid': text(CBC + 'UUID'), 'profile': text(CBC + 'ProfileID'),
-            'type': text(CBC + 'InvoiceTypeCode'), 'date': text(CBC + 'IssueDate'), 'currency': text(CBC + 'DocumentCurrencyCode'),
-            'source_id': text(CAC + 'AccountingSupplierParty/' + CAC + 'Party/' + CAC + 'PartyIdentification/' + CBC + 'ID'),
-            'source_title': text(CAC + 'AccountingSupplierParty/' + CAC + 'Party/' + CAC + 'PartyName/' + CBC + 'Name'),
-            'destination_title': text(CAC + 'AccountingCustomerParty/' + CAC + 'Party/' + CAC + 'PartyName/' + CBC + 'Name'),
+            'type': text(CBC + 'DespatchAdviceTypeCode' if despatch else CBC + 'InvoiceTypeCode'), 'date': text(CBC + 'IssueDate'), 'currency': text(CBC + 'DocumentCurrencyCode'),
+            'source_id': text(CAC + supplier + '/' + CAC + 'Party/' + CAC + 'PartyIdentification/' + CBC + 'ID'),
+            'source_title': text(CAC + supplier + '/' + CAC + 'Party/' + CAC + 'PartyName/' + CBC + 'Name'),
+            'destination_title': text(CAC + customer + '/' + CAC + 'Party/' + CAC + 'PartyName/' + CBC + 'Name'),
             'tax_exclusive': text(CAC + 'LegalMonetaryTotal/' + CBC + 'TaxExclusiveAmount'),
             'tax_inclusive': text(CAC + 'LegalMonetaryTotal/' + CBC + 'TaxInclusiveAmount'),
             'payable': text(CAC + 'LegalMonetaryTotal/' + CBC + 'PayableAmount'),
@@ -155,15 +159,15 @@ class Handler(BaseHTTPRequestHandler):
 
     def answer(self, operation, request, user, path):
         archive = path.startswith('/EArchive')
-        if operation == 'controlInvoiceXML':
+        if operation in ('controlInvoiceXML', 'controlDespatchXML'):
             try:
-                fields = parse_invoice(child(request, 'invoiceXML'))
+                fields = parse_invoice(child(request, 'invoiceXML') or child(request, 'despatchXML'))
                 if not fields['uuid'] or not fields['id']:
                     return '<return>' + ent_response('', '', '2001', 'Belgede ID veya UUID yok.') + '</return>'
                 return '<return>' + ent_response(fields['uuid'], fields['id'], '000', 'Belge geçerli.') + '</return>'
             except ET.ParseError as error:
                 return '<return>' + ent_response('', '', '2000', 'Belge XML değil.', str(error)) + '</return>'
-        if operation == 'sendInvoice':
+        if operation in ('sendInvoice', 'sendDespatch'):
             answers = []
             for item in children(request, 'inputDocumentList'):
                 uuid, doc_id, xml = child(item, 'documentUUID'), child(item, 'documentId'), child(item, 'xmlContent')

@@ -19,11 +19,11 @@ namespace ErpEntityLibrary
         public decimal? AnaMiktari { get; set; }
         public string AmbarKodu { get; set; }
         public decimal MiktarBrutKg { get; set; }
-        public decimal Isk1 { get; set; }
+        public decimal? Isk1 { get; set; }
         public decimal? Isk1Tutar { get; set; }
-        public decimal Isk2 { get; set; }
+        public decimal? Isk2 { get; set; }
         public decimal? Isk2Tutar { get; set; }
-        public decimal Isk3 { get; set; }
+        public decimal? Isk3 { get; set; }
         public decimal? Isk3Tutar { get; set; }
         public decimal Isk4 { get; set; }
         public decimal? Isk4Tutar { get; set; }
@@ -48,7 +48,7 @@ namespace ErpEntityLibrary
         public decimal? Brut { get; set; }
         public string KdvMuafiyetKodu { get; set; }
         public decimal? Kdv { get; set; }
-        public decimal KdvOran { get; set; }
+        public decimal? KdvOran { get; set; }
         public decimal? GenelTutar { get; set; }
         public decimal Masraf { get; set; }
         public decimal EkKdv { get; set; }

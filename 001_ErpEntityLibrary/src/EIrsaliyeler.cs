@@ -8,7 +8,7 @@ namespace ErpEntityLibrary
         [Key]
         public int ID { get; set; }
         public string SirketKodu { get; set; }
-        public DateTime IssueDate { get; set; }
+        public DateTime? IssueDate { get; set; }
         public bool? GibeGonderildi { get; set; }
         public string IrsaliyeNo { get; set; }
         public string ProfileID { get; set; }

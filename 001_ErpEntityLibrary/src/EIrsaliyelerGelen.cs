@@ -8,7 +8,7 @@ namespace ErpEntityLibrary
         [Key]
         public int ID { get; set; }
         public string SirketKodu { get; set; }
-        public DateTime IssueDate { get; set; }
+        public DateTime? IssueDate { get; set; }
         public string IrsaliyeNo { get; set; }
         public string UUID { get; set; }
         public decimal? TaxInclusiveAmount { get; set; }

@@ -31,7 +31,7 @@ namespace ErpEntityLibrary
         public string TasiyiciVkno { get; set; }
         public int? EirsaliyeSenaryo { get; set; }
         public string EirsaliyeSenaryoText { get; set; }
-        public int EirsaliyeTipi { get; set; }
+        public int? EirsaliyeTipi { get; set; }
         public string EirsaliyeTipiText { get; set; }
         public int PersonelId { get; set; }
         public short? Durumu { get; set; }
@@ -69,5 +69,6 @@ namespace ErpEntityLibrary
         public DateTime SevkTarihi { get; set; }
         public bool? EmanetSevki { get; set; }
         public decimal? Tutar { get; set; }
+        public short? DovizTuru { get; set; }
     }
 }

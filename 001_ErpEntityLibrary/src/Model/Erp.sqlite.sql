@@ -13,11 +13,11 @@ CREATE TABLE IF NOT EXISTS "BelgeDetaylari" (
   "AnaMiktari" DECIMAL(18,6),
   "AmbarKodu" NVARCHAR COLLATE NOCASE,
   "MiktarBrutKg" DECIMAL(18,6) NOT NULL,
-  "Isk1" DECIMAL(18,6) NOT NULL,
+  "Isk1" DECIMAL(18,6),
   "Isk1Tutar" DECIMAL(18,6),
-  "Isk2" DECIMAL(18,6) NOT NULL,
+  "Isk2" DECIMAL(18,6),
   "Isk2Tutar" DECIMAL(18,6),
-  "Isk3" DECIMAL(18,6) NOT NULL,
+  "Isk3" DECIMAL(18,6),
   "Isk3Tutar" DECIMAL(18,6),
   "Isk4" DECIMAL(18,6) NOT NULL,
   "Isk4Tutar" DECIMAL(18,6),
@@ -42,7 +42,7 @@ CREATE TABLE IF NOT EXISTS "BelgeDetaylari" (
   "Brut" DECIMAL(18,6),
   "KdvMuafiyetKodu" NVARCHAR COLLATE NOCASE,
   "Kdv" DECIMAL(18,6),
-  "KdvOran" DECIMAL(18,6) NOT NULL,
+  "KdvOran" DECIMAL(18,6),
   "GenelTutar" DECIMAL(18,6),
   "Masraf" DECIMAL(18,6) NOT NULL,
   "EkKdv" DECIMAL(18,6) NOT NULL,
@@ -606,7 +606,7 @@ CREATE TABLE IF NOT EXISTS "MalzemeFisleri" (
   "TasiyiciVkno" NVARCHAR COLLATE NOCASE,
   "EirsaliyeSenaryo" INT,
   "EirsaliyeSenaryoText" NVARCHAR COLLATE NOCASE,
-  "EirsaliyeTipi" INT NOT NULL,
+  "EirsaliyeTipi" INT,
   "EirsaliyeTipiText" NVARCHAR COLLATE NOCASE,
   "PersonelId" INT NOT NULL,
   "Durumu" SMALLINT,
@@ -643,7 +643,8 @@ CREATE TABLE IF NOT EXISTS "MalzemeFisleri" (
   "FaturalanmayacakSevkAmacli" BIT NOT NULL,
   "SevkTarihi" DATETIME NOT NULL,
   "EmanetSevki" BIT,
-  "Tutar" DECIMAL(18,6)
+  "Tutar" DECIMAL(18,6),
+  "DovizTuru" SMALLINT
 );
 CREATE TABLE IF NOT EXISTS "ReportsLayout" (
   "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -1506,7 +1507,7 @@ CREATE TABLE IF NOT EXISTS "Belgeler" (
 CREATE TABLE IF NOT EXISTS "EIrsaliyeler" (
   "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
-  "IssueDate" DATETIME NOT NULL,
+  "IssueDate" DATETIME,
   "GibeGonderildi" BIT,
   "IrsaliyeNo" NVARCHAR COLLATE NOCASE,
   "ProfileID" NVARCHAR COLLATE NOCASE,
@@ -1525,7 +1526,7 @@ CREATE TABLE IF NOT EXISTS "EIrsaliyeler" (
 CREATE TABLE IF NOT EXISTS "EIrsaliyelerGelen" (
   "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
-  "IssueDate" DATETIME NOT NULL,
+  "IssueDate" DATETIME,
   "IrsaliyeNo" NVARCHAR COLLATE NOCASE,
   "UUID" NVARCHAR COLLATE NOCASE,
   "TaxInclusiveAmount" DECIMAL(18,6),

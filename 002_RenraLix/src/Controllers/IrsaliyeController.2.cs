@@ -8,7 +8,6 @@ using System.Web.Http.Description;
 using ErpEntityLibrary;
 using RenraLix.Utilities;
 using RenraLix.Helpers;
-using QuantumErpWebApi;
 using static RenraLix.Utilities.Erp;
 using System.Data.Entity.Core.Objects;
 using RenraLix.Models.Irsaliye;

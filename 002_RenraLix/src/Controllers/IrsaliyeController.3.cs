@@ -7,13 +7,8 @@ using System.Security.Cryptography;
 using ErpEntityLibrary;
 using System.Data;
 using RenraLix.Models;
-using Kutuphanem.Kurumsal.CLCD.General.Entitys;
 using RenraLix.Helpers;
 using System.Net.Http;
-using RenraLix.Entities.UMaps;
-using RenraLix.Print;
-using RenraLix.Print.Reports;
-using RenraLix.Entities;
 using BelgeDetay = RenraLix.Utilities.BelgeDetay;
 
 namespace RenraLix.Controllers
@@ -48,7 +43,7 @@ namespace RenraLix.Controllers
                             // Lookup by document number is scoped to the caller's company, so a
                             // number belonging to another company yields Id 0 and a "Belge
                             // bulunamadı." response.
-                            Id = erp.MalzemeFisleri.Where(x => x.No == No && x.SirketKodu == authResult.SirketKodu).Select(x => x.Id).FirstOrDefault() ?? 0;
+                            Id = erp.MalzemeFisleri.Where(x => x.No == No && x.SirketKodu == authResult.SirketKodu).Select(x => (int?)x.Id).FirstOrDefault() ?? 0;
                             if (Id == 0)
                             {
                                 return BadRequest("Belge bulunamadı.");

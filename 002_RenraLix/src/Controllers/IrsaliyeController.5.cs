@@ -77,7 +77,7 @@ namespace RenraLix.Controllers
                             // Finds the source document by note number; if none matches, the
                             // currency lookup below throws and the catch drops this note from the
                             // result.
-                            var belge = db.Belgeler.FirstOrDefault(x => x.No == en.IrsaliyeNo);
+                            var belge = db.MalzemeFisleri.FirstOrDefault(x => x.No == en.IrsaliyeNo);
                             ws.VergiHaricFiyat = en.TaxExclusiveAmount.GetValueOrDefault();
                             ws.VergiDahilFiyat = en.TaxInclusiveAmount.GetValueOrDefault();
                             ws.Senaryo = en.ProfileID;

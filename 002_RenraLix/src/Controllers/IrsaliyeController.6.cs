@@ -594,6 +594,7 @@ namespace RenraLix.Controllers
 					}
 
 					irsaliyeSenaryo.AliciVkno = vno;
+					irsaliyeSenaryo.SirketKodu = authResult.Company.SirketKodu;
 					irsaliyeSenaryo.ProfileID = senaryo;
 					irsaliyeSenaryo.IssueDate = belge.Tarih;
 					irsaliyeSenaryo.TarihSaat = DateTime.Now;

@@ -171,6 +171,7 @@ namespace RenraLix.Controllers
                 // Size is computed from the stored bytes; newest photos come first.
                 var liste = authResult.Erp.MalzemeFisiDokuman
                     .Where(x => x.FisId == belgeId)
+                    .AsEnumerable()
                     .Select(x => new
                     {
                         DokumanId = x.Id,

@@ -1,8 +1,4 @@
 using ErpEntityLibrary;
-using ErpEntityLibrary.Globals;
-using ErpEntityLibrary.RestApiUserParams;
-using ErpEntityLibrary.Services.Mssql;
-using ErpEntityLibrary.StokUserParams;
 using System.Net.Http;
 using System.Web.Http;
 

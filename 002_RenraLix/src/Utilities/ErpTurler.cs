@@ -209,6 +209,32 @@ namespace RenraLix.Utilities
             Malzemeler = Modul.Malzeme
         }
 
+        /// <summary>Log module of despatch notes.</summary>
+        public enum hedef
+        {
+            MalzemeFisi = Modul.FaturaIrsaliye
+        }
+
+        /// <summary>Log operations of despatch notes.</summary>
+        public enum LogIslemKayitTipleri
+        {
+            EKLEME = 1
+        }
+
+        /// <summary>E-despatch types (MalzemeFisleri.EirsaliyeTipi).</summary>
+        public enum EIrsaliyeTipiTypes
+        {
+            SEVK = 0
+        }
+
+        /// <summary>Order fulfilment states (Siparisler.GerceklesmeDurumu), as the order lists name them.</summary>
+        public enum SiparisGerceklesmeDurumTypes
+        {
+            GERCEKLESMEDI = 0,
+            GERCEKLESTI = 1,
+            KISMENGERCEKLESTI = 2
+        }
+
         /// <summary>Item types (Malzeme.Turu).</summary>
         public enum MalzemeTurleri
         {
