@@ -1,6 +1,7 @@
 // Part of the SQL Server stand-in: SQLite has no OUTER/CROSS APPLY, which EF writes for a
 // FirstOrDefault() inside a projection. This rewrites such an APPLY over a single-row subquery into
-// correlated scalar subqueries, one per column read, which SQLite runs. Other APPLYs stay as they are.
+// correlated scalar subqueries, one per column read, which SQLite runs; so too an APPLY over aggregates
+// and DefaultIfEmpty lookups (see OneRow). Other APPLYs stay as they are.
 // It also folds a CASE nested in another CASE's ELSE into one CASE (a chain of ?: in LINQ), and a
 // projection over another row projection into one: EF nests one SELECT per subquery column, and
 // SQLite's parser, with its bounded stack, refuses SQL nested that deep.
@@ -84,6 +85,36 @@ namespace RenraLix.Stubs
             return chain == null ? e : chain.Rebuild(chain.BaseBinding.Sort(chain.SubstituteKeys(e.SortOrder)));
         }
 
+        public override DbExpression Visit(DbGroupByExpression expression)
+        {
+            var e = (DbGroupByExpression)base.Visit(expression);
+            var chain = Chain.Of(e.Input.Expression.BindAs(e.Input.VariableName));
+            if (chain == null)
+                return e;
+            var group = Chain.Of(e.Input.Expression.BindAs(e.Input.GroupVariableName));
+            var baseBinding = chain.BaseBinding;
+            var groupName = baseBinding.VariableName + "Group";
+            var toGroup = new Substitution(baseBinding.VariableName, path =>
+            {
+                DbExpression column = baseBinding.Variable.ResultType.Variable(groupName);
+                foreach (var name in path)
+                    column = column.Property(name);
+                return column;
+            });
+            var names = ((System.Data.Entity.Core.Metadata.Edm.RowType)((System.Data.Entity.Core.Metadata.Edm.CollectionType)e.ResultType.EdmType).TypeUsage.EdmType).Properties.Select(p => p.Name).ToList();
+            var keys = e.Keys.Select((k, i) => new KeyValuePair<string, DbExpression>(names[i], chain.Substitute(k)));
+            var aggregates = e.Aggregates.Select((a, i) =>
+            {
+                var function = a as DbFunctionAggregate;
+                if (function == null)
+                    throw new NotSupportedException("APPLY joins are not supported");
+                var argument = group.Substitute(function.Arguments[0]).Accept(toGroup);
+                return new KeyValuePair<string, DbAggregate>(names[e.Keys.Count + i],
+                    function.Distinct ? function.Function.AggregateDistinct(argument) : function.Function.Aggregate(argument));
+            });
+            return baseBinding.Expression.GroupBindAs(baseBinding.VariableName, groupName).GroupBy(keys, aggregates);
+        }
+
         public override DbExpression Visit(DbSkipExpression expression)
         {
             var e = (DbSkipExpression)base.Visit(expression);
@@ -126,7 +157,7 @@ namespace RenraLix.Stubs
                         return null;
                     baseBinding = inner.BaseBinding;
                 }
-                if (apply.ExpressionKind == DbExpressionKind.CrossApply)
+                if (apply.ExpressionKind == DbExpressionKind.CrossApply && !OneRow(apply.Apply.Expression))
                 {
                     // CROSS APPLY drops the rows for which the applied side is empty.
                     var exists = inner == null ? apply.Apply.Expression : inner.Substitute(apply.Apply.Expression);
@@ -147,8 +178,47 @@ namespace RenraLix.Stubs
                     case DbExpressionKind.Filter:
                         return SingleRow(((DbFilterExpression)e).Input.Expression);
                     default:
+                        return OneRow(e);
+                }
+            }
+
+            /// <summary>
+            /// Sides that always give one row: an aggregate with no keys, a one-row table left-joined
+            /// to a subquery (DefaultIfEmpty; the subquery is read as a lookup of its first row), and
+            /// cross joins of these.
+            /// </summary>
+            private static bool OneRow(DbExpression e)
+            {
+                switch (e.ExpressionKind)
+                {
+                    case DbExpressionKind.GroupBy:
+                        return ((DbGroupByExpression)e).Keys.Count == 0;
+                    case DbExpressionKind.LeftOuterJoin:
+                        return ((DbJoinExpression)e).Left.Expression is DbNewInstanceExpression;
+                    case DbExpressionKind.CrossJoin:
+                        return ((DbCrossJoinExpression)e).Inputs.All(i => OneRow(i.Expression));
+                    case DbExpressionKind.Project:
+                        return OneRow(((DbProjectExpression)e).Input.Expression);
+                    default:
                         return false;
                 }
+            }
+
+            /// <summary>Reads a column path of a one-row side as a scalar subquery.</summary>
+            private static DbExpression Lookup(DbExpression applied, IList<string> path)
+            {
+                var cross = applied as DbCrossJoinExpression;
+                var input = cross?.Inputs.FirstOrDefault(i => i.VariableName == path[0]);
+                var join = applied as DbJoinExpression;
+                if (join != null && OneRow(join) && join.Right.VariableName == path[0])
+                    input = join.Right;
+                if (input != null && path.Count > 1)
+                    return Lookup(input.Expression, path.Skip(1).ToList());
+                var row = applied.BindAs("applied" + Guid.NewGuid().ToString("N"));
+                DbExpression column = row.Variable;
+                foreach (var name in path)
+                    column = column.Property(name);
+                return row.Project(column).Element();
             }
 
             /// <summary>Puts the APPLYs back above an input that was filtered or sorted below them.</summary>
@@ -192,11 +262,7 @@ namespace RenraLix.Stubs
                 if (path[0] == apply.Apply.VariableName && path.Count > 1)
                 {
                     var applied = inner == null ? apply.Apply.Expression : inner.Substitute(apply.Apply.Expression);
-                    var row = applied.BindAs("applied" + Guid.NewGuid().ToString("N"));
-                    DbExpression column = row.Variable;
-                    foreach (var name in path.Skip(1))
-                        column = column.Property(name);
-                    return row.Project(column).Element();
+                    return Lookup(applied, path.Skip(1).ToList());
                 }
                 throw new NotSupportedException("APPLY joins are not supported");
             }

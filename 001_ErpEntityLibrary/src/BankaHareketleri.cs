@@ -33,7 +33,7 @@ namespace ErpEntityLibrary
         public int KasaId { get; set; }
         public decimal? Komisyon { get; set; }
         public int PlasiyerId { get; set; }
-        public int ProjeId { get; set; }
+        public int? ProjeId { get; set; }
         public int VisaPosId { get; set; }
         public bool? VisaPosCozuldu { get; set; }
         public DateTime? BlokeCozulmeZamani { get; set; }

@@ -15,7 +15,7 @@ namespace ErpEntityLibrary
         public int? BankaId { get; set; }
         public string HesapKodu { get; set; }
         public string HesapNo { get; set; }
-        public int HesapTuru { get; set; }
+        public short? HesapTuru { get; set; }
         public string Iban { get; set; }
         public string Il { get; set; }
         public string Ilce { get; set; }

@@ -12,7 +12,7 @@ namespace ErpEntityLibrary
         public string OzelKodu { get; set; }
         public string Adi { get; set; }
         public string YetkiKodu { get; set; }
-        public int? DovizTuru { get; set; }
+        public short? DovizTuru { get; set; }
         public bool? Aktif { get; set; }
         public DateTime? KilitTarihi { get; set; }
     }

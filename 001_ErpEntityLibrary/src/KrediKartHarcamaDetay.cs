@@ -13,7 +13,7 @@ namespace ErpEntityLibrary
         public int HarcamaId { get; set; }
         public DateTime? Tarih { get; set; }
         public int TaksitNo { get; set; }
-        public decimal Tutar { get; set; }
+        public decimal? Tutar { get; set; }
         public string Aciklama { get; set; }
         public int ProjeId { get; set; }
         public int OdemeKasaId { get; set; }

@@ -8,7 +8,7 @@ namespace ErpEntityLibrary
         [Key]
         public int Id { get; set; }
         public string SirketKodu { get; set; }
-        public int BankaHesapId { get; set; }
+        public int? BankaHesapId { get; set; }
         public string CariKodu { get; set; }
         public int HesapKesimGunu { get; set; }
         public string KartAdi { get; set; }

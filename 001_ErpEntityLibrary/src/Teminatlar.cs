@@ -9,6 +9,6 @@ namespace ErpEntityLibrary
         public int ID { get; set; }
         public int Durumu { get; set; }
         public int? BankaId { get; set; }
-        public decimal Tutar { get; set; }
+        public decimal? Tutar { get; set; }
     }
 }

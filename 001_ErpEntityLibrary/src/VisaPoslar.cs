@@ -11,7 +11,7 @@ namespace ErpEntityLibrary
         public string Kodu { get; set; }
         public int BankaHesapId { get; set; }
         public decimal KomisyonOrani { get; set; }
-        public bool? VadeHesabaGecmeGunu { get; set; }
+        public int? VadeHesabaGecmeGunu { get; set; }
         public string Adi { get; set; }
     }
 }

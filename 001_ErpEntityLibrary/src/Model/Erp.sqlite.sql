@@ -348,7 +348,7 @@ CREATE TABLE IF NOT EXISTS "KasaKartlari" (
   "OzelKodu" NVARCHAR COLLATE NOCASE,
   "Adi" NVARCHAR COLLATE NOCASE,
   "YetkiKodu" NVARCHAR COLLATE NOCASE,
-  "DovizTuru" INT,
+  "DovizTuru" SMALLINT,
   "Aktif" BIT,
   "KilitTarihi" DATETIME
 );
@@ -551,7 +551,7 @@ CREATE TABLE IF NOT EXISTS "BankaHareketleri" (
   "KasaId" INT NOT NULL,
   "Komisyon" DECIMAL(18,6),
   "PlasiyerId" INT NOT NULL,
-  "ProjeId" INT NOT NULL,
+  "ProjeId" INT,
   "VisaPosId" INT NOT NULL,
   "VisaPosCozuldu" BIT,
   "BlokeCozulmeZamani" DATETIME,
@@ -568,7 +568,7 @@ CREATE TABLE IF NOT EXISTS "BankaHesaplari" (
   "BankaId" INT,
   "HesapKodu" NVARCHAR COLLATE NOCASE,
   "HesapNo" NVARCHAR COLLATE NOCASE,
-  "HesapTuru" INT NOT NULL,
+  "HesapTuru" SMALLINT,
   "Iban" NVARCHAR COLLATE NOCASE,
   "Il" NVARCHAR COLLATE NOCASE,
   "Ilce" NVARCHAR COLLATE NOCASE,
@@ -891,7 +891,7 @@ CREATE TABLE IF NOT EXISTS "KrediKartHarcamaDetay" (
   "HarcamaId" INT NOT NULL,
   "Tarih" DATETIME,
   "TaksitNo" INT NOT NULL,
-  "Tutar" DECIMAL(18,6) NOT NULL,
+  "Tutar" DECIMAL(18,6),
   "Aciklama" NVARCHAR COLLATE NOCASE,
   "ProjeId" INT NOT NULL,
   "OdemeKasaId" INT NOT NULL,
@@ -904,7 +904,7 @@ CREATE TABLE IF NOT EXISTS "VisaPoslar" (
   "Kodu" NVARCHAR COLLATE NOCASE,
   "BankaHesapId" INT NOT NULL,
   "KomisyonOrani" DECIMAL(18,6) NOT NULL,
-  "VadeHesabaGecmeGunu" BIT,
+  "VadeHesabaGecmeGunu" INT,
   "Adi" NVARCHAR COLLATE NOCASE
 );
 CREATE TABLE IF NOT EXISTS "MalzemeOzellik" (
@@ -1370,7 +1370,7 @@ CREATE TABLE IF NOT EXISTS "KdvIstisnaKodlari" (
 CREATE TABLE IF NOT EXISTS "KrediKartlari" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
-  "BankaHesapId" INT NOT NULL,
+  "BankaHesapId" INT,
   "CariKodu" NVARCHAR COLLATE NOCASE,
   "HesapKesimGunu" INT NOT NULL,
   "KartAdi" NVARCHAR COLLATE NOCASE,
@@ -1390,9 +1390,17 @@ CREATE TABLE IF NOT EXISTS "Kredi" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
   "Kapandi" BIT,
-  "BankaHesapId" INT NOT NULL,
+  "BankaHesapId" INT,
   "Tutar" DECIMAL(18,6),
-  "DovizTuru" SMALLINT
+  "DovizTuru" SMALLINT,
+  "No" NVARCHAR COLLATE NOCASE,
+  "Tarih" DATETIME,
+  "TaksitSayisi" INT,
+  "FaizOrani" DECIMAL(18,6),
+  "VergiOrani" DECIMAL(18,6),
+  "Aciklama" NVARCHAR COLLATE NOCASE,
+  "DovizKuru" DECIMAL(18,6),
+  "Turu" INT
 );
 CREATE TABLE IF NOT EXISTS "KrediOdemePlani" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -1694,7 +1702,7 @@ CREATE TABLE IF NOT EXISTS "Teminatlar" (
   "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
   "Durumu" INT NOT NULL,
   "BankaId" INT,
-  "Tutar" DECIMAL(18,6) NOT NULL
+  "Tutar" DECIMAL(18,6)
 );
 CREATE TABLE IF NOT EXISTS "MalzemeResimleriGaleri" (
   "ID" INTEGER PRIMARY KEY AUTOINCREMENT,

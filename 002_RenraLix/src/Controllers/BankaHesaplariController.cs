@@ -7,8 +7,6 @@ using System.Web;
 using System.Web.Http;
 using ErpEntityLibrary;
 using RenraLix.Helpers;
-using RenraLix.Model.Common;
-using RenraLix.Models.AccountCard;
 using RenraLix.Models.Banka;
 using RenraLix.Utilities;
 
@@ -86,6 +84,7 @@ namespace RenraLix.Controllers
                         bank.HesapTuru = banka[i1].HesapTuru;
                         bank.OzelKodu = banka[i1].OzelKodu;
                         bank.DovizturuSozel = banka[i1].DovizturuSozel;
+                        bank.CanliBakiye = banka[i1].CanliBakiye.GetValueOrDefault();
 
                         var hesapbakiyeler = authResult.Erp.BankaHareketleri
                             .Where(hesapbakiye => hesapbakiye.BankaId == bank.ID);
@@ -112,10 +111,10 @@ namespace RenraLix.Controllers
 
                             try
                             {
-                                if (bankaBakiye.Turu == (int)BankaHareketTuru.CekTahsilEftBekleme
-                                    || bankaBakiye.Turu == (int)BankaHareketTuru.SenetTahsil
-                                    || bankaBakiye.Turu == (int)BankaHareketTuru.CekTahsil
-                                    || bankaBakiye.Turu == (int)BankaHareketTuru.SenetTahsilBekleme)
+                                if (bankaBakiye.Turu == (int)Erp.BankaHareketTuru.CekTahsilEftBekleme
+                                    || bankaBakiye.Turu == (int)Erp.BankaHareketTuru.SenetTahsil
+                                    || bankaBakiye.Turu == (int)Erp.BankaHareketTuru.CekTahsil
+                                    || bankaBakiye.Turu == (int)Erp.BankaHareketTuru.SenetTahsilBekleme)
                                 {
                                     tutar -= (decimal)bankaBakiye.Komisyon;
                                 }
@@ -294,8 +293,8 @@ namespace RenraLix.Controllers
 
                             if (string.IsNullOrWhiteSpace(request.No))
                             {
-                                request.No = Utilities.Erp.YeniKayitNumarasiGetir(Utilities.Erp.Modul.BankaHareket, (int)(short)fiche.Turu, authResult.Company.SirketKodu, erp, authResult.ErpSistem);
-                                Utilities.Erp.YeniKayitNumaraArtir(Utilities.Erp.Modul.BankaHareket, (int)(short)fiche.Turu, authResult.Company.SirketKodu);
+                                request.No = Utilities.Erp.YeniKayitNumarasiGetir(Utilities.Erp.Modul.Banka, (int)(short)fiche.Turu, authResult.Company.SirketKodu, erp, authResult.ErpSistem);
+                                Utilities.Erp.YeniKayitNumaraArtir(Utilities.Erp.Modul.Banka, (int)(short)fiche.Turu, authResult.Company.SirketKodu, erp, authResult.ErpSistem);
                             }
                             else
                             {

@@ -196,7 +196,7 @@ namespace RenraLix.Controllers
         {
             return erp.KasaFisleri
                 .Where(k => k.KasaId == kasaId && k.SirketKodu == sirketKodu && k.Durumu == 0)
-                .Sum(x => (x.Borc ?? 0) - (x.Alacak ?? 0)) ?? 0m;
+                .Sum(x => (decimal?)((x.Borc ?? 0) - (x.Alacak ?? 0))) ?? 0m;
         }
 
         private static KasaViewModel ToKasaViewModel(KasaKarti kasa, Erp_EntitiyEntities erp, string sirketKodu, bool bakiyeGizli)
@@ -497,7 +497,7 @@ namespace RenraLix.Controllers
                                 return BadRequest($"{kaynak.KasaKodu} kasasında yeterli bakiye yok. Bakiye: {bakiye:N2}, istenen: {dovizTutar:N2}");
 
                             string fisNo = YeniKayitNumarasiGetir(Modul.Kasa, 91, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
-                            YeniKayitNumaraArtir(Modul.Kasa, 91, authResult.Company.SirketKodu);
+                            YeniKayitNumaraArtir(Modul.Kasa, 91, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
 
                             string marketAciklama = string.IsNullOrWhiteSpace(request.MarketCariAdi)
                                 ? request.AmbarKodu
@@ -665,7 +665,7 @@ namespace RenraLix.Controllers
                                          && k.Durumu == 0
                                          && k.Tarih >= baslangic
                                          && k.Tarih <= bitis)
-                                .Sum(x => (x.Borc ?? 0) - (x.Alacak ?? 0)) ?? 0m;
+                                .Sum(x => (decimal?)((x.Borc ?? 0) - (x.Alacak ?? 0))) ?? 0m;
 
                             if (dovizTutar <= 0m)
                                 continue;
@@ -675,7 +675,7 @@ namespace RenraLix.Controllers
                             decimal tlTutar = dovizTuru == 1 ? dovizTutar : (dovizTutar * dovizKuru);
 
                             string fisNo = YeniKayitNumarasiGetir(Modul.Kasa, 91, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
-                            YeniKayitNumaraArtir(Modul.Kasa, 91, authResult.Company.SirketKodu);
+                            YeniKayitNumaraArtir(Modul.Kasa, 91, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
 
                             string marketAciklama = string.IsNullOrWhiteSpace(request.MarketCariAdi)
                                 ? request.AmbarKodu
@@ -806,7 +806,7 @@ namespace RenraLix.Controllers
                             YetkiKodu = kasa.YetkiKodu,
                             Bakiye = authResult.Erp.KasaFisleri
                                 .Where(k => k.KasaId == kasa.ID && k.SirketKodu == authResult.Company.SirketKodu && k.Durumu == 0)
-                                .Sum(x => (x.Borc ?? 0) - (x.Alacak ?? 0)) ?? 0m
+                                .Sum(x => (decimal?)((x.Borc ?? 0) - (x.Alacak ?? 0))) ?? 0m
                         })).SelectMany(x => x).ToList().OrderBy(x => x.KasaKodu).ToList();
 
                 var kullanici = authResult.User;
@@ -908,7 +908,7 @@ namespace RenraLix.Controllers
                             if (request.No == "")
                             {
                                 request.No = YeniKayitNumarasiGetir(Modul.Kasa, kasafis.Turu.Value, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
-                                YeniKayitNumaraArtir(Modul.Kasa, kasafis.Turu.Value, authResult.Company.SirketKodu);
+                                YeniKayitNumaraArtir(Modul.Kasa, kasafis.Turu.Value, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
                             }
                             else
                             {
@@ -1121,7 +1121,7 @@ namespace RenraLix.Controllers
 
                         decimal acilisBakiyesi = erp.KasaFisleri
                             .Where(kf => kf.KasaId == kasa.ID && kf.SirketKodu == sirketKodu && kf.Tarih < baslangicTarihi && kf.Durumu == 0)
-                            .Sum(x => (x.Borc ?? 0) - (x.Alacak ?? 0)) ?? 0m;
+                            .Sum(x => (decimal?)((x.Borc ?? 0) - (x.Alacak ?? 0))) ?? 0m;
 
                         var hareketler = erp.KasaFisleri
                             .Where(kf => kf.KasaId == kasa.ID && kf.SirketKodu == sirketKodu && kf.Tarih >= baslangicTarihi && kf.Tarih <= bitisTarihi && kf.Durumu == 0)

@@ -224,7 +224,7 @@ namespace RenraLix.Controllers
                     if (request.No == "")
                     {
                         request.No = Utilities.Erp.YeniKayitNumarasiGetir(Utilities.Erp.Modul.Cari, 11, authResult.Company.SirketKodu, Erp, authResult.ErpSistem);
-                        Utilities.Erp.YeniKayitNumaraArtir(Utilities.Erp.Modul.Cari, 11, authResult.Company.SirketKodu);
+                        Utilities.Erp.YeniKayitNumaraArtir(Utilities.Erp.Modul.Cari, 11, authResult.Company.SirketKodu, Erp, authResult.ErpSistem);
                     }
                     else
                     {
@@ -470,7 +470,7 @@ namespace RenraLix.Controllers
                     if (request.No == "")
                     {
                         request.No = Utilities.Erp.YeniKayitNumarasiGetir((Utilities.Erp.Modul)2, (int)carifis.Turu, authResult.Company.SirketKodu,Erp,authResult.ErpSistem);
-                        Utilities.Erp.YeniKayitNumaraArtir((Utilities.Erp.Modul)2, (int)carifis.Turu, authResult.Company.SirketKodu);
+                        Utilities.Erp.YeniKayitNumaraArtir((Utilities.Erp.Modul)2, (int)carifis.Turu, authResult.Company.SirketKodu, Erp, authResult.ErpSistem);
                     }
                     else
                     {

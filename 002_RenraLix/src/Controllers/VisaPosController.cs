@@ -5,7 +5,6 @@ using ErpEntityLibrary;
 using RenraLix.Helpers;
 using RenraLix.Models.Cari;
 using RenraLix.Models.Tahsilat;
-using RenraLix.Services;
 
 namespace RenraLix.Controllers
 {

@@ -100,6 +100,10 @@ namespace RenraLix.Utilities
         public enum BankaHareketTuru
         {
             KrediKartiHarcamaOdemesi = 13,
+            CekTahsil = 30,
+            CekTahsilEftBekleme = 31,
+            SenetTahsil = 32,
+            SenetTahsilBekleme = 33,
             VisaPosIlePos = 22,
             DekontHareketi = 80
         }
@@ -240,5 +244,11 @@ namespace RenraLix.Utilities
         {
             Stok = 0
         }
+    }
+
+    /// <summary>Log operations (ProgramNo) of the slips.</summary>
+    public enum Islem
+    {
+        Ekle = 1
     }
 }

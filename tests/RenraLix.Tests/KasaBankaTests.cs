@@ -1,0 +1,146 @@
+using System;
+using System.Linq;
+using System.Net;
+using ErpEntityLibrary;
+using Xunit;
+
+namespace RenraLix.Tests
+{
+    /// <summary>Cash, bank, credit cards, POS and loans.</summary>
+    public class KasaBankaTests : ApiTestBase
+    {
+        private Cari cari;
+        private KasaKarti kasa, usdKasa;
+        private string token;
+
+        private void SeedFinans()
+        {
+            SeedAdmin();
+            cari = new Cari { SirketKodu = Sirket, Kodu = "C1", Adi = "Müşteri", Aktif = true, DovizTuru = 1 };
+            kasa = new KasaKarti { SirketKodu = Sirket, KasaKodu = "100", Adi = "Merkez Kasa", DovizTuru = 1, Aktif = true };
+            usdKasa = new KasaKarti { SirketKodu = Sirket, KasaKodu = "101", Adi = "Dolar Kasa", DovizTuru = 2, Aktif = true };
+            Seed(cari, kasa, usdKasa, new Dovizturleri { DovizTuru = 1, MerkezBankasıKodu = "TRY" }, new Dovizturleri { DovizTuru = 2, MerkezBankasıKodu = "USD" },
+                 new NumaraSablonu { SirketKodu = Sirket, ModulNo = 4, Islemtipi = 1, Onek = "KT", Uzunluk = 6, No = 0 });
+            token = Token();
+        }
+
+        private object KasaFisi(int id = 0, decimal tutar = 100m, DateTime? tarih = null) => new
+        {
+            Id = id, Odeme = false, CariId = cari.CariId, KasaId = kasa.ID, Tarih = tarih ?? new DateTime(2026, 3, 1), Vade = tarih ?? new DateTime(2026, 3, 1),
+            No = "KT0001", Tutar = tutar, DovizTutar = tutar, DovizTuru = 1, DovizKuru = 1m, Aciklama = "Tahsilat"
+        };
+
+        [Fact]
+        public void A_cash_collection_writes_the_voucher_and_its_account_movement_and_shows_in_the_balance()
+        {
+            SeedFinans();
+            var kayit = Post("api/Kasa/KasaFisiKaydet", KasaFisi(), token);
+            Assert.True(kayit.IsSuccessStatusCode, kayit.Content.ReadAsStringAsync().Result);
+            int fisId;
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                var fis = erp.KasaFisleri.Single();
+                fisId = fis.ID;
+                Assert.Equal((short)1, fis.Turu);
+                Assert.Equal(100m, fis.Borc);
+                var hareket = erp.CariHareketleri.Single();
+                Assert.Equal((short)1, hareket.Turu);
+                Assert.Equal(100m, hareket.Alacak);
+            }
+            Assert.True(Post("api/Kasa/KasaFisiKaydet", KasaFisi(fisId, 150m), token).IsSuccessStatusCode);
+            var kasalar = Json(Get("api/Kasa/Get", token));
+            Assert.Equal(150m, (decimal)kasalar.Single(k => (string)k["KasaKodu"] == "100")["Bakiye"]);
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Equal(150m, erp.CariHareketleri.Single().Alacak);
+        }
+
+        [Fact]
+        public void A_cash_voucher_in_a_locked_period_is_refused()
+        {
+            SeedFinans();
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                erp.KasaKartlari.Find(kasa.ID).KilitTarihi = new DateTime(2026, 3, 31);
+                erp.SaveChanges();
+            }
+            var kayit = Post("api/Kasa/KasaFisiKaydet", KasaFisi(), token);
+            Assert.False(kayit.IsSuccessStatusCode);
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Empty(erp.KasaFisleri);
+        }
+
+        [Fact]
+        public void The_cash_status_report_pdf_lists_the_movements()
+        {
+            SeedFinans();
+            Seed(new ReportsLayout { Modul = 4, Tur = 1, Adi = "Kasa Durum", Report = new byte[] { 1 } });
+            Assert.True(Post("api/Kasa/KasaFisiKaydet", KasaFisi(), token).IsSuccessStatusCode);
+            var rapor = Get("api/Kasa/GetKasaDurumRaporu?BaslangicTarihi=2026-03-01&BitisTarihi=2026-03-31&KasaIdleri=" + kasa.ID, token);
+            Assert.True(rapor.IsSuccessStatusCode, rapor.Content.ReadAsStringAsync().Result);
+            Assert.Contains("Merkez Kasa", PdfText((string)Json(rapor)));
+        }
+
+        [Fact]
+        public void Bank_accounts_an_eft_slip_and_reading_it_back()
+        {
+            SeedFinans();
+            var hesap = new BankaHesaplari { SirketKodu = Sirket, HesapAdi = "Ziraat TL", HesapKodu = "B1", DovizTuru = 1, Aktif = true, CanliBakiye = 500m };
+            Seed(hesap, new NumaraSablonu { SirketKodu = Sirket, ModulNo = 7, Islemtipi = 2, Onek = "BF", Uzunluk = 6, No = 0 });
+            var fis = Post("api/BankaHesaplari/BankaFisiKaydet", new { Turu = 2, CariId = cari.CariId, BankaId = hesap.ID, Tarih = new DateTime(2026, 3, 1), Vade = new DateTime(2026, 3, 1), No = "", DovizTutar = 250m, DovizKuru = 1m, DovizTuru = 1, Aciklama = "Gelen EFT" }, token);
+            Assert.True(fis.IsSuccessStatusCode, fis.Content.ReadAsStringAsync().Result);
+            int fisId;
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                var hareket = erp.BankaHareketleri.Single();
+                fisId = erp.BankaFisleri.Single().ID;
+                Assert.Equal(250m, hareket.Borc);
+                Assert.Equal((short)72, erp.CariHareketleri.Single().Turu);
+            }
+            var hesaplar = Json(Get("api/BankaHesaplari/Get", token));
+            Assert.Equal(250m, (decimal)hesaplar.Single()["TicariBakiye"]);
+            Assert.Equal(250m, (decimal)Json(Get("api/BankaHesaplari/GetBankaHareketiById?hareketid=" + fisId, token))["Tutar"]);
+        }
+
+        [Fact]
+        public void Cards_purchases_in_installments_and_pos_collections()
+        {
+            SeedFinans();
+            var hesap = new BankaHesaplari { SirketKodu = Sirket, HesapAdi = "Kart Hesabı", DovizTuru = 1, Aktif = true };
+            Seed(hesap);
+            var kart = new KrediKartlari { SirketKodu = Sirket, KartAdi = "Şirket Kartı", BankaHesapId = hesap.ID, Limit = 10000m, HesapKesimGunu = 15 };
+            var pos = new VisaPoslar { SirketKodu = Sirket, Kodu = "P1", Adi = "Mağaza POS", BankaHesapId = hesap.ID, KomisyonOrani = 2m, VadeHesabaGecmeGunu = 30 };
+            Seed(kart, pos);
+            var harcama = Post("api/KrediKartlari/KrediKartiOdemeKaydetCari", new { No = "KK1", CariId = cari.CariId, KrediKartiId = kart.Id, TaksitSayisi = 3, Tarih = new DateTime(2026, 3, 1), Aciklama = "Alış", Tutar = 300m, DovizTutar = 300m, DovizTuru = 1, DovizKuru = 1m }, token);
+            Assert.True(harcama.IsSuccessStatusCode, harcama.Content.ReadAsStringAsync().Result);
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Equal(new[] { 100m, 100m, 100m }, erp.KrediKartHarcamaDetay.Select(d => d.Tutar.Value).ToArray());
+            Assert.Equal(300m, (decimal)Json(Get("api/KrediKartlari/Get", token)).Single()["Borc"]);
+
+            var tahsilat = Post("api/KrediKartlari/KrediKartiTahislatFisiKaydetCari", new { CariId = cari.CariId, VisaPosId = pos.PosId, Tarih = new DateTime(2026, 3, 2), Vade = new DateTime(2026, 3, 2), No = "POS1", Tutar = 200m, DovizTutar = 200m, DovizTuru = 1, DovizKuru = 1m, Aciklama = "POS" }, token);
+            Assert.True(tahsilat.IsSuccessStatusCode, tahsilat.Content.ReadAsStringAsync().Result);
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                Assert.Equal((short)2, erp.CariHareketFisleri.Single().Turu);
+                Assert.Contains(erp.BankaHareketleri, h => h.Turu == 22 && h.BlokeCozulmeZamani == new DateTime(2026, 4, 1));
+            }
+            Assert.Equal("Mağaza POS", (string)Json(Get("api/VisaPos/Get", token)).Single()["Adi"]);
+        }
+
+        [Fact]
+        public void Loans_and_their_payment_plans()
+        {
+            SeedFinans();
+            var hesap = new BankaHesaplari { SirketKodu = Sirket, HesapAdi = "Kredi Hesabı", DovizTuru = 1, Aktif = true };
+            Seed(hesap);
+            var kredi = new Kredi { SirketKodu = Sirket, No = "KR1", Tarih = new DateTime(2026, 1, 1), TaksitSayisi = 2, BankaHesapId = hesap.ID, Tutar = 1000m, DovizTuru = 1, DovizKuru = 1m, Turu = 0, Kapandi = false };
+            Seed(kredi);
+            Seed(new KrediOdemePlani { SirketKodu = Sirket, KrediId = kredi.Id, TaksitNo = 1, Vade = new DateTime(2026, 2, 1), TaksitTutari = 510m, AnaParaTutar = 500m, OdenenTutar = 510m },
+                 new KrediOdemePlani { SirketKodu = Sirket, KrediId = kredi.Id, TaksitNo = 2, Vade = new DateTime(2026, 3, 1), TaksitTutari = 505m, AnaParaTutar = 500m, OdenenTutar = 0m });
+            Assert.Equal("KR1", (string)Json(Get("api/Kredi/GetAllKredi", token)).Single()["No"]);
+            var tek = Json(Get("api/Kredi/GetKrediById/" + kredi.Id, token));
+            Assert.Equal("Kredi Hesabı", (string)tek["BankaHesapAdi"]);
+            var plan = Json(Get("api/Kredi/GetKrediOdemePlaniById/" + kredi.Id, token));
+            Assert.Equal(2, plan.Count());
+        }
+    }
+}
