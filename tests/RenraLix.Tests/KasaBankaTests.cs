@@ -81,6 +81,46 @@ namespace RenraLix.Tests
         }
 
         [Fact]
+        public void Mobile_hand_over_lists_markets_and_registers_and_moves_cash_to_the_salesman()
+        {
+            SeedFinans();
+            var market = new KasaKarti { SirketKodu = Sirket, KasaKodu = "200.001", Adi = "Market Kasa", DovizTuru = 1, Aktif = true };
+            var marketUsd = new KasaKarti { SirketKodu = Sirket, KasaKodu = "200.002", Adi = "Market Dolar", DovizTuru = 2, Aktif = true };
+            var plasiyerKasa = new KasaKarti { SirketKodu = Sirket, KasaKodu = "P01.001", Adi = "Plasiyer Kasa", DovizTuru = 1, Aktif = true };
+            Seed(market, marketUsd, plasiyerKasa, new KasaKarti { SirketKodu = Sirket, KasaKodu = "999.001", Adi = "Transfer", DovizTuru = 1, Aktif = true },
+                 new MalzemeAmbarlari { SirketKodu = Sirket, AmbarKodu = "200", Adi = "Market A", Ozelkod3 = "C1" },
+                 new DovizKurlari { SirketKodu = Sirket, DovizTuru = 2, Tarih = new DateTime(2026, 3, 1), SatisKuru = 30m, AlisKuru = 29m });
+            Seed(new KasaFisi { SirketKodu = Sirket, KasaId = market.ID, Turu = 1, Borc = 100m, Alacak = 0m, Durumu = 0, Tarih = new DateTime(2026, 3, 1) },
+                 new KasaFisi { SirketKodu = Sirket, KasaId = marketUsd.ID, Turu = 1, Borc = 10m, Alacak = 0m, Durumu = 0, Tarih = new DateTime(2026, 3, 1) });
+            var plasiyer = new Plasiyer { SirketKodu = Sirket, Kodu = "P01", Adi = "Ali", Aktif = true };
+            Seed(plasiyer);
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                erp.Kullanicilar.Single().MobilTemsilciId = plasiyer.PlasiyerId;
+                erp.SaveChanges();
+            }
+            Assert.Equal("200", (string)Json(Get("api/Kasa/GetMobilTeslimMarketleri?search=Market", token)).Single()["AmbarKodu"]);
+            Assert.Equal("P01.001", (string)Json(Get("api/Kasa/GetMobilBendekiKasalar", token))["Kasalar"].Single()["KasaKodu"]);
+            Assert.Equal(30m, (decimal)Json(Get("api/Kasa/GetMobilDovizKurlari", token)).Single(d => (int)d["DovizTuru"] == 2)["SatisKuru"]);
+            var teslim = Json(Get("api/Kasa/GetMobilTeslimKasalari?ambarKodu=200&cariKodu=C1", token));
+            Assert.Equal(new[] { "200.001", "200.002" }, teslim["MarketKasalar"].Select(k => (string)k["KasaKodu"]).ToArray());
+            Assert.Equal("999.001", (string)teslim["TransferKasalar"].Single()["KasaKodu"]);
+
+            object Virman(int kaynak, decimal tutar) => new { AmbarKodu = "200", MarketCariKodu = "C1", Tarih = new DateTime(2026, 3, 2), Satirlar = new[] { new { KaynakKasaId = kaynak, HedefKasaId = plasiyerKasa.ID, DovizTutar = tutar } } };
+            Assert.Contains("yeterli bakiye yok", Post("api/Kasa/KasaVirmanKaydet", Virman(market.ID, 150m), token).Content.ReadAsStringAsync().Result);
+            Assert.Contains("döviz türleri uyuşmuyor", Post("api/Kasa/KasaVirmanKaydet", Virman(marketUsd.ID, 5m), token).Content.ReadAsStringAsync().Result);
+            var virman = Post("api/Kasa/KasaVirmanKaydet", Virman(market.ID, 60m), token);
+            Assert.True(virman.IsSuccessStatusCode, virman.Content.ReadAsStringAsync().Result);
+            var tarihli = Post("api/Kasa/TarihliKasaVirmanKaydet", new { AmbarKodu = "200", MarketCariKodu = "C1", BaslangicTarihi = new DateTime(2026, 3, 1), BitisTarihi = new DateTime(2026, 3, 31) }, token);
+            Assert.True(tarihli.IsSuccessStatusCode, tarihli.Content.ReadAsStringAsync().Result);
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                Assert.Equal(100m, erp.KasaFisleri.Where(f => f.KasaId == plasiyerKasa.ID).Sum(f => f.Borc));
+                Assert.Equal(0m, erp.KasaFisleri.Where(f => f.KasaId == market.ID).Sum(f => f.Borc - f.Alacak));
+            }
+        }
+
+        [Fact]
         public void Bank_accounts_an_eft_slip_and_reading_it_back()
         {
             SeedFinans();
