@@ -11,7 +11,7 @@ namespace ErpEntityLibrary
         public string SirketKodu { get; set; }
         public int? CekSenetId { get; set; }
         public bool? Cek { get; set; }
-        public int SonrakiDurumu { get; set; }
+        public int? SonrakiDurumu { get; set; }
         public short? OncekiDurum { get; set; }
         public string Aciklama { get; set; }
         public string Banka { get; set; }
@@ -22,9 +22,9 @@ namespace ErpEntityLibrary
         public string BorcluVergiNoTckNo { get; set; }
         public DateTime? Tarih { get; set; }
         public int CariId { get; set; }
-        public int PlasiyerId { get; set; }
+        public int? PlasiyerId { get; set; }
         public string BolumKodu { get; set; }
-        public short? CekSenetTuru { get; set; }
+        public int? CekSenetTuru { get; set; }
         public bool? Senet { get; set; }
         public int ProjeId { get; set; }
         public decimal Tutar { get; set; }

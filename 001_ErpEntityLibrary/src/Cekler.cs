@@ -7,7 +7,7 @@ namespace ErpEntityLibrary
     {
         [Key]
         public int Id { get; set; }
-        public int? Durumu { get; set; }
+        public short? Durumu { get; set; }
         public string SirketKodu { get; set; }
         public decimal? Tutar { get; set; }
         public int? BankaId { get; set; }
@@ -28,7 +28,7 @@ namespace ErpEntityLibrary
         public int? DovizTuru { get; set; }
         public decimal? DovizTutari { get; set; }
         public decimal? DovizKuru { get; set; }
-        public int? Tur { get; set; }
+        public short? Tur { get; set; }
         public int? VerenCariId { get; set; }
         public string No { get; set; }
         public string SeriNo { get; set; }
@@ -37,6 +37,6 @@ namespace ErpEntityLibrary
         public int? TahsileCikilanBankaHesapId { get; set; }
         public int ZimmetPlasiyerId { get; set; }
         public string ZimmetAciklamasi { get; set; }
-        public int? BordroId { get; set; }
+        public int BordroId { get; set; }
     }
 }

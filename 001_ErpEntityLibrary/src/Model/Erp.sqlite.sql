@@ -464,7 +464,7 @@ CREATE TABLE IF NOT EXISTS "Plasiyer" (
 );
 CREATE TABLE IF NOT EXISTS "Cekler" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
-  "Durumu" INT,
+  "Durumu" SMALLINT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
   "Tutar" DECIMAL(18,6),
   "BankaId" INT,
@@ -485,7 +485,7 @@ CREATE TABLE IF NOT EXISTS "Cekler" (
   "DovizTuru" INT,
   "DovizTutari" DECIMAL(18,6),
   "DovizKuru" DECIMAL(18,6),
-  "Tur" INT,
+  "Tur" SMALLINT,
   "VerenCariId" INT,
   "No" NVARCHAR COLLATE NOCASE,
   "SeriNo" NVARCHAR COLLATE NOCASE,
@@ -494,7 +494,7 @@ CREATE TABLE IF NOT EXISTS "Cekler" (
   "TahsileCikilanBankaHesapId" INT,
   "ZimmetPlasiyerId" INT NOT NULL,
   "ZimmetAciklamasi" NVARCHAR COLLATE NOCASE,
-  "BordroId" INT
+  "BordroId" INT NOT NULL
 );
 CREATE TABLE IF NOT EXISTS "BankaFisleri" (
   "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -1030,7 +1030,7 @@ CREATE TABLE IF NOT EXISTS "CekSenetHareketleri" (
   "SirketKodu" NVARCHAR COLLATE NOCASE,
   "CekSenetId" INT,
   "Cek" BIT,
-  "SonrakiDurumu" INT NOT NULL,
+  "SonrakiDurumu" INT,
   "OncekiDurum" SMALLINT,
   "Aciklama" NVARCHAR COLLATE NOCASE,
   "Banka" NVARCHAR COLLATE NOCASE,
@@ -1041,9 +1041,9 @@ CREATE TABLE IF NOT EXISTS "CekSenetHareketleri" (
   "BorcluVergiNoTckNo" NVARCHAR COLLATE NOCASE,
   "Tarih" DATETIME,
   "CariId" INT NOT NULL,
-  "PlasiyerId" INT NOT NULL,
+  "PlasiyerId" INT,
   "BolumKodu" NVARCHAR COLLATE NOCASE,
-  "CekSenetTuru" SMALLINT,
+  "CekSenetTuru" INT,
   "Senet" BIT,
   "ProjeId" INT NOT NULL,
   "Tutar" DECIMAL(18,6) NOT NULL,

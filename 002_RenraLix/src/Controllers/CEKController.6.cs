@@ -7,6 +7,8 @@ using System.Data.Entity;
 using System.Data.SqlClient;
 using RenraLix.Utilities;
 using ErpEntityLibrary;
+using Cekler = ErpEntityLibrary.Cekler;
+using CekSenetHareketleri = ErpEntityLibrary.CekSenetHareketleri;
 using static RenraLix.Utilities.Erp;
 using RenraLix.Controllers;
 using Newtonsoft.Json;
@@ -20,7 +22,7 @@ using RenraLix.Models.CekSenet;
 
 namespace RenraLix.Controllers
 {
-    public class CekController : ApiController
+    public partial class CekController : ApiController
     {
         [HttpPost]
         public IHttpActionResult PostCekCikisAktar([FromBody] PostCekCikisAktarRequest request)
@@ -97,7 +99,7 @@ namespace RenraLix.Controllers
                     if (request.No == "" || request.No == null)
                     {
                         bordro.No = Erp.YeniKayitNumarasiGetir(Erp.Modul.CekSenet, 2, authResult.Company.SirketKodu, erp, erpSistem);
-                        Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, 2, authResult.Company.SirketKodu);
+                        Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, 2, authResult.Company.SirketKodu, erp, erpSistem);
                     }
                     else
                     {
@@ -245,9 +247,9 @@ namespace RenraLix.Controllers
                             erp.Cekler.Add(yenicek);
 
                             if ((bool)bordro.GizliBelge)
-                                Erp.YeniKayitNumaraArtir((Erp.Modul)(int)Erp.Modul.CekSenet, (int)yenicek.Tur + 24, authResult.Company.SirketKodu);
+                                Erp.YeniKayitNumaraArtir((Erp.Modul)(int)Erp.Modul.CekSenet, (int)yenicek.Tur + 24, authResult.Company.SirketKodu, erp, erpSistem);
                             else
-                                Erp.YeniKayitNumaraArtir((Erp.Modul)(int)Erp.Modul.CekSenet, (int)yenicek.Tur + 20, authResult.Company.SirketKodu);
+                                Erp.YeniKayitNumaraArtir((Erp.Modul)(int)Erp.Modul.CekSenet, (int)yenicek.Tur + 20, authResult.Company.SirketKodu, erp, erpSistem);
                         }
                     }
 

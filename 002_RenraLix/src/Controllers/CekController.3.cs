@@ -14,7 +14,7 @@ using static RenraLix.Helpers.AuthenticationHelper;
 
 namespace RenraLix.Controllers
 {
-    public class CekController : ApiController
+    public partial class CekController : ApiController
     {
         [Route("api/Cek/GetMobilErpId")]
         [HttpGet]

@@ -1,4 +1,5 @@
 using ErpEntityLibrary;
+using Cekler = ErpEntityLibrary.Cekler;
 using RenraLix.Helpers;
 using RenraLix.Models.CekSenet;
 using RenraLix.Utilities;
@@ -13,7 +14,7 @@ using System.Web.Http;
 
 namespace RenraLix.Controllers
 {
-    public class CekController : ApiController
+    public partial class CekController : ApiController
     {
         #region Çek Senet Tahsilati Çek Giriş Aktar
         [HttpPost]
@@ -93,7 +94,7 @@ namespace RenraLix.Controllers
                         if (request.No == "" || request.No == null)
                         {
                             bordro.No = Erp.YeniKayitNumarasiGetir(Erp.Modul.CekSenet, 1, authResult.Company.SirketKodu, erp, sistem);
-                            Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, 1, authResult.Company.SirketKodu);
+                            Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, 1, authResult.Company.SirketKodu, erp, sistem);
                         }
                         else
                         {
@@ -236,11 +237,11 @@ namespace RenraLix.Controllers
                             erp.Cekler.Add(cek);
                             if (bordro.GizliBelge == true)
                             {
-                                Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, cek.Tur.Value + 24, authResult.Company.SirketKodu);
+                                Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, cek.Tur.Value + 24, authResult.Company.SirketKodu, erp, sistem);
                             }
                             else
                             {
-                                Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, cek.Tur.Value + 20, authResult.Company.SirketKodu);
+                                Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, cek.Tur.Value + 20, authResult.Company.SirketKodu, erp, sistem);
                             }
                         }
                         erp.SaveChanges();

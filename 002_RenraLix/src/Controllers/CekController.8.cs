@@ -1,11 +1,15 @@
-using ErpEntityLibrary.Model;
-using ErpEntityLibrary.Repository;
 using System.Web.Http;
 using static RenraLix.Helpers.AuthenticationHelper;
 
 namespace RenraLix.Controllers
 {
     public partial class CekController : ApiController
+    {
+    }
+    /// <summary>
+    /// Outcome of a cheque call: the account controller's result fields under the cheque name.
+    /// </summary>
+    public class IslemResultCek : CurrentAccountsController.IslemResultCari
     {
     }
     /// <summary>

@@ -19,7 +19,7 @@ using RenraLix.Utilities;
 
 namespace RenraLix.Controllers
 {
-    public class CekController : ApiController
+    public partial class CekController : ApiController
     {
         /// <summary>
         /// Tur selects the kind of cheque. The text mapping treats 1 as customer cheques and 2 as

@@ -1,4 +1,5 @@
 using ErpEntityLibrary;
+using Senetler = ErpEntityLibrary.Senetler;
 using RenraLix.Helpers;
 using RenraLix.Models.CekSenet;
 using RenraLix.Utilities;
@@ -114,7 +115,7 @@ namespace RenraLix.Controllers
                     if (request.No == "" || request.No == null)
                     {
                         bordro.No = Erp.YeniKayitNumarasiGetir(Erp.Modul.CekSenet, (int)Erp.CekSenet_IslemTurleri.Musteri_Senedi_Giris, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
-                        Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, (int)Erp.CekSenet_IslemTurleri.Musteri_Senedi_Giris, authResult.Company.SirketKodu);
+                        Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, (int)Erp.CekSenet_IslemTurleri.Musteri_Senedi_Giris, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
                     }
                     else
                         bordro.No = request.No;
@@ -183,8 +184,8 @@ namespace RenraLix.Controllers
                     if (hSenet.Tutar > 0)
                     {
                         db.Senetler.Add(hSenet);
-                        if (bordro.GizliBelge == true) Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, (int)Erp.CekSenetSenet_IslemTurleri.Giris_Musteri, authResult.Company.SirketKodu);
-                        else Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, (int)Erp.CekSenetSenet_IslemTurleri.DCek_Giris_Firma, authResult.Company.SirketKodu);
+                        if (bordro.GizliBelge == true) Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, (int)Erp.CekSenetSenet_IslemTurleri.Giris_Musteri, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
+                        else Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, (int)Erp.CekSenetSenet_IslemTurleri.DCek_Giris_Firma, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
                     }
 
                     db.SaveChanges();
@@ -325,7 +326,7 @@ namespace RenraLix.Controllers
                     if (string.IsNullOrWhiteSpace(request.No))
                     {
                         bordro.No = Erp.YeniKayitNumarasiGetir(Erp.Modul.CekSenet, (int)Erp.CekSenet_IslemTurleri.Musteri_Senedi_Cikis, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
-                        Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, (int)Erp.CekSenet_IslemTurleri.Musteri_Senedi_Cikis, authResult.Company.SirketKodu);
+                        Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, (int)Erp.CekSenet_IslemTurleri.Musteri_Senedi_Cikis, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
                     }
                     else
                         bordro.No = request.No;
@@ -410,9 +411,9 @@ namespace RenraLix.Controllers
                         {
                             db.Senetler.Add(HareketSenet);
                             if (bordro.GizliBelge == true)
-                                Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, HareketSenet.Tur.Value + 26, authResult.Company.SirketKodu);
+                                Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, HareketSenet.Tur.Value + 26, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
                             else
-                                Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, HareketSenet.Tur.Value + 22, authResult.Company.SirketKodu);
+                                Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, HareketSenet.Tur.Value + 22, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
                         }
                     }
 

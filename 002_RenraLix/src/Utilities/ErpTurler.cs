@@ -244,6 +244,77 @@ namespace RenraLix.Utilities
         {
             Stok = 0
         }
+
+        /// <summary>Cheque statuses (Cekler.Durumu); 1 as the note exit slip writes it for an endorsed note.</summary>
+        public enum Cek_Durum
+        {
+            BordroluAlacakCeki = 1
+        }
+
+        /// <summary>
+        /// Account movement types of cheque slips. The exit slip deletes under Cek the movement it
+        /// writes as BorcCeki, so both are 62 (CariHareketTuru.ÇekKarşılığıCariAlacağı).
+        /// </summary>
+        public enum CariHareket_Turleri
+        {
+            Cek = 62,
+            BorcCeki = 62
+        }
+
+        /// <summary>Cheque and note slip types (CekSenetBordrolari.Turu), as CekSenetBordro_Turu_SozelGetir.</summary>
+        public enum CekSenet_Bordro_Turleri
+        {
+            Borc_CekCikisBordrosu = 2
+        }
+
+        /// <summary>Slip operation kinds (CekSenetBordrolari.IslemBordroTuru).</summary>
+        public enum CekSenet_Bordro_IslemBordroTurleri
+        {
+            Normal = 0
+        }
+
+        /// <summary>Slip statuses (CekSenetBordrolari.Durumu).</summary>
+        public enum CekSenet_HareketDurumu
+        {
+            YeniKayit = 0
+        }
+
+        /// <summary>Cheque kinds (Cekler.Tur): the exit slip's new own cheque is a debt cheque.</summary>
+        public enum Cek_Senet_Kart_Turu
+        {
+            Cek = 2
+        }
+
+        /// <summary>Note slip types (CekSenetBordrolari.Turu), as CekSenetBordro_Turu_SozelGetir.</summary>
+        public enum CekSenet_IslemTurleri
+        {
+            Musteri_Senedi_Giris = 11,
+            Musteri_Senedi_Cikis = 12
+        }
+
+        /// <summary>Note numbering types: Tur + 22 for normal and Tur + 26 for hidden slips, as the exit slip counts them.</summary>
+        public enum CekSenetSenet_IslemTurleri
+        {
+            DCek_Giris_Firma = 23,
+            Giris_Musteri = 27
+        }
+
+        public enum DovizTuru
+        {
+            TL = 1
+        }
+
+        /// <summary>Slip statuses (CekSenetBordrolari.Durumu): account movements are written for open slips.</summary>
+        public enum CekSenetBordro_Durumlari
+        {
+            Kapanmadi = 0
+        }
+
+        /// <summary>Log ProgramNo of the tables, as the cheque slips log it.</summary>
+        public enum Tablo
+        {
+            CekSenetBordrolari = 1
+        }
     }
 
     /// <summary>Log operations (ProgramNo) of the slips.</summary>
