@@ -55,7 +55,7 @@ namespace ErpEntityLibrary
         public string SahisCinsiyet { get; set; }
         public string OdemeTipiYazi { get; set; }
         public bool MobildenKayitEdildi { get; set; }
-        public bool IletisimOnayi { get; set; }
+        public bool? IletisimOnayi { get; set; }
         public string Tel2 { get; set; }
         public string CepTel { get; set; }
         public string AltGrupKodu { get; set; }

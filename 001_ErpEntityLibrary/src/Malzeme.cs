@@ -131,7 +131,7 @@ namespace ErpEntityLibrary
         public decimal? Brm4Bolen { get; set; }
         public bool? TeknikServisTakipli { get; set; }
         public bool? SeriNoZorunlu { get; set; }
-        public string Katalog { get; set; }
+        public byte[] Katalog { get; set; }
         public string Marka { get; set; }
     }
 }

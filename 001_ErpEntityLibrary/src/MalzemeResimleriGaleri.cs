@@ -8,5 +8,6 @@ namespace ErpEntityLibrary
         [Key]
         public int ID { get; set; }
         public int? MalzemeId { get; set; }
+        public byte[] img1 { get; set; }
     }
 }

@@ -23,43 +23,43 @@ namespace ErpEntityLibrary
         public decimal KdvOran { get; set; }
         public int BrmSira { get; set; }
         public string Aciklama { get; set; }
-        public int Brut { get; set; }
+        public decimal? Brut { get; set; }
         public decimal EkKdv { get; set; }
         public DateTime KayitTarihi { get; set; }
         public decimal? GerceklesenMiktar { get; set; }
         public decimal? GerceklesenAnaMiktar { get; set; }
-        public int PlasiyerId { get; set; }
+        public int? PlasiyerId { get; set; }
         public decimal GirisCikisKodu { get; set; }
         public decimal Isk1 { get; set; }
-        public decimal Isk1Tutar { get; set; }
+        public decimal? Isk1Tutar { get; set; }
         public decimal Isk2 { get; set; }
-        public decimal Isk2Tutar { get; set; }
+        public decimal? Isk2Tutar { get; set; }
         public decimal Isk3 { get; set; }
-        public decimal Isk3Tutar { get; set; }
+        public decimal? Isk3Tutar { get; set; }
         public decimal Isk4 { get; set; }
-        public decimal Isk4Tutar { get; set; }
+        public decimal? Isk4Tutar { get; set; }
         public decimal Isk5 { get; set; }
-        public decimal Isk5Tutar { get; set; }
+        public decimal? Isk5Tutar { get; set; }
         public decimal Isk6 { get; set; }
-        public decimal Isk6Tutar { get; set; }
-        public decimal IskTutari { get; set; }
-        public decimal Net { get; set; }
+        public decimal? Isk6Tutar { get; set; }
+        public decimal? IskTutari { get; set; }
+        public decimal? Net { get; set; }
         public decimal Masraf { get; set; }
         public string DetayAciklama { get; set; }
-        public decimal Kdv { get; set; }
+        public decimal? Kdv { get; set; }
         public decimal GenelIsk1 { get; set; }
         public decimal GenelIskTutar1 { get; set; }
-        public decimal GenelTutar { get; set; }
+        public decimal? GenelTutar { get; set; }
         public int IsTanimId { get; set; }
-        public short Turu { get; set; }
+        public short? Turu { get; set; }
         public decimal? TevfikatPay { get; set; }
         public decimal? TevfikatPayda { get; set; }
-        public decimal TevfikatTutar { get; set; }
+        public decimal? TevfikatTutar { get; set; }
         public string TevkifatKodu { get; set; }
         public decimal DovizKuru { get; set; }
         public int DovizTuru { get; set; }
         public decimal DovizBirimFiyat { get; set; }
-        public decimal DovizGenelTutar { get; set; }
+        public decimal? DovizGenelTutar { get; set; }
         public int OdemeId { get; set; }
         public int? MalzemeSeriNoId { get; set; }
     }

@@ -16,23 +16,23 @@ namespace ErpEntityLibrary
         public int EkleyenKullaniciId { get; set; }
         public string BelgeNo { get; set; }
         public short? Turu { get; set; }
-        public int CariId { get; set; }
+        public int? CariId { get; set; }
         public string No { get; set; }
         public decimal Maliyet { get; set; }
-        public decimal DovizKuru { get; set; }
+        public decimal? DovizKuru { get; set; }
         public short? DovizTuru { get; set; }
-        public int Durumu { get; set; }
+        public int? Durumu { get; set; }
         public decimal EkKdv { get; set; }
-        public bool GizliBelge { get; set; }
+        public bool? GizliBelge { get; set; }
         public string Aciklama { get; set; }
         public decimal GenelIskTutar1 { get; set; }
         public decimal GenelIsk1 { get; set; }
         public decimal TevfikatTutar { get; set; }
-        public int AmbarId { get; set; }
-        public bool Onaylandi { get; set; }
+        public int? AmbarId { get; set; }
+        public bool? Onaylandi { get; set; }
         public bool YonetimOnayladi { get; set; }
         public string Onaylayan { get; set; }
-        public DateTime OnayTarihi { get; set; }
+        public DateTime? OnayTarihi { get; set; }
         public decimal Masraf { get; set; }
         public string Ozelkod { get; set; }
         public DateTime? Tarih { get; set; }
@@ -40,16 +40,16 @@ namespace ErpEntityLibrary
         public decimal MiktarNetKg { get; set; }
         public decimal MiktarHacimDs { get; set; }
         public int CariSubeId { get; set; }
-        public DateTime Vade { get; set; }
+        public DateTime? Vade { get; set; }
         public string BolumKodu { get; set; }
-        public int PlasiyerId { get; set; }
-        public int OdemeTipId { get; set; }
-        public decimal Brut { get; set; }
-        public decimal Isk { get; set; }
-        public decimal Net { get; set; }
-        public decimal Kdv { get; set; }
-        public decimal GenelToplam { get; set; }
-        public decimal DovizGenelToplam { get; set; }
-        public int GerceklesmeDurumu { get; set; }
+        public int? PlasiyerId { get; set; }
+        public int? OdemeTipId { get; set; }
+        public decimal? Brut { get; set; }
+        public decimal? Isk { get; set; }
+        public decimal? Net { get; set; }
+        public decimal? Kdv { get; set; }
+        public decimal? GenelToplam { get; set; }
+        public decimal? DovizGenelToplam { get; set; }
+        public int? GerceklesmeDurumu { get; set; }
     }
 }

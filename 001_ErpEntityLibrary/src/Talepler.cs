@@ -21,12 +21,12 @@ namespace ErpEntityLibrary
         public DateTime? Tarih { get; set; }
         public decimal TalepMiktari { get; set; }
         public int BrmSira { get; set; }
-        public int BrmCarpan { get; set; }
+        public decimal? BrmCarpan { get; set; }
         public int Turu { get; set; }
         public int ProjeId { get; set; }
         public bool? Onaylandi { get; set; }
         public string Onaylayan { get; set; }
-        public decimal OnayliFiyat { get; set; }
+        public decimal? OnayliFiyat { get; set; }
         public DateTime OnayZamani { get; set; }
     }
 }

@@ -19,26 +19,26 @@ namespace ErpEntityLibrary
         public string Brm { get; set; }
         public decimal BrmCarpani { get; set; }
         public decimal? BrmFiyati { get; set; }
-        public decimal AnaMiktari { get; set; }
+        public decimal? AnaMiktari { get; set; }
         public decimal? KdvOran { get; set; }
         public int BrmSira { get; set; }
         public string Aciklama { get; set; }
         public decimal? Brut { get; set; }
         public decimal EkKdv { get; set; }
-        public int PlasiyerId { get; set; }
+        public int? PlasiyerId { get; set; }
         public decimal GirisCikisKodu { get; set; }
         public decimal? Isk1 { get; set; }
-        public decimal Isk1Tutar { get; set; }
+        public decimal? Isk1Tutar { get; set; }
         public decimal? Isk2 { get; set; }
-        public decimal Isk2Tutar { get; set; }
+        public decimal? Isk2Tutar { get; set; }
         public decimal? Isk3 { get; set; }
-        public decimal Isk3Tutar { get; set; }
+        public decimal? Isk3Tutar { get; set; }
         public decimal Isk4 { get; set; }
-        public decimal Isk4Tutar { get; set; }
+        public decimal? Isk4Tutar { get; set; }
         public decimal Isk5 { get; set; }
-        public decimal Isk5Tutar { get; set; }
+        public decimal? Isk5Tutar { get; set; }
         public decimal Isk6 { get; set; }
-        public decimal Isk6Tutar { get; set; }
+        public decimal? Isk6Tutar { get; set; }
         public decimal? IskTutari { get; set; }
         public decimal? Net { get; set; }
         public decimal Masraf { get; set; }
@@ -48,7 +48,7 @@ namespace ErpEntityLibrary
         public decimal GenelIskTutar1 { get; set; }
         public decimal? GenelTutar { get; set; }
         public int IsTanimId { get; set; }
-        public short Turu { get; set; }
+        public short? Turu { get; set; }
         public decimal TevfikatPay { get; set; }
         public decimal TevfikatPayda { get; set; }
         public decimal? TevfikatTutar { get; set; }
@@ -57,7 +57,7 @@ namespace ErpEntityLibrary
         public short? DovizTuru { get; set; }
         public decimal? DovizBirimFiyat { get; set; }
         public decimal? DovizGenelTutar { get; set; }
-        public int OdemeId { get; set; }
+        public int? OdemeId { get; set; }
         public int? MalzemeSeriNoId { get; set; }
     }
 }

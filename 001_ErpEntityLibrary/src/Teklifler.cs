@@ -38,7 +38,7 @@ namespace ErpEntityLibrary
         public short? DovizTuru { get; set; }
         public DateTime? Vade { get; set; }
         public string BolumKodu { get; set; }
-        public int PlasiyerId { get; set; }
+        public int? PlasiyerId { get; set; }
         public int? AmbarId { get; set; }
         public int OdemeTipId { get; set; }
         public decimal Brut { get; set; }

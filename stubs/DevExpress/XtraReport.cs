@@ -1,6 +1,7 @@
 // Stand-in for DevExpress XtraReports, a report renderer that is not served. It keeps the layout
 // bytes it is loaded from without interpreting them, and exports the bound data (the DataMember
-// table, or every table of the DataSource) as a real PDF through PDFsharp.
+// table, or every table of the DataSource) as a real PDF through PDFsharp. Bands, controls, subreports
+// and calculated fields are the empty shells the callers walk, as no layout is read.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -22,6 +23,10 @@ namespace DevExpress.XtraReports.UI
 
         public object DataSource { get; set; }
         public string DataMember { get; set; }
+
+        /// <summary>Calculated fields and bands of the layout; the stand-in reads none from the layout bytes.</summary>
+        public List<CalculatedField> CalculatedFields { get; } = new List<CalculatedField>();
+        public List<Band> Bands { get; } = new List<Band>();
 
         /// <summary>The layout the report was loaded from, kept as it came.</summary>
         public byte[] Layout { get; private set; }
@@ -152,5 +157,27 @@ namespace DevExpress.XtraReports.UI
                 return graphics.MeasureString(text, f).Width;
             }
         }
+    }
+
+    public class CalculatedField
+    {
+        public string Name { get; set; }
+    }
+
+    public class XRControl
+    {
+        public string Name { get; set; }
+        public bool Visible { get; set; } = true;
+        public List<XRControl> Controls { get; } = new List<XRControl>();
+    }
+
+    public class Band : XRControl
+    {
+    }
+
+    public class XRSubreport : XRControl
+    {
+        public string ReportSourceUrl { get; set; }
+        public XtraReport ReportSource { get; set; }
     }
 }

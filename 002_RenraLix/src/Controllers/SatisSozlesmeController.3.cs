@@ -8,7 +8,7 @@ using System.Web.Http;
 
 namespace RenraLix.Controllers
 {
-    public class SatisSozlesmeController : ApiController
+    public partial class SatisSozlesmeController : ApiController
     {
         public IHttpActionResult GetMobilSozlesmeYazdir(int sozlesmeid)
         {
@@ -259,7 +259,7 @@ namespace RenraLix.Controllers
 
                 // RAPOR 1: Ana Sözleşme Şablonu (ID: 1 -> Sözleşme Rapor No 1)
                 XtraReport report1 = new XtraReport();
-                var stream1 = ReportsLayoutHelper.GetPreferred(erp, modul: 26, tur: 1, sablonKodu: "sozlesme1");
+                var stream1 = ReportsLayoutHelper.GetPreferred(erp, modul: 26, tur: 1, adi: "sozlesme1");
 
                 // Only the main template is mandatory. Missing templates for the note, receipt or
                 // catalogue pages are silently skipped.
@@ -352,7 +352,7 @@ namespace RenraLix.Controllers
                     dsSenet.Tables.Add(dtOdeSenet);
                     dsSenet.Relations.Add("OdemePlani", dsSenet.Tables["SozlesmeAnaKaydi"].Columns["Id"], dsSenet.Tables["OdemePlani"].Columns["SozlesmeId"]);
 
-                    var stream2 = ReportsLayoutHelper.GetPreferred(erp, modul: 26, tur: 1, sablonKodu: "sozlesme2");
+                    var stream2 = ReportsLayoutHelper.GetPreferred(erp, modul: 26, tur: 1, adi: "sozlesme2");
                     if (stream2 != null)
                     {
                         using (var ms = new MemoryStream(stream2.Report))
@@ -403,7 +403,7 @@ namespace RenraLix.Controllers
                 dsFis.Tables.Add(dtOdeFis);
                 dsFis.Relations.Add("OdemePlani", dsFis.Tables["SozlesmeAnaKaydi"].Columns["Id"], dsFis.Tables["OdemePlani"].Columns["SozlesmeId"]);
 
-                var stream3 = ReportsLayoutHelper.GetPreferred(erp, modul: 26, tur: 1, sablonKodu: "sozlesme3");
+                var stream3 = ReportsLayoutHelper.GetPreferred(erp, modul: 26, tur: 1, adi: "sozlesme3");
                 if (stream3 != null)
                 {
                     using (var ms = new MemoryStream(stream3.Report))
@@ -463,7 +463,7 @@ namespace RenraLix.Controllers
                     // can bind only to plan row fields.
                     dsKatalog.Tables.Add(dtOdeKatalog);
 
-                    var stream4 = ReportsLayoutHelper.GetPreferred(erp, modul: 26, tur: 1, sablonKodu: "sozlesme4");
+                    var stream4 = ReportsLayoutHelper.GetPreferred(erp, modul: 26, tur: 1, adi: "sozlesme4");
                     if (stream4 != null)
                     {
                         using (var ms = new MemoryStream(stream4.Report))

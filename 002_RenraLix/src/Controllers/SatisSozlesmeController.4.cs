@@ -4,7 +4,6 @@ using Microsoft.VisualBasic;
 using Newtonsoft.Json;
 using RenraLix.Helpers;
 using RenraLix.Models.Erp;
-using RenraLix.Models.Mobil;
 using RenraLix.Utilities;
 using System.Collections.Generic;
 using System.Data.Entity;

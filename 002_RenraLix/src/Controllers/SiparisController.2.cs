@@ -12,11 +12,7 @@ using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using DevExpress.XtraReports.UI;
 using System.Data.Common;
-using DevExpress.XtraPrinting;
-using ErpEntityLibrary.Models;
 using Newtonsoft.Json;
-using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid.Views.Layout;
 using ErpEntityLibrary;
 
 namespace RenraLix.Controllers

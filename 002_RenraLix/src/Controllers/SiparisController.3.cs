@@ -9,19 +9,8 @@ using Newtonsoft.Json;
 using RenraLix.Helpers;
 using RenraLix.Models.Siparis;
 using RenraLix.Utilities;
-using RenraLix.Utilities.Serilog;
 using Serilog;
 using Microsoft.VisualBasic;
-using Kutuphanem.Managers;
-using Kutuphanem.Managers.NumaratorManager;
-using DevExpress.XtraExport.Xls;
-using DevExpress.Data.Filtering;
-using DevExpress.XtraPrinting.DataNodes;
-using Print = DevExpress.XtraPrinting;
-using DevExpress.Data;
-using DevExpress.XtraPrinting.Native;
-using Kutuphanem.Enums;
-using RenraLix.Services;
 using System.Windows.Forms;
 namespace RenraLix.Controllers
 {

@@ -1,5 +1,4 @@
 using RenraLix.Helpers;
-using RenraLix.Helpers.Attributes;
 using RenraLix.Models;
 using System.Data.Common;
 using System.Data.Entity;

@@ -4,7 +4,6 @@ using System.Web.Http;
 using System.Collections.Generic;
 using ErpEntityLibrary;
 using RenraLix.Helpers;
-using DevExpress.Data.Filtering;
 using RenraLix.Utilities;
 
 namespace RenraLix.Controllers

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Web.Http;
 using ErpEntityLibrary;
 using DevExpress.XtraReports.UI;
-using DevExpress.XtraPrinting;
 using RenraLix.Helpers;
 using RenraLix.Utilities;
 using Kutuphanem;

@@ -3,11 +3,9 @@ using RenraLix.Helpers;
 using RenraLix.Models;
 using RenraLix.Models.Malzeme;
 using RenraLix.Models.Teklif;
-using RenraLix.Services.Users;
 using System;
 using RenraLix.Utilities;
 using ErpEntityLibrary;
-using ErpEntityLibrary.Generic;
 using Microsoft.VisualBasic.ApplicationServices;
 using System.Collections.Generic;
 using System.Data;
@@ -15,8 +13,6 @@ using System.Linq;
 using System.Text;
 using System.Web.Http;
 using System.Xml.Serialization;
-using RenraLix.Core.Helper;
-using RenraLix.Models.Crm;
 
 namespace RenraLix.Controllers
 {

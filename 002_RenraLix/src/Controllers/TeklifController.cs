@@ -1,12 +1,10 @@
 using ErpEntityLibrary;
-using ErpEntityLibrary.Helper;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PdfSharp;
 using RenraLix.Helpers;
 using RenraLix.Utilities;
-using RenraLix.Utilities.Helper;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -20,7 +18,7 @@ using System.Web.Http;
 
 namespace RenraLix.Controllers
 {
-    public class TeklifController : ApiController
+    public partial class TeklifController : ApiController
     {
         [HttpPost]
         public IHttpActionResult CreateOrUpdateTeklif([FromBody] TeklifSiparisModel request)

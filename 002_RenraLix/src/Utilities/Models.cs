@@ -6,6 +6,11 @@ namespace RenraLix.Utilities
     /// <summary>
     /// An option answer with its extra sale and purchase price, each with its own currency field.
     /// </summary>
+    /// <summary>Quantity total of one unit, the account statement's unit row under the offer report's name.</summary>
+    public class BirimToplamlari : Helpers.CariExtreHelper.BirimToplamSatir
+    {
+    }
+
     public class MalzemeOzellik
     {
         public int Id { get; set; }

@@ -23,6 +23,14 @@ namespace RenraLix.Helpers.SmartDonusum
 {
     public partial class EfaturaSmart
     {
+        /// <summary>One VAT bucket of a document: the rate, the base and the VAT amount.</summary>
+        public class KdvMatrah
+        {
+            public decimal KdvOran { get; set; }
+            public decimal KdvMatrahi { get; set; }
+            public decimal KdvTutar { get; set; }
+        }
+
         #region XML Serileştirme Metodları
         public static string CreateXmlEirsaliye<T>(T obj, string time, String timenow)
         {
