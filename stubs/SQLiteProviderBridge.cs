@@ -1,6 +1,7 @@
 // Stand-in for SQL Server: a bridge that lets the served System.Data.SQLite.EF6 1.0.115.5 provider
 // run on the served, managed-only System.Data.SQLite 2.0.4, and gives SQLite the functions that only
-// the provider's own 1.0 native library defined. Everything else is the provider's own work.
+// the provider's own 1.0 native library defined, and SQL Server's GETDATE for the code's own
+// T-SQL (see SqlServerSyntaxInterceptor). Everything else is the provider's own work.
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -31,6 +32,7 @@ namespace RenraLix.Stubs
 
         static SQLiteProviderBridge()
         {
+            System.Data.Entity.Infrastructure.Interception.DbInterception.Add(new SqlServerSyntaxInterceptor());
             SQLiteConnection.Changed += (sender, e) =>
             {
                 if (e.EventType == SQLiteConnectionEventType.Opened && sender is SQLiteConnection connection)
@@ -109,6 +111,7 @@ namespace RenraLix.Stubs
             DateDiff(connection, "DiffHours", (a, b) => (long)Math.Floor(b.Ticks / (double)TimeSpan.TicksPerHour) - (long)Math.Floor(a.Ticks / (double)TimeSpan.TicksPerHour));
             DateDiff(connection, "DiffMinutes", (a, b) => b.Ticks / TimeSpan.TicksPerMinute - a.Ticks / TimeSpan.TicksPerMinute);
             DateDiff(connection, "DiffSeconds", (a, b) => b.Ticks / TimeSpan.TicksPerSecond - a.Ticks / TimeSpan.TicksPerSecond);
+            Scalar(connection, "GETDATE", 0, a => DateTime.Now.ToString(DateFormat, CultureInfo.InvariantCulture));
             Scalar(connection, "TruncateTime", 1, a => a[0] is DBNull ? (object)DBNull.Value : ToDate(a[0]).Date.ToString(DateFormat, CultureInfo.InvariantCulture));
         }
 

@@ -1,4 +1,39 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
 namespace ErpEntityLibrary
 {
-    public partial class IndirimTalepOnaylari { }
+    public partial class IndirimTalepOnaylari
+    {
+        [Key]
+        public int Id { get; set; }
+        public string SirketKodu { get; set; }
+        public string KaynakModul { get; set; }
+        public string AmbarKodu { get; set; }
+        public string MarketCariKodu { get; set; }
+        public string CariKodu { get; set; }
+        public int? CariId { get; set; }
+        public string PlasiyerKodu { get; set; }
+        public string KasaKodu { get; set; }
+        public string KullaniciKodu { get; set; }
+        public string KullaniciAdi { get; set; }
+        public string FisNo { get; set; }
+        public DateTime? TalepZamani { get; set; }
+        public DateTime? OnayZamani { get; set; }
+        public DateTime? RetZamani { get; set; }
+        public DateTime? KullanildiZamani { get; set; }
+        public decimal? MaxIndirimOrani { get; set; }
+        public decimal? UygulananIndirimOrani { get; set; }
+        public decimal? IndirimTutari { get; set; }
+        public decimal? ToplamTutar { get; set; }
+        public string OnayKodu { get; set; }
+        public string Durum { get; set; }
+        public string Kapsam { get; set; }
+        public string TalepNedeni { get; set; }
+        public string IndirimDetayMesaji { get; set; }
+        public string RetMesaji { get; set; }
+        public string OnaylayanKodu { get; set; }
+        public string OnaylayanAdi { get; set; }
+        public string HataMesaji { get; set; }
+    }
 }
