@@ -55,9 +55,9 @@ namespace ErpEntityLibrary
         public decimal? DovizGenelToplam { get; set; }
         public int? PlasiyerId { get; set; }
         public decimal? GenelToplam { get; set; }
-        public decimal Net { get; set; }
-        public decimal Brut { get; set; }
-        public decimal Kdv { get; set; }
+        public decimal? Net { get; set; }
+        public decimal? Brut { get; set; }
+        public decimal? Kdv { get; set; }
         public bool? GizliBelge { get; set; }
         public int PesinKasaId { get; set; }
         public int KasaHareketId { get; set; }

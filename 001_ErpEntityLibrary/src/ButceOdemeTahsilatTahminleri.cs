@@ -17,6 +17,6 @@ namespace ErpEntityLibrary
         public string Aciklama { get; set; }
         public short? ButceBaglanti { get; set; }
         public string Onaylayan { get; set; }
-        public DateTime OnayTarihi { get; set; }
+        public DateTime? OnayTarihi { get; set; }
     }
 }

@@ -14,5 +14,6 @@ namespace ErpEntityLibrary
         public bool? GizliBelge { get; set; }
         public int DekontId { get; set; }
         public short? Turu { get; set; }
+        public decimal? TryTutar { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace ErpEntityLibrary
     {
         [Key]
         public int ID { get; set; }
-        public short? DovizTuru { get; set; }
+        public int? DovizTuru { get; set; }
         public string SirketKodu { get; set; }
         public DateTime Tarih { get; set; }
         public decimal? SatisKuru { get; set; }

@@ -14,5 +14,7 @@ namespace ErpEntityLibrary
         public int? FisId { get; set; }
         public int KaynakBelgeTuru { get; set; }
         public int KaynakBelgeReferans { get; set; }
+        public decimal? Borc { get; set; }
+        public decimal? Alacak { get; set; }
     }
 }

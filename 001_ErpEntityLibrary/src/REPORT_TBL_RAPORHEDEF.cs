@@ -9,10 +9,10 @@ namespace ErpEntityLibrary
         public int ID { get; set; }
         public string SIRKETNO { get; set; }
         public string EkleyenKullaniciAdiSoyadi { get; set; }
-        public int EkleyenKullaniciId { get; set; }
+        public int? EkleyenKullaniciId { get; set; }
         public DateTime EklemeZamani { get; set; }
         public string DuzeltenKullaniciAdiSoyadi { get; set; }
-        public int DuzeltenKullaniciId { get; set; }
+        public int? DuzeltenKullaniciId { get; set; }
         public DateTime DuzeltmeZamani { get; set; }
         public string ADI { get; set; }
         public string URUN_GRUP { get; set; }

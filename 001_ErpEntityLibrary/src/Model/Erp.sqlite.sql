@@ -285,7 +285,7 @@ CREATE TABLE IF NOT EXISTS "CariHareketleri" (
 );
 CREATE TABLE IF NOT EXISTS "DovizKurlari" (
   "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
-  "DovizTuru" SMALLINT,
+  "DovizTuru" INT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
   "Tarih" DATETIME NOT NULL,
   "SatisKuru" DECIMAL(18,6),
@@ -1191,7 +1191,9 @@ CREATE TABLE IF NOT EXISTS "MuhasebeFisDetaylari" (
   "GizliBelge" BIT,
   "FisId" INT,
   "KaynakBelgeTuru" INT NOT NULL,
-  "KaynakBelgeReferans" INT NOT NULL
+  "KaynakBelgeReferans" INT NOT NULL,
+  "Borc" DECIMAL(18,6),
+  "Alacak" DECIMAL(18,6)
 );
 CREATE TABLE IF NOT EXISTS "MuhasebeFisleri" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -1465,9 +1467,9 @@ CREATE TABLE IF NOT EXISTS "Belgeler" (
   "DovizGenelToplam" DECIMAL(18,6),
   "PlasiyerId" INT,
   "GenelToplam" DECIMAL(18,6),
-  "Net" DECIMAL(18,6) NOT NULL,
-  "Brut" DECIMAL(18,6) NOT NULL,
-  "Kdv" DECIMAL(18,6) NOT NULL,
+  "Net" DECIMAL(18,6),
+  "Brut" DECIMAL(18,6),
+  "Kdv" DECIMAL(18,6),
   "GizliBelge" BIT,
   "PesinKasaId" INT NOT NULL,
   "KasaHareketId" INT NOT NULL,
@@ -1610,10 +1612,10 @@ CREATE TABLE IF NOT EXISTS "REPORT_TBL_RAPORHEDEF" (
   "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
   "SIRKETNO" NVARCHAR COLLATE NOCASE,
   "EkleyenKullaniciAdiSoyadi" NVARCHAR COLLATE NOCASE,
-  "EkleyenKullaniciId" INT NOT NULL,
+  "EkleyenKullaniciId" INT,
   "EklemeZamani" DATETIME NOT NULL,
   "DuzeltenKullaniciAdiSoyadi" NVARCHAR COLLATE NOCASE,
-  "DuzeltenKullaniciId" INT NOT NULL,
+  "DuzeltenKullaniciId" INT,
   "DuzeltmeZamani" DATETIME NOT NULL,
   "ADI" NVARCHAR COLLATE NOCASE,
   "URUN_GRUP" NVARCHAR COLLATE NOCASE,
@@ -1810,7 +1812,8 @@ CREATE TABLE IF NOT EXISTS "DekontHareketleri" (
   "Tarih" DATETIME,
   "GizliBelge" BIT,
   "DekontId" INT NOT NULL,
-  "Turu" SMALLINT
+  "Turu" SMALLINT,
+  "TryTutar" DECIMAL(18,6)
 );
 CREATE TABLE IF NOT EXISTS "HksUrunCinsleri" (
   "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -1932,11 +1935,14 @@ CREATE TABLE IF NOT EXISTS "ButceTanimlari" (
   "Turu" INT NOT NULL
 );
 CREATE TABLE IF NOT EXISTS "ButceSerbestHareket" (
-  "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
+  "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
   "ButceId" INT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
   "Tutar" DECIMAL(18,6),
-  "Turu" SMALLINT
+  "Turu" SMALLINT,
+  "Tarih" DATETIME,
+  "No" NVARCHAR COLLATE NOCASE,
+  "Aciklama" NVARCHAR COLLATE NOCASE
 );
 CREATE TABLE IF NOT EXISTS "UrunAgacIsemirleri" (
   "Id" NVARCHAR NOT NULL COLLATE NOCASE,
@@ -2205,7 +2211,7 @@ CREATE TABLE IF NOT EXISTS "ButceOdemeTahsilatTahminleri" (
   "Aciklama" NVARCHAR COLLATE NOCASE,
   "ButceBaglanti" SMALLINT,
   "Onaylayan" NVARCHAR COLLATE NOCASE,
-  "OnayTarihi" DATETIME NOT NULL
+  "OnayTarihi" DATETIME
 );
 CREATE TABLE IF NOT EXISTS "MalzemeOzellikOpsiyonSetDetayi" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,

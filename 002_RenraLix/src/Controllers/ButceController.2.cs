@@ -4,6 +4,7 @@ using RenraLix.Models.Butce;
 using RenraLix.Models.Common;
 using RenraLix.Utilities;
 using Serilog;
+using Log = Serilog.Log;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;

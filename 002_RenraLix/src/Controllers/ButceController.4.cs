@@ -1,6 +1,3 @@
-using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid.Views.Grid;
-using DevExpress.XtraPrinting;
 using ErpEntityLibrary;
 using RenraLix.Helpers;
 using RenraLix.Models.Butce;
@@ -10,9 +7,8 @@ using System.Data;
 using System.Linq;
 using System.Web.Http;
 using System.Web.Http.Results;
-using DevExpress.Data.Mask;
 using Serilog;
-using DevExpress.Utils;
+using Log = Serilog.Log;
 using DevExpress.XtraReports.UI;
 namespace RenraLix.Controllers
 {
@@ -42,7 +38,7 @@ namespace RenraLix.Controllers
                 try
                 {
                     Erp_EntitiyEntities erp = auth.Erp;
-                    int sirketKodu = auth.SirketKodu;
+                    string sirketKodu = auth.SirketKodu;
 
                     // The budget lookup is restricted to the caller's company, so an id belonging
                     // to another company gets the same "not found" response.

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Http;
 using System.Web.UI.WebControls;
-using static RenraLix.Models.Butce.ButceOlusturRequest;
 
 
 namespace RenraLix.Controllers

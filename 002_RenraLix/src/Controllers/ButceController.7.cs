@@ -1,5 +1,4 @@
 using RenraLix.Models.Butce;
-using RenraLix.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

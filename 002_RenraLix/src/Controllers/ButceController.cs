@@ -2,6 +2,7 @@ using ErpEntityLibrary;
 using RenraLix.Helpers;
 using RenraLix.Models.Butce;
 using Serilog;
+using Log = Serilog.Log;
 using System;
 using System.Collections.Generic;
 using System.Data;

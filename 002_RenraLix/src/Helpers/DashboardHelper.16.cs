@@ -2,8 +2,6 @@ using ErpEntityLibrary;
 using Newtonsoft.Json;
 using RenraLix.Models;
 using RenraLix.Models.Dashboard;
-using RenraLix.Models.Raporlar;
-using RenraLix.Services;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;

@@ -2,19 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using RenraLix.Models.Banks;
-using RenraLix.Models.Cashes;
-using RenraLix.Models.Debit;
-using RenraLix.Models.Checks;
 using System.Data.SqlClient;
 using System.Data.Entity;
 using System.Runtime.Remoting.Contexts;
-using static RenraLix.Models.ApplicationBaseResponse;
 using System.Data.Entity.Infrastructure.Design;
 using System.Data.Entity.ModelConfiguration.Conventions;
 using RenraLix.Models;
 using RenraLix.Models.Dashboard;
-using DevExpress.DataProcessing.InMemoryDataProcessor;
 using System.Data.Entity.Validation;
 using ErpEntityLibrary;
 using RenraLix.Controllers;
@@ -186,6 +180,49 @@ namespace RenraLix.Helpers
         {
             public decimal BakiyeTry { get; set; }
             public decimal BakiyeDoviz { get; set; }
+        }
+
+        /// <summary>Currency codes of the totals (Dovizturleri.DovizTuru).</summary>
+        private enum GenelDovizTuru
+        {
+            TL = 1,
+            USD = 2,
+            EUR = 3
+        }
+
+        /// <summary>
+        /// The company's document lines dated in [baslangic, bitis] with a non-zero GirisCikisKodu,
+        /// with the item's category and type and the document's account. Null codes and rates count
+        /// as 1 for the currency, 0 for the type and the amounts.
+        /// </summary>
+        private static List<DonemDetaySatir> DonemDetaySatirlariGetir(Erp_EntitiyEntities erp, string sirketKodu, DateTime baslangic, DateTime bitis)
+        {
+            return (from d in erp.BelgeDetaylari
+                    where d.SirketKodu == sirketKodu && d.GirisCikisKodu != 0 && d.Tarih >= baslangic && d.Tarih <= bitis
+                    join m in erp.Malzemeler on d.MalzemeId equals (int?)m.MalzemeId into malzemeler
+                    from m in malzemeler.DefaultIfEmpty()
+                    join b in erp.Belgeler on d.BelgeId equals (int?)b.BelgeId into belgeler
+                    from b in belgeler.DefaultIfEmpty()
+                    select new { d, m.Kategorikodu, MalzemeTuru = (int?)m.Turu, b.CariId })
+                .ToList()
+                .Select(x => new DonemDetaySatir
+                {
+                    Turu = x.d.Turu ?? 0,
+                    Yil = x.d.Tarih.Value.Year,
+                    Ay = x.d.Tarih.Value.Month,
+                    Net = x.d.Net ?? 0m,
+                    Kdv = x.d.Kdv ?? 0m,
+                    GenelTutar = x.d.GenelTutar ?? 0m,
+                    GirisCikisKodu = x.d.GirisCikisKodu ?? 0,
+                    Kategorikodu = x.Kategorikodu,
+                    MalzemeTuru = x.MalzemeTuru,
+                    DovizTuru = x.d.DovizTuru ?? 1,
+                    DovizKuru = x.d.DovizKuru ?? 1m,
+                    PlasiyerId = x.d.PlasiyerId,
+                    CariId = x.CariId,
+                    MalzemeId = x.d.MalzemeId
+                })
+                .ToList();
         }
 
         private sealed class DonemDetaySatir

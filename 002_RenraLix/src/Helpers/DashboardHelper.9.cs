@@ -50,7 +50,47 @@ namespace RenraLix.Helpers
 
             // There is one row per entry of turler, so a duplicated type gives duplicate rows.
             return turler
-                .Select(tur => new BelgeTuruToplamViewModel { BelgeTuru = tur })
+                .Select(tur =>
+                {
+                    decimal net = default(decimal);
+                    decimal kdv = default(decimal);
+                    decimal genel = default(decimal);
+                    DashboardDovizKirilimViewModel kirilim = new DashboardDovizKirilimViewModel();
+                    bool satisYonlu = DashboardHelper.SatisYonluBelgeMi(tur);
+                    // A type with no rows still yields a result with zero totals and an empty
+                    // breakdown.
+                    if (hamByTur.ContainsKey(tur))
+                    {
+                        foreach (var item in hamByTur[tur])
+                        {
+                            // Sales-direction documents have their stored multipliers negated, so net,
+                            // tax and gross share one sign convention across document types.
+                            decimal netTutar = (satisYonlu ? (item.NetCarpan * decimal.MinusOne) : item.NetCarpan);
+                            decimal kdvTutar = (satisYonlu ? (item.KdvCarpan * decimal.MinusOne) : item.KdvCarpan);
+                            decimal genelTutar = (satisYonlu ? (item.GenelCarpan * decimal.MinusOne) : item.GenelCarpan);
+                            net += netTutar;
+                            kdv += kdvTutar;
+                            genel += genelTutar;
+                            // A zero or negative average rate falls back to 1, so the currency amount
+                            // is computed as if no conversion applied.
+                            decimal kur = ((item.OrtKur > decimal.Zero) ? item.OrtKur : decimal.One);
+                            // The currency breakdown is built from the signed net amount only; tax and
+                            // gross are not split by currency.
+                            DashboardHelper.BelgeDovizKirilimEkle(kirilim, item.DovizTuru, DashboardHelper.DovizTutarHesapla(netTutar, item.DovizTuru, kur), netTutar);
+                        }
+                    }
+                    string belgeTuruAdi = DashboardHelper.BelgeTuruAdiGetir(tur);
+                    return new BelgeTuruToplamViewModel
+                    {
+                        BelgeTuru = tur,
+                        BelgeTuruAdi = belgeTuruAdi,
+                        BelgeTuruText = tur + "-" + belgeTuruAdi,
+                        Net = Math.Abs(net),
+                        Kdv = Math.Abs(kdv),
+                        Genel = Math.Abs(genel),
+                        Tutarlar = kirilim
+                    };
+                })
                 .OrderBy(x => x.BelgeTuru)
                 .ToList();
         }

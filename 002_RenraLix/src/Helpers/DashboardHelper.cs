@@ -5,23 +5,8 @@ using RenraLix.Models.Dashboard;
 
 namespace RenraLix.Helpers
 {
-    public static class DashboardHelper
+    public static partial class DashboardHelper
     {
-        /// <summary>
-        /// Index 0 is blank so month numbers index directly.
-        /// </summary>
-        private static readonly string[] TurkceAyAdlari =
-        {
-            "", "Ocak", "Şubat", "Mart", "Nisan", "Mayıs", "Haziran",
-            "Temmuz", "Ağustos", "Eylül", "Ekim", "Kasım", "Aralık"
-        };
-
-        private static readonly string[] TurkceAyAdlariKisa =
-        {
-            "", "Oca", "Şub", "Mar", "Nis", "May", "Haz",
-            "Tem", "Ağu", "Eyl", "Eki", "Kas", "Ara"
-        };
-
         private static string TurkceAyAdiGetir(int yil, int ay, bool kisa = false)
         {
             // Indexes 1 to 12 use the tables; any other month reaches the DateTime constructor,
