@@ -16,7 +16,7 @@ namespace ErpEntityLibrary
         public decimal? Fiyat { get; set; }
         public decimal? Genel { get; set; }
         public decimal? Net { get; set; }
-        public decimal IndirimOran { get; set; }
+        public decimal? IndirimOran { get; set; }
         public decimal? IndirimTutar { get; set; }
         public string IndirimAciklama { get; set; }
         public decimal? KdvTutar { get; set; }
@@ -33,7 +33,7 @@ namespace ErpEntityLibrary
         public decimal? IadeMiktari { get; set; }
         public string IadeNotu { get; set; }
         public string IkramIadeEdenKullaniciAdi { get; set; }
-        public int IkramIadeEdenKullaniciId { get; set; }
+        public int? IkramIadeEdenKullaniciId { get; set; }
         public string MutfakYazdiran { get; set; }
         public string AdisyonYazdiran { get; set; }
         public string IkramNotu { get; set; }

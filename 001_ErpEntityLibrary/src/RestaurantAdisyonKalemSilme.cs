@@ -11,7 +11,7 @@ namespace ErpEntityLibrary
         public int? AdisyonId { get; set; }
         public int? MalzemeId { get; set; }
         public decimal? SilinenMiktar { get; set; }
-        public int SilenKullanici { get; set; }
+        public int? SilenKullanici { get; set; }
         public string SilenKullaniciAdi { get; set; }
         public decimal? SilinenFiyat { get; set; }
         public bool AdisyonYazilmis { get; set; }

@@ -10,9 +10,8 @@ namespace ErpEntityLibrary
         public bool? Kapatildi { get; set; }
         public bool? MasaAdisyonPcdeAcik { get; set; }
         public int? MasaId { get; set; }
-        public string RestaurantAdisyonDetay { get; set; }
         public string AdisyonAcanKullaniciAdi { get; set; }
-        public int AdisyonAcanKullaniciId { get; set; }
+        public int? AdisyonAcanKullaniciId { get; set; }
         public DateTime? AcilisZaman { get; set; }
         public int? KisiSayisi { get; set; }
         public DateTime? KapanisZaman { get; set; }
@@ -30,5 +29,13 @@ namespace ErpEntityLibrary
         public string Indirim { get; set; }
         public string AdisyonKapatanKullaniciAdi { get; set; }
         public int AdisyonKapatanKullaniciIId { get; set; }
+        public decimal? OdemeTutari { get; set; }
+        public int? KapanisOdemeTipi { get; set; }
+        public decimal? OdemeTutariDiger { get; set; }
+        public decimal? OdemeTutariNakit { get; set; }
+        public decimal? OdemeTutariKart { get; set; }
+        public string EAdsiyonNo { get; set; }
+        public string OkcSeriNo { get; set; }
+        public int? RestOdemeTipId { get; set; }
     }
 }

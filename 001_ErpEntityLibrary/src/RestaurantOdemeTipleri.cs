@@ -7,5 +7,9 @@ namespace ErpEntityLibrary
     {
         [Key]
         public int Id { get; set; }
+        public string Aciklama { get; set; }
+        public string PosKodu { get; set; }
+        public string VirmanCariKodu { get; set; }
+        public string OkcSeriNo { get; set; }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for DevExpress XtraReports, a report renderer that is not served. It keeps the layout
 // bytes it is loaded from without interpreting them, and exports the bound data (the DataMember
 // table, or every table of the DataSource) as a real PDF through PDFsharp. Bands, controls, subreports
-// and calculated fields are the empty shells the callers walk, as no layout is read.
+// and calculated fields (and cross tabs) are the empty shells the callers walk, as no layout is read.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -168,7 +168,11 @@ namespace DevExpress.XtraReports.UI
     {
         public string Name { get; set; }
         public bool Visible { get; set; } = true;
-        public List<XRControl> Controls { get; } = new List<XRControl>();
+        public XRControlCollection Controls { get; } = new XRControlCollection();
+    }
+
+    public class XRControlCollection : List<XRControl>
+    {
     }
 
     public class Band : XRControl
@@ -179,5 +183,18 @@ namespace DevExpress.XtraReports.UI
     {
         public string ReportSourceUrl { get; set; }
         public XtraReport ReportSource { get; set; }
+    }
+}
+
+namespace DevExpress.XtraReports.UI.CrossTab
+{
+    public class XRCrossTab : XRControl
+    {
+        public List<CrossTabDataField> DataFields { get; } = new List<CrossTabDataField>();
+    }
+
+    public class CrossTabDataField
+    {
+        public string FieldName { get; set; }
     }
 }

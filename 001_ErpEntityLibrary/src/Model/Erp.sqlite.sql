@@ -2039,7 +2039,7 @@ CREATE TABLE IF NOT EXISTS "RestaurantAdisyonDetay" (
   "Fiyat" DECIMAL(18,6),
   "Genel" DECIMAL(18,6),
   "Net" DECIMAL(18,6),
-  "IndirimOran" DECIMAL(18,6) NOT NULL,
+  "IndirimOran" DECIMAL(18,6),
   "IndirimTutar" DECIMAL(18,6),
   "IndirimAciklama" NVARCHAR COLLATE NOCASE,
   "KdvTutar" DECIMAL(18,6),
@@ -2056,7 +2056,7 @@ CREATE TABLE IF NOT EXISTS "RestaurantAdisyonDetay" (
   "IadeMiktari" DECIMAL(18,6),
   "IadeNotu" NVARCHAR COLLATE NOCASE,
   "IkramIadeEdenKullaniciAdi" NVARCHAR COLLATE NOCASE,
-  "IkramIadeEdenKullaniciId" INT NOT NULL,
+  "IkramIadeEdenKullaniciId" INT,
   "MutfakYazdiran" NVARCHAR COLLATE NOCASE,
   "AdisyonYazdiran" NVARCHAR COLLATE NOCASE,
   "IkramNotu" NVARCHAR COLLATE NOCASE
@@ -2066,9 +2066,8 @@ CREATE TABLE IF NOT EXISTS "RestaurantAdisyonlar" (
   "Kapatildi" BIT,
   "MasaAdisyonPcdeAcik" BIT,
   "MasaId" INT,
-  "RestaurantAdisyonDetay" NVARCHAR COLLATE NOCASE,
   "AdisyonAcanKullaniciAdi" NVARCHAR COLLATE NOCASE,
-  "AdisyonAcanKullaniciId" INT NOT NULL,
+  "AdisyonAcanKullaniciId" INT,
   "AcilisZaman" DATETIME,
   "KisiSayisi" INT,
   "KapanisZaman" DATETIME,
@@ -2085,7 +2084,15 @@ CREATE TABLE IF NOT EXISTS "RestaurantAdisyonlar" (
   "MasaDegisimLogu" NVARCHAR COLLATE NOCASE,
   "Indirim" NVARCHAR COLLATE NOCASE,
   "AdisyonKapatanKullaniciAdi" NVARCHAR COLLATE NOCASE,
-  "AdisyonKapatanKullaniciIId" INT NOT NULL
+  "AdisyonKapatanKullaniciIId" INT NOT NULL,
+  "OdemeTutari" DECIMAL(18,6),
+  "KapanisOdemeTipi" INT,
+  "OdemeTutariDiger" DECIMAL(18,6),
+  "OdemeTutariNakit" DECIMAL(18,6),
+  "OdemeTutariKart" DECIMAL(18,6),
+  "EAdsiyonNo" NVARCHAR COLLATE NOCASE,
+  "OkcSeriNo" NVARCHAR COLLATE NOCASE,
+  "RestOdemeTipId" INT
 );
 CREATE TABLE IF NOT EXISTS "RestaurantMasalar" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -2134,7 +2141,7 @@ CREATE TABLE IF NOT EXISTS "RestaurantAdisyonKalemSilme" (
   "AdisyonId" INT,
   "MalzemeId" INT,
   "SilinenMiktar" DECIMAL(18,6),
-  "SilenKullanici" INT NOT NULL,
+  "SilenKullanici" INT,
   "SilenKullaniciAdi" NVARCHAR COLLATE NOCASE,
   "SilinenFiyat" DECIMAL(18,6),
   "AdisyonYazilmis" BIT NOT NULL,
@@ -2173,7 +2180,11 @@ CREATE TABLE IF NOT EXISTS "RestaurantPaketMusterileri" (
   "VergiTcno" NVARCHAR COLLATE NOCASE
 );
 CREATE TABLE IF NOT EXISTS "RestaurantOdemeTipleri" (
-  "Id" INTEGER PRIMARY KEY AUTOINCREMENT
+  "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
+  "Aciklama" NVARCHAR COLLATE NOCASE,
+  "PosKodu" NVARCHAR COLLATE NOCASE,
+  "VirmanCariKodu" NVARCHAR COLLATE NOCASE,
+  "OkcSeriNo" NVARCHAR COLLATE NOCASE
 );
 CREATE TABLE IF NOT EXISTS "InsaatImalatlari" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,

@@ -6,6 +6,7 @@ using ErpEntityLibrary;
 using Kutuphanem;
 using Newtonsoft.Json.Linq;
 using Serilog;
+using Log = Serilog.Log;
 using RenraLix.Helpers;
 using RenraLix.Models.Erp;
 using RenraLix.Models.Restaurant;

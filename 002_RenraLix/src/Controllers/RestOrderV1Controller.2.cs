@@ -33,7 +33,7 @@ namespace RenraLix.Controllers
                 // Each line carries its bill's printed state, print time and guest count, so lines
                 // from different open bills on the same table can differ in these.
                 var list = (from adisyon in erp.RestaurantAdisyonlar
-                            from detay in adisyon.RestaurantAdisyonDetay
+                            from detay in erp.RestaurantAdisyonDetay
                             where adisyon.MasaId == id
                                 && adisyon.Kapatildi != true
                                 && detay.AdisyonId == adisyon.Id

@@ -1,6 +1,7 @@
 using ErpEntityLibrary;
 using RenraLix.Utilities;
 using Serilog;
+using Log = Serilog.Log;
 using System;
 using System.Linq;
 using RenraLix.Helpers;
@@ -8,7 +9,7 @@ using System.Web.Http;
 
 namespace RenraLix.Controllers
 {
-    public class RestOrderV1Controller : ApiController
+    public partial class RestOrderV1Controller : ApiController
     {
 
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Web.Http;
 using Serilog;
+using Log = Serilog.Log;
 using ErpEntityLibrary;
 using RenraLix.Helpers;
 using RenraLix.Utilities;

@@ -2,6 +2,7 @@ using ErpEntityLibrary;
 using RenraLix.Helpers;
 using RenraLix.Models.Restaurant;
 using Serilog;
+using Log = Serilog.Log;
 using System;
 using System.Linq;
 using System.Net;

@@ -2,6 +2,7 @@ using ErpEntityLibrary;
 using RenraLix.Helpers;
 using RenraLix.Utilities;
 using Serilog;
+using Log = Serilog.Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -91,7 +91,7 @@ namespace RenraLix.Controllers
                                     EkleyenKullaniciAdi = authResult.User?.AdiSoyadi ?? "Mobil",
 
                                     MutfakYazildi = false,
-                                    Secenek = ""
+                                    Secenek = tempUrun.OzellikAciklama4
                                 };
 
                                 erp.RestaurantAdisyonDetay.Add(kalicUrun);

@@ -2,6 +2,7 @@ using ErpEntityLibrary;
 using RenraLix.Helpers;
 using RenraLix.Utilities;
 using Serilog;
+using Log = Serilog.Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +10,7 @@ using System.Web.Http;
 
 namespace RenraLix.Controllers
 {
-    public class RestTablesV1Controller : ApiController
+    public partial class RestTablesV1Controller : ApiController
     {
         // Filtreleme yapılmayacak
         public IHttpActionResult Get()

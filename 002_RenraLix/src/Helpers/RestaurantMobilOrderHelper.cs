@@ -83,7 +83,7 @@ namespace RenraLix.Helpers
                     EkleyenKullanici = user?.ID ?? 1,
                     EkleyenKullaniciAdi = user?.AdiSoyadi ?? "Mobil",
                     MutfakYazildi = false,
-                    Secenek = ""
+                    Secenek = temp.OzellikAciklama4
                 };
                 erp.RestaurantAdisyonDetay.Add(detay);
                 // Moving and deleting are saved together in one SaveChanges, so an item is never

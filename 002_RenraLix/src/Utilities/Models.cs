@@ -23,29 +23,6 @@ namespace RenraLix.Utilities
         public int ExtraFiyatAlimDovizTuru { get; set; }
     }
 
-    public class RestaurantKitchenLines
-    {
-        /// <summary>
-        /// Null until set; callers must handle a missing list as well as an empty one.
-        /// </summary>
-        public List<int> DetayIdler { get; set; }
-    }
-
-    public class RestaurantChangeGarson
-    {
-        public int AdisyonId { get; set; }
-        public int KullaniciId { get; set; }
-    }
-
-    public class RestaurantTransferLines
-    {
-        public List<int> DetayIdler { get; set; }
-        public int HedefMasaId { get; set; }
-    }
-
-
-
-
     /// <summary>
     /// Header of a quote or order. Tarih, Vade and OnayZamani are strings, so their format comes
     /// from whoever fills them, not from a DateTime.
