@@ -12,10 +12,11 @@ namespace RenraLix.Tests
         private RestaurantMasalar masa;
         private Malzeme kofte;
         private string token;
+        private Kullanicilar kullanici;
 
         private void SeedRestaurant()
         {
-            SeedAdmin();
+            kullanici = SeedAdmin();
             masa = new RestaurantMasalar { Adi = "Masa 1", GrupKodu = "Salon", No = "1" };
             kofte = new Malzeme { SirketKodu = Sirket, Kodu = "Y1", Adi = "Köfte", Kdv = 10m, FiyatS1 = 200m };
             Seed(masa, kofte);
@@ -46,5 +47,109 @@ namespace RenraLix.Tests
             Assert.Equal(440m, (decimal)hesap["Genel"]);
             Assert.Equal("Masa 1", (string)Json(Get("api/RestTablesV1/GetStatus?Status=1", token)).Single()["Adi"]);
         }
-    }
+    
+        private RestaurantAdisyonDetay AcikHesap(bool mutfakta = false)
+        {
+            var adisyon = new RestaurantAdisyonlar { MasaId = masa.Id, Kapatildi = false, AcilisZaman = DateTime.Now, KisiSayisi = 2 };
+            Seed(adisyon);
+            var satir = new RestaurantAdisyonDetay { AdisyonId = adisyon.Id, MalzemeId = kofte.MalzemeId, Miktar = 2m, Fiyat = 200m, Net = 400m, Genel = 440m, KdvOran = 10m, MutfakYazildi = mutfakta, EklemeZamani = DateTime.Now };
+            Seed(satir);
+            return satir;
+        }
+
+        private static void Tamam(HttpResponseMessage cevap) => Assert.True(cevap.IsSuccessStatusCode, cevap.RequestMessage.RequestUri + " " + cevap.Content.ReadAsStringAsync().Result);
+
+        private HttpResponseMessage Satir(string islem, string sorgu) => Post("RestOrderV1/" + islem + "?" + sorgu, new { }, token);
+
+        [Fact]
+        public void Bill_lines_take_notes_comps_returns_discounts_and_prices()
+        {
+            SeedRestaurant();
+            var satir = AcikHesap();
+            var ekle = Post("api/RestOrderV1/Post", new { MasaId = masa.Id, MalzemeId = kofte.MalzemeId, Miktar = 1m }, token);
+            Assert.True(ekle.IsSuccessStatusCode, ekle.Content.ReadAsStringAsync().Result);
+            Tamam(Post("api/RestOrderV1/PostDetails", new { Id = satir.Id, MasaId = masa.Id, OzellikAciklama = "Az pişmiş" }, token));
+            Tamam(Satir("PostLineAciklama", "detayId=" + satir.Id + "&aciklama=Soğansız"));
+            Tamam(Satir("PostLineKurs", "detayId=" + satir.Id + "&kurs=2"));
+            Tamam(Satir("PostLineFiyat", "detayId=" + satir.Id + "&yeniFiyat=150"));
+            Tamam(Satir("PostLineDiscount", "detayId=" + satir.Id + "&indirimTutar=30"));
+            Tamam(Satir("PostLineIkram", "detayId=" + satir.Id + "&ikramNotu=Müdür"));
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                var d = erp.RestaurantAdisyonDetay.Find(satir.Id);
+                Assert.Equal(new object[] { true, "Müdür" }, new object[] { d.IkramEdildi, d.IkramNotu });
+                Assert.Contains("KURS:2", d.OzellikAciklama2);
+            }
+            Tamam(Satir("PostLineIkramKaldir", "detayId=" + satir.Id));
+            int kalan;
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                Assert.DoesNotContain(erp.RestaurantAdisyonDetay, d => d.IkramEdildi == true);
+                kalan = erp.RestaurantAdisyonDetay.First().Id;
+            }
+            Tamam(Satir("PostAdisyonIndirim", "adisyonId=" + satir.AdisyonId + "&indirimTutar=20"));
+            Tamam(Satir("PostLineIade", "detayId=" + kalan + "&iadeNotu=Soğuk"));
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Contains(erp.RestaurantAdisyonDetay, d => d.IadeEdildi == true);
+
+            var ayran = new Malzeme { SirketKodu = Sirket, Kodu = "Y2", Adi = "Ayran", Kdv = 10m, FiyatS1 = 30m };
+            Seed(ayran);
+            Tamam(Post("api/RestOrderV1/Post", new { MasaId = masa.Id, MalzemeId = ayran.MalzemeId, Miktar = 1m }, token));
+            int ayranSatiri;
+            using (var erp = new Erp_EntitiyEntities())
+                ayranSatiri = erp.RestaurantAdisyonDetay.Single(d => d.MalzemeId == ayran.MalzemeId).Id;
+            Tamam(Send(HttpMethod.Delete, "api/RestOrderV1/Delete/" + ayranSatiri, null, token));
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.DoesNotContain(erp.RestaurantAdisyonDetay, d => d.MalzemeId == ayran.MalzemeId);
+        }
+    
+        [Fact]
+        public void Printing_queues_bill_kitchen_cancel_and_change_slips()
+        {
+            SeedRestaurant();
+            Seed(new RestaurantParametreleri { AdisyonYazicisi = "Kasa" });
+            var satir = AcikHesap(mutfakta: true);
+            Tamam(Send(HttpMethod.Delete, "api/RestOrderV1/DeletePrint/" + masa.Id, null, token));
+            Tamam(Post("RestOrderV1/PostPrintIptal", new { DetayId = satir.Id, MasaId = masa.Id, AzaltilanMiktar = 1m, Aciklama = "Vazgeçti" }, token));
+            Tamam(Post("RestOrderV1/PostPrintRevize", new { DetayId = satir.Id, MasaId = masa.Id, ArtirilanMiktar = 1m }, token));
+            var yeni = new RestaurantAdisyonDetay { AdisyonId = satir.AdisyonId, MalzemeId = kofte.MalzemeId, Miktar = 1m, Fiyat = 200m, Genel = 220m, MutfakYazildi = false, EklemeZamani = DateTime.Now };
+            Seed(yeni);
+            Tamam(Post("RestOrderV1/PostKitchenLines", new { DetayIdler = new[] { yeni.Id } }, token));
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                Assert.Equal(new[] { 1, 2, 3, 4 }, erp.RestaurantYazdirmalari.Select(y => y.YazdirilacakBelgeTuru).Distinct().OrderBy(t => t).ToArray());
+                Assert.Equal(true, erp.RestaurantAdisyonlar.Single().AdisyonYazildi);
+                Assert.Equal(true, erp.RestaurantAdisyonDetay.Find(yeni.Id).MutfakYazildi);
+                Assert.Equal(1, erp.RestaurantAdisyonKalemSilme.Count());
+            }
+        }
+
+        [Fact]
+        public void Bills_move_between_tables_and_are_administered()
+        {
+            SeedRestaurant();
+            var bahce = new RestaurantMasalar { Adi = "Bahçe 1", GrupKodu = "Bahçe", No = "2" };
+            Seed(bahce);
+            var satir = AcikHesap();
+            int adisyonId = satir.AdisyonId.Value;
+            Tamam(Post("RestOrderV1/PostKisiSayisi?adisyonId=" + adisyonId + "&kisiSayisi=4", new { }, token));
+            Tamam(Post("RestOrderV1/PostAdisyonNot?adisyonId=" + adisyonId + "&not=Doğum günü", new { }, token));
+            Tamam(Get("RestOrderV1/GetKullanicilar", token));
+            Tamam(Post("RestOrderV1/PostChangeGarson", new { AdisyonId = adisyonId, KullaniciId = kullanici.ID }, token));
+            Tamam(Post("RestOrderV1/PostTransferLines", new { HedefMasaId = bahce.Id, DetayIdler = new[] { satir.Id } }, token));
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                var hedef = erp.RestaurantAdisyonlar.Single(a => a.MasaId == bahce.Id);
+                Assert.Equal(hedef.Id, erp.RestaurantAdisyonDetay.Find(satir.Id).AdisyonId);
+                var kaynak = erp.RestaurantAdisyonlar.Find(adisyonId);
+                Assert.Equal(new object[] { 4, "Doğum günü" }, new object[] { kaynak.KisiSayisi, kaynak.Aciklama });
+            }
+            Tamam(Send(HttpMethod.Delete, "RestOrderV1/DeleteEmptyAdisyon/" + adisyonId, null, token));
+            Tamam(Post("RestOrderV1/PostNewAdisyon?masaId=" + masa.Id, new { }, token));
+            Assert.Single(Json(Get("RestOrderV1/GetOpenAdisyonlar?masaId=" + masa.Id, token)));
+            Tamam(Post("api/RestOrderV1/PostReplaceMasa", new { Id = bahce.Id, YeniId = masa.Id }, token));
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Equal(masa.Id, erp.RestaurantAdisyonlar.Find(erp.RestaurantAdisyonDetay.Find(satir.Id).AdisyonId).MasaId);
+        }
+}
 }
