@@ -24,5 +24,11 @@ namespace ErpEntityLibrary
         public string No { get; set; }
         public string Aciklama { get; set; }
         public DateTime DuzenlemeTarihi { get; set; }
+        public int? VaryantTablosuId { get; set; }
+        public string CariOzelKod1 { get; set; }
+        public string CariOzelKod2 { get; set; }
+        public string CariOzelKod3 { get; set; }
+        public string CariOzelKod4 { get; set; }
+        public string CariOzelKod5 { get; set; }
     }
 }

@@ -50,7 +50,7 @@ namespace RenraLix.Tests
     
         private RestaurantAdisyonDetay AcikHesap(bool mutfakta = false)
         {
-            var adisyon = new RestaurantAdisyonlar { MasaId = masa.Id, Kapatildi = false, AcilisZaman = DateTime.Now, KisiSayisi = 2 };
+            var adisyon = new RestaurantAdisyonlar { MasaId = masa.Id, Kapatildi = false, AcilisZaman = DateTime.Now, KisiSayisi = 2, AdisyonAcanKullaniciId = kullanici.ID };
             Seed(adisyon);
             var satir = new RestaurantAdisyonDetay { AdisyonId = adisyon.Id, MalzemeId = kofte.MalzemeId, Miktar = 2m, Fiyat = 200m, Net = 400m, Genel = 440m, KdvOran = 10m, MutfakYazildi = mutfakta, EklemeZamani = DateTime.Now };
             Seed(satir);
@@ -150,6 +150,84 @@ namespace RenraLix.Tests
             Tamam(Post("api/RestOrderV1/PostReplaceMasa", new { Id = bahce.Id, YeniId = masa.Id }, token));
             using (var erp = new Erp_EntitiyEntities())
                 Assert.Equal(masa.Id, erp.RestaurantAdisyonlar.Find(erp.RestaurantAdisyonDetay.Find(satir.Id).AdisyonId).MasaId);
+        }
+
+        [Fact]
+        public void Tables_are_moved_merged_and_locked_for_the_mobile_app()
+        {
+            SeedRestaurant();
+            var bahce = new RestaurantMasalar { Adi = "Bahçe 1", GrupKodu = "Bahçe", No = "2" };
+            var teras = new RestaurantMasalar { Adi = "Teras 1", GrupKodu = "Teras", No = "3" };
+            Seed(bahce, teras);
+            var satir = AcikHesap();
+            Assert.Contains("aynı olamaz", Post("RestTablesV1/PostMasaTasi?kaynakMasaId=" + masa.Id + "&hedefMasaId=" + masa.Id, new { }, token).Content.ReadAsStringAsync().Result);
+            Tamam(Post("RestTablesV1/PostMasaTasi?kaynakMasaId=" + masa.Id + "&hedefMasaId=" + bahce.Id, new { }, token));
+            var ikinci = new RestaurantAdisyonlar { MasaId = teras.Id, Kapatildi = false, AcilisZaman = DateTime.Now, KisiSayisi = 1, AdisyonAcanKullaniciId = kullanici.ID };
+            Seed(ikinci);
+            Tamam(Post("RestTablesV1/PostMasaBirlestir?kaynakMasaId=" + teras.Id + "&hedefMasaId=" + bahce.Id, new { }, token));
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.All(erp.RestaurantAdisyonlar.Where(a => a.Kapatildi != true).ToList(), a => Assert.Equal(bahce.Id, a.MasaId));
+            Assert.Equal("Bahçe 1", (string)Json(Get("api/RestTablesV1/GetGarson?GarsonId=" + kullanici.ID, token)).Single(m => (int)m["Id"] == bahce.Id)["Adi"]);
+
+            Tamam(Post("api/RestTablesV1/PostLockMobile?masaId=" + bahce.Id, new { }, token));
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Contains(erp.RestaurantAdisyonlar, a => a.MasaId == bahce.Id && a.MasaAdisyonPcdeAcik == true);
+            Tamam(Post("api/RestTablesV1/PostUnlockMobile?masaId=" + bahce.Id, new { }, token));
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.DoesNotContain(erp.RestaurantAdisyonlar, a => a.MasaAdisyonPcdeAcik == true);
+            Tamam(Post("api/RestTablesV1/PostLockMobile?masaId=" + bahce.Id, new { }, token));
+            Tamam(Post("api/RestTablesV1/PostUnlockAllMobile", new { }, token));
+            Tamam(Post("RestTablesV1/PostUnlockStaleMobile?ttlDakika=45", new { }, token));
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.DoesNotContain(erp.RestaurantAdisyonlar, a => a.MasaAdisyonPcdeAcik == true);
+        }
+
+        [Fact]
+        public void The_day_end_pdfs_and_todays_analysis_sum_the_closed_bills()
+        {
+            SeedRestaurant();
+            var satir = AcikHesap();
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                var adisyon = erp.RestaurantAdisyonlar.Find(satir.AdisyonId);
+                adisyon.Kapatildi = true;
+                adisyon.KapanisZaman = DateTime.Now;
+                adisyon.OdemeTutari = 440m;
+                adisyon.OdemeTutariNakit = 440m;
+                adisyon.KapanisOdemeTipi = 1;
+                erp.SaveChanges();
+            }
+            Seed(new ReportsLayout { Modul = 45, Tur = 5, Adi = "Gün sonu", Report = new byte[] { 1 } }, new ReportsLayout { Modul = 46, Tur = 5, Adi = "Gün sonu özet", Report = new byte[] { 1 } });
+            string gun = "?baslangic=" + DateTime.Today.ToString("yyyy-MM-dd") + "&bitis=" + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+            foreach (var url in new[] { "api/RestOrderV1/GetGunSonuDetayPdf", "api/RestOrderV1/GetGunSonuOzetPdf", "api/RestTablesV1/GetGunSonuDetayPdf", "api/RestTablesV1/GetGunSonuOzetPdf" })
+            {
+                var pdf = Get(url + gun, token);
+                Tamam(pdf);
+                Assert.Contains("440", PdfText((string)Json(pdf)));
+            }
+            var analiz = Get("RestOrderV1/GetGunlukAnaliz", token);
+            Tamam(analiz);
+            Assert.Contains("Köfte", analiz.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void The_older_table_and_order_actions_still_answer()
+        {
+            SeedRestaurant();
+            Tamam(Post("api/RestLogin/Post", new { MasaId = masa.Id, MalzemeId = kofte.MalzemeId, Miktar = 1m }, token));
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Equal(kofte.MalzemeId, erp.RestaurantAdisyonDetay.Single().MalzemeId);
+            Assert.Equal("Masa 1", (string)Json(Get("api/RestLogin/GetStatus?Status=2", token)).Single()["Adi"]);
+            Tamam(Get("api/RestLogin/GetGarson?GarsonId=" + kullanici.ID, token));
+            Assert.Equal("Masa 1", (string)Json(Get("api/ServiceV1/GetStatus?Status=1", token)).Single()["Adi"]);
+            Assert.Equal("Salon", (string)Json(Get("api/ServiceV1/GetMasaGruplari", token)).Single()["GrupAdi"]);
+            Tamam(Post("api/RestOrderV1/PostTemp", new { MasaId = masa.Id, MalzemeId = kofte.MalzemeId, Miktar = 1m }, token));
+            int taslak;
+            using (var erp = new Erp_EntitiyEntities())
+                taslak = erp.RestaurantAdisyonTemp.Single().Id;
+            Tamam(Send(HttpMethod.Delete, "RestOrderV1/DeleteTemp/" + taslak, null, token));
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Empty(erp.RestaurantAdisyonTemp);
         }
 }
 }
