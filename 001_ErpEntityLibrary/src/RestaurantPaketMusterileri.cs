@@ -11,5 +11,6 @@ namespace ErpEntityLibrary
         public string Adres { get; set; }
         public string Tel { get; set; }
         public string VergiTcno { get; set; }
+        public bool? OnlineMusteri { get; set; }
     }
 }

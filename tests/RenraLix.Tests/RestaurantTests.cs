@@ -229,5 +229,23 @@ namespace RenraLix.Tests
             using (var erp = new Erp_EntitiyEntities())
                 Assert.Empty(erp.RestaurantAdisyonTemp);
         }
+
+        [Fact]
+        public void Takeaway_customers_are_kept_and_attached_to_a_bill()
+        {
+            SeedRestaurant();
+            var satir = AcikHesap();
+            Seed(new RestaurantPaketMusterileri { Adi = "Ayşe Yılmaz", Adres = "Çarşı Cad. 5", Tel = "555", OnlineMusteri = true });
+            var musteri = Json(Get("RestOrderV1/GetPaketMusteriler", token)).Single();
+            Assert.Equal(new object[] { "Ayşe Yılmaz", true }, new object[] { (string)musteri["Adi"], (bool)musteri["OnlineMusteri"] });
+            int musteriId = (int)musteri["Id"];
+            Tamam(Post("RestOrderV1/PostPaketMusteri?adisyonId=" + satir.AdisyonId + "&paketMusteriId=" + musteriId, new { }, token));
+            Assert.Contains("silinemez", Send(HttpMethod.Delete, "RestOrderV1/DeletePaketMusteriKart/" + musteriId, null, token).Content.ReadAsStringAsync().Result);
+            Tamam(Send(HttpMethod.Delete, "RestOrderV1/DeletePaketMusteri?adisyonId=" + satir.AdisyonId, null, token));
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Null(erp.RestaurantAdisyonlar.Single().PaketMusteriId);
+            Tamam(Send(HttpMethod.Delete, "RestOrderV1/DeletePaketMusteriKart/" + musteriId, null, token));
+            Assert.Empty(Json(Get("RestOrderV1/GetPaketMusteriler", token)));
+        }
 }
 }
