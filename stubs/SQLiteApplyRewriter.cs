@@ -58,10 +58,7 @@ namespace RenraLix.Stubs
                 {
                     if (path.Count == 0)
                         throw new NotSupportedException();
-                    DbExpression column = columns[path[0]];
-                    foreach (var name in path.Skip(1))
-                        column = column.Property(name);
-                    return column;
+                    return Path(columns[path[0]], path.Skip(1));
                 }));
                 return Merge(inner.Input.Project(projection));
             }
@@ -94,13 +91,7 @@ namespace RenraLix.Stubs
             var group = Chain.Of(e.Input.Expression.BindAs(e.Input.GroupVariableName));
             var baseBinding = chain.BaseBinding;
             var groupName = baseBinding.VariableName + "Group";
-            var toGroup = new Substitution(baseBinding.VariableName, path =>
-            {
-                DbExpression column = baseBinding.Variable.ResultType.Variable(groupName);
-                foreach (var name in path)
-                    column = column.Property(name);
-                return column;
-            });
+            var toGroup = new Substitution(baseBinding.VariableName, path => Path(baseBinding.Variable.ResultType.Variable(groupName), path));
             var names = ((System.Data.Entity.Core.Metadata.Edm.RowType)((System.Data.Entity.Core.Metadata.Edm.CollectionType)e.ResultType.EdmType).TypeUsage.EdmType).Properties.Select(p => p.Name).ToList();
             var keys = e.Keys.Select((k, i) => new KeyValuePair<string, DbExpression>(names[i], chain.Substitute(k)));
             var aggregates = e.Aggregates.Select((a, i) =>
@@ -215,10 +206,7 @@ namespace RenraLix.Stubs
                 if (input != null && path.Count > 1)
                     return Lookup(input.Expression, path.Skip(1).ToList());
                 var row = applied.BindAs("applied" + Guid.NewGuid().ToString("N"));
-                DbExpression column = row.Variable;
-                foreach (var name in path)
-                    column = column.Property(name);
-                return row.Project(column).Element();
+                return row.Project(Path(row.Variable, path)).Element();
             }
 
             /// <summary>Puts the APPLYs back above an input that was filtered or sorted below them.</summary>
@@ -252,12 +240,7 @@ namespace RenraLix.Stubs
                 if (path[0] == apply.Input.VariableName)
                 {
                     var rest = path.Skip(1).ToList();
-                    if (inner != null)
-                        return inner.Resolve(rest);
-                    DbExpression result = BaseBinding.Variable;
-                    foreach (var name in rest)
-                        result = result.Property(name);
-                    return result;
+                    return inner != null ? inner.Resolve(rest) : Path(BaseBinding.Variable, rest);
                 }
                 if (path[0] == apply.Apply.VariableName && path.Count > 1)
                 {
@@ -266,6 +249,14 @@ namespace RenraLix.Stubs
                 }
                 throw new NotSupportedException("APPLY joins are not supported");
             }
+        }
+
+        /// <summary>Reads the property path from root, one member after another.</summary>
+        private static DbExpression Path(DbExpression root, IEnumerable<string> path)
+        {
+            foreach (var name in path)
+                root = root.Property(name);
+            return root;
         }
 
         /// <summary>Replaces every property path read through one variable.</summary>
