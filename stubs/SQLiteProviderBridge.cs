@@ -1,16 +1,19 @@
 // Stand-in for SQL Server: a bridge that lets the served System.Data.SQLite.EF6 1.0.115.5 provider
 // run on the served, managed-only System.Data.SQLite 2.0.4, and gives SQLite the functions that only
 // the provider's own 1.0 native library defined, and SQL Server's GETDATE for the code's own
-// T-SQL (see SqlServerSyntaxInterceptor). Everything else is the provider's own work.
+// T-SQL (see SqlServerSyntaxInterceptor) with its SqlClient parameters. Everything else is the provider's own work.
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.Entity.Core.Common;
 using System.Data.Entity.Core.Common.CommandTrees;
+using System.Data.Entity.Infrastructure;
 using System.Data.SQLite;
 using System.Globalization;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace RenraLix.Stubs
 {
@@ -81,7 +84,58 @@ namespace RenraLix.Stubs
 
         public override object GetService(Type type, object key)
         {
+            if (type == typeof(Func<IDbExecutionStrategy>))
+                return (Func<IDbExecutionStrategy>)(() => new SqlParameterStrategy());
             return Inner.GetService(type, key) ?? base.GetService(type, key);
+        }
+    }
+
+    /// <summary>
+    /// Runs each operation once, as EF's default strategy does. Before that it turns the
+    /// SqlClient parameters that the code's own T-SQL passes to ExecuteSqlCommand/SqlQuery (held in
+    /// the operation's captured argument array) into SQLite parameters, which SQLite's parameter
+    /// collection requires.
+    /// </summary>
+    internal sealed class SqlParameterStrategy : IDbExecutionStrategy
+    {
+        public bool RetriesOnFailure => false;
+
+        public void Execute(Action operation)
+        {
+            Convert(operation);
+            operation();
+        }
+
+        public TResult Execute<TResult>(Func<TResult> operation)
+        {
+            Convert(operation);
+            return operation();
+        }
+
+        public Task ExecuteAsync(Func<Task> operation, CancellationToken cancellationToken)
+        {
+            Convert(operation);
+            return operation();
+        }
+
+        public Task<TResult> ExecuteAsync<TResult>(Func<Task<TResult>> operation, CancellationToken cancellationToken)
+        {
+            Convert(operation);
+            return operation();
+        }
+
+        private static void Convert(Delegate operation)
+        {
+            if (operation.Target == null)
+                return;
+            foreach (FieldInfo field in operation.Target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (!(field.GetValue(operation.Target) is object[] arguments))
+                    continue;
+                for (int i = 0; i < arguments.Length; i++)
+                    if (arguments[i] is System.Data.SqlClient.SqlParameter p)
+                        arguments[i] = new SQLiteParameter(p.ParameterName, p.Value ?? DBNull.Value) { Direction = p.Direction };
+            }
         }
     }
 

@@ -235,7 +235,7 @@ namespace RenraLix.Tests
         {
             SeedRestaurant();
             var satir = AcikHesap();
-            Seed(new RestaurantPaketMusterileri { Adi = "Ayşe Yılmaz", Adres = "Çarşı Cad. 5", Tel = "555", OnlineMusteri = true });
+            Tamam(Post("RestOrderV1/PostPaketMusteriKaydet", new { Adi = " Ayşe Yılmaz ", Adres = "Çarşı Cad. 5", Tel = "555", OnlineMusteri = true }, token));
             var musteri = Json(Get("RestOrderV1/GetPaketMusteriler", token)).Single();
             Assert.Equal(new object[] { "Ayşe Yılmaz", true }, new object[] { (string)musteri["Adi"], (bool)musteri["OnlineMusteri"] });
             int musteriId = (int)musteri["Id"];
