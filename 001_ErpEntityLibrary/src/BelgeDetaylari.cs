@@ -59,7 +59,7 @@ namespace ErpEntityLibrary
         public string No { get; set; }
         public short? Turu { get; set; }
         public int? MalzemeSeriNoId { get; set; }
-        public int TeknikServisMalzemeId { get; set; }
+        public int? TeknikServisMalzemeId { get; set; }
         public string EkleyenKullaniciAdiSoyadi { get; set; }
         public int EkleyenKullaniciId { get; set; }
         public DateTime EklemeZamani { get; set; }

@@ -52,10 +52,10 @@ namespace ErpEntityLibrary
         public int? PlasiyerId { get; set; }
         public int OdemeGun { get; set; }
         public int AmbarId { get; set; }
-        public decimal Brut { get; set; }
+        public decimal? Brut { get; set; }
         public decimal Isk { get; set; }
-        public decimal Net { get; set; }
-        public decimal Kdv { get; set; }
+        public decimal? Net { get; set; }
+        public decimal? Kdv { get; set; }
         public decimal GenelToplam { get; set; }
         public decimal DovizKuru { get; set; }
         public decimal DovizGenelToplam { get; set; }

@@ -51,10 +51,10 @@ namespace ErpEntityLibrary
         public DateTime? OlusturmaZamani { get; set; }
         public int? OlusturanKullaniciId { get; set; }
         public string OlusturanKullaniciAdi { get; set; }
-        public DateTime GuncellemeZamani { get; set; }
-        public int GuncelleyenKullaniciId { get; set; }
+        public DateTime? GuncellemeZamani { get; set; }
+        public int? GuncelleyenKullaniciId { get; set; }
         public string GuncelleyenKullaniciAdi { get; set; }
-        public int OnaylayanKullaniciId { get; set; }
+        public int? OnaylayanKullaniciId { get; set; }
         public string OnaylayanKullaniciAdi { get; set; }
     }
 }

@@ -9,8 +9,8 @@ namespace ErpEntityLibrary
         public int ID { get; set; }
         public string LOTNO { get; set; }
         public int? MalzemeID { get; set; }
-        public decimal ANAMIKTAR { get; set; }
-        public decimal BIRIMMIKTARI { get; set; }
+        public decimal? ANAMIKTAR { get; set; }
+        public decimal? BIRIMMIKTARI { get; set; }
         public decimal CIKANANAMIKTAR { get; set; }
         public string BELGENO { get; set; }
         public int TURU { get; set; }

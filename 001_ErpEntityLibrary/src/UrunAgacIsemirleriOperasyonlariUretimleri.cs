@@ -20,7 +20,7 @@ namespace ErpEntityLibrary
         public int MakineTezgahId { get; set; }
         public int OperasyonId { get; set; }
         public int PersonelId { get; set; }
-        public int UrunAgaciId { get; set; }
+        public int? UrunAgaciId { get; set; }
         public int KullaniciId { get; set; }
         public decimal? FireMiktari { get; set; }
         public string FireNedeni { get; set; }

@@ -9,6 +9,7 @@ namespace ErpEntityLibrary
         public int Id { get; set; }
         public string SirketKodu { get; set; }
         public int? AnaMalzemeId { get; set; }
-        public int UretimSeriDavranimi { get; set; }
+        public int? UretimSeriDavranimi { get; set; }
+        public int? AmbarId { get; set; }
     }
 }

@@ -53,7 +53,7 @@ CREATE TABLE IF NOT EXISTS "BelgeDetaylari" (
   "No" NVARCHAR COLLATE NOCASE,
   "Turu" SMALLINT,
   "MalzemeSeriNoId" INT,
-  "TeknikServisMalzemeId" INT NOT NULL,
+  "TeknikServisMalzemeId" INT,
   "EkleyenKullaniciAdiSoyadi" NVARCHAR COLLATE NOCASE,
   "EkleyenKullaniciId" INT NOT NULL,
   "EklemeZamani" DATETIME NOT NULL,
@@ -633,10 +633,10 @@ CREATE TABLE IF NOT EXISTS "MalzemeFisleri" (
   "PlasiyerId" INT,
   "OdemeGun" INT NOT NULL,
   "AmbarId" INT NOT NULL,
-  "Brut" DECIMAL(18,6) NOT NULL,
+  "Brut" DECIMAL(18,6),
   "Isk" DECIMAL(18,6) NOT NULL,
-  "Net" DECIMAL(18,6) NOT NULL,
-  "Kdv" DECIMAL(18,6) NOT NULL,
+  "Net" DECIMAL(18,6),
+  "Kdv" DECIMAL(18,6),
   "GenelToplam" DECIMAL(18,6) NOT NULL,
   "DovizKuru" DECIMAL(18,6) NOT NULL,
   "DovizGenelToplam" DECIMAL(18,6) NOT NULL,
@@ -1237,10 +1237,11 @@ CREATE TABLE IF NOT EXISTS "PersonelCalismaMain" (
   "Aciklama" NVARCHAR COLLATE NOCASE
 );
 CREATE TABLE IF NOT EXISTS "Makineler" (
-  "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
+  "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
   "Aktif" BIT,
   "Bolumu" NVARCHAR COLLATE NOCASE,
+  "Kodu" NVARCHAR COLLATE NOCASE,
   "Adi" NVARCHAR COLLATE NOCASE
 );
 CREATE TABLE IF NOT EXISTS "Efaturalar" (
@@ -1302,8 +1303,8 @@ CREATE TABLE IF NOT EXISTS "TBL_DEPO_LOTURUNYERI" (
   "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
   "LOTNO" NVARCHAR COLLATE NOCASE,
   "MalzemeID" INT,
-  "ANAMIKTAR" DECIMAL(18,6) NOT NULL,
-  "BIRIMMIKTARI" DECIMAL(18,6) NOT NULL,
+  "ANAMIKTAR" DECIMAL(18,6),
+  "BIRIMMIKTARI" DECIMAL(18,6),
   "CIKANANAMIKTAR" DECIMAL(18,6) NOT NULL,
   "BELGENO" NVARCHAR COLLATE NOCASE,
   "TURU" INT NOT NULL,
@@ -1893,7 +1894,8 @@ CREATE TABLE IF NOT EXISTS "UrunAgaclari" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
   "AnaMalzemeId" INT,
-  "UretimSeriDavranimi" INT NOT NULL
+  "UretimSeriDavranimi" INT,
+  "AmbarId" INT
 );
 CREATE TABLE IF NOT EXISTS "Talepler" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -1999,7 +2001,7 @@ CREATE TABLE IF NOT EXISTS "UrunAgacIsemirleriOperasyonlariUretimleri" (
   "MakineTezgahId" INT NOT NULL,
   "OperasyonId" INT NOT NULL,
   "PersonelId" INT NOT NULL,
-  "UrunAgaciId" INT NOT NULL,
+  "UrunAgaciId" INT,
   "KullaniciId" INT NOT NULL,
   "FireMiktari" DECIMAL(18,6),
   "FireNedeni" NVARCHAR COLLATE NOCASE,
@@ -2295,17 +2297,17 @@ CREATE TABLE IF NOT EXISTS "CrmFirsatlar" (
   "KonumLat" NVARCHAR COLLATE NOCASE
 );
 CREATE TABLE IF NOT EXISTS "BelgeDetaySeriler" (
-  "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
+  "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
   "AmbarKodu" NVARCHAR COLLATE NOCASE,
   "MalzemeId" INT,
   "MalzemeSeriId" INT,
-  "BelgeId" INT NOT NULL,
+  "BelgeId" INT,
   "BelgeDetayId" INT,
   "KalemSira" INT NOT NULL,
   "GuidTemp" NVARCHAR COLLATE NOCASE,
-  "GirisCikisKodu" DECIMAL(18,6) NOT NULL,
-  "Turu" INT NOT NULL
+  "GirisCikisKodu" INT,
+  "Turu" SMALLINT
 );
 CREATE TABLE IF NOT EXISTS "RestaurantRezervasyonBildirimleri" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -2408,10 +2410,10 @@ CREATE TABLE IF NOT EXISTS "RestaurantRezervasyonlari" (
   "OlusturmaZamani" DATETIME,
   "OlusturanKullaniciId" INT,
   "OlusturanKullaniciAdi" NVARCHAR COLLATE NOCASE,
-  "GuncellemeZamani" DATETIME NOT NULL,
-  "GuncelleyenKullaniciId" INT NOT NULL,
+  "GuncellemeZamani" DATETIME,
+  "GuncelleyenKullaniciId" INT,
   "GuncelleyenKullaniciAdi" NVARCHAR COLLATE NOCASE,
-  "OnaylayanKullaniciId" INT NOT NULL,
+  "OnaylayanKullaniciId" INT,
   "OnaylayanKullaniciAdi" NVARCHAR COLLATE NOCASE
 );
 CREATE TABLE IF NOT EXISTS "RestaurantRezervasyonMusterileri" (

@@ -1,8 +1,4 @@
 using ErpEntityLibrary;
-using NReco.PdfGenerator;
-using DevExpress.XtraReports.UI;
-using DevExpress.XtraPrinting;
-using PdfSharp;
 using System;
 using RenraLix.Models;
 using RenraLix.Helpers;
@@ -15,9 +11,6 @@ using System.Web;
 using System.Web.Http;
 using System.Xml.Serialization;
 using QRCoder;
-using DevExpress.Utils;
-using DevExpress.Data;
-using DevExpress.XtraGrid.Views.Grid;
 
 namespace RenraLix.Controllers
 {
