@@ -93,7 +93,7 @@ namespace ErpEntityLibrary
         public int? AmbarFisiUstSatirId { get; set; }
         public int? ProjeId { get; set; }
         public int IrsaliyeId { get; set; }
-        public string UrunAgaciIsEmriId { get; set; }
+        public int? UrunAgaciIsEmriId { get; set; }
         public int? UrunAgaciOperasyonIsEmriId { get; set; }
         public int? LotId { get; set; }
         public int DekontId { get; set; }

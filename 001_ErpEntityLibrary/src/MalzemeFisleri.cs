@@ -60,7 +60,7 @@ namespace ErpEntityLibrary
         public decimal DovizKuru { get; set; }
         public decimal DovizGenelToplam { get; set; }
         public int HedefAmbarId { get; set; }
-        public string UrunAgaciIsEmriId { get; set; }
+        public int? UrunAgaciIsEmriId { get; set; }
         public int? UrunAgaciOperasyonIsEmriId { get; set; }
         public int MuhasebeFisId { get; set; }
         public bool? ResmiFarkli { get; set; }

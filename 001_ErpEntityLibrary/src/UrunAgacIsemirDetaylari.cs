@@ -8,7 +8,7 @@ namespace ErpEntityLibrary
         [Key]
         public int ID { get; set; }
         public int? MalzemeId { get; set; }
-        public string UrunAgaciIsEmriId { get; set; }
+        public int? UrunAgaciIsEmriId { get; set; }
         public int? TuketimOperasyonId { get; set; }
         public decimal? Miktar { get; set; }
         public string AmbarKodu { get; set; }

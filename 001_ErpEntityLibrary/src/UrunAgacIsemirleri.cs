@@ -6,7 +6,7 @@ namespace ErpEntityLibrary
     public partial class UrunAgacIsemirleri
     {
         [Key]
-        public string Id { get; set; }
+        public int Id { get; set; }
         public string SirketKodu { get; set; }
         public decimal? Miktar { get; set; }
         public string No { get; set; }

@@ -8,7 +8,7 @@ namespace ErpEntityLibrary
         [Key]
         public int Id { get; set; }
         public string SirketKodu { get; set; }
-        public string UrunAgaciIsEmriId { get; set; }
+        public int? UrunAgaciIsEmriId { get; set; }
         public int? UrunAgaciId { get; set; }
         public int? SiraNo { get; set; }
         public string Fason { get; set; }

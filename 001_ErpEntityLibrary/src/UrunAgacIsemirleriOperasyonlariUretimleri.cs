@@ -8,7 +8,7 @@ namespace ErpEntityLibrary
         [Key]
         public int Id { get; set; }
         public int UrunAgacIsemirleriOperasyonId { get; set; }
-        public string UrunAgaciIsEmriId { get; set; }
+        public int? UrunAgaciIsEmriId { get; set; }
         public string SirketKodu { get; set; }
         public int? TSSeriNoId { get; set; }
         public decimal? TamamlananMiktar { get; set; }
@@ -26,6 +26,6 @@ namespace ErpEntityLibrary
         public string FireNedeni { get; set; }
         public int? OlusanSarfFisiId { get; set; }
         public int OlusanFireFisId { get; set; }
-        public int OlusanUretimdenGirisFisId { get; set; }
+        public int? OlusanUretimdenGirisFisId { get; set; }
     }
 }

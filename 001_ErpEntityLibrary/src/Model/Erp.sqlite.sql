@@ -87,7 +87,7 @@ CREATE TABLE IF NOT EXISTS "BelgeDetaylari" (
   "AmbarFisiUstSatirId" INT,
   "ProjeId" INT,
   "IrsaliyeId" INT NOT NULL,
-  "UrunAgaciIsEmriId" NVARCHAR COLLATE NOCASE,
+  "UrunAgaciIsEmriId" INT,
   "UrunAgaciOperasyonIsEmriId" INT,
   "LotId" INT,
   "DekontId" INT NOT NULL,
@@ -641,7 +641,7 @@ CREATE TABLE IF NOT EXISTS "MalzemeFisleri" (
   "DovizKuru" DECIMAL(18,6) NOT NULL,
   "DovizGenelToplam" DECIMAL(18,6) NOT NULL,
   "HedefAmbarId" INT NOT NULL,
-  "UrunAgaciIsEmriId" NVARCHAR COLLATE NOCASE,
+  "UrunAgaciIsEmriId" INT,
   "UrunAgaciOperasyonIsEmriId" INT,
   "MuhasebeFisId" INT NOT NULL,
   "ResmiFarkli" BIT,
@@ -1953,7 +1953,7 @@ CREATE TABLE IF NOT EXISTS "ButceSerbestHareket" (
   "Aciklama" NVARCHAR COLLATE NOCASE
 );
 CREATE TABLE IF NOT EXISTS "UrunAgacIsemirleri" (
-  "Id" NVARCHAR NOT NULL COLLATE NOCASE,
+  "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
   "Miktar" DECIMAL(18,6),
   "No" NVARCHAR COLLATE NOCASE,
@@ -1961,13 +1961,12 @@ CREATE TABLE IF NOT EXISTS "UrunAgacIsemirleri" (
   "Brm" NVARCHAR COLLATE NOCASE,
   "MalzemeId" INT,
   "BrmCarpani" DECIMAL(18,6),
-  "BrmSira" INT,
-  PRIMARY KEY ("Id")
+  "BrmSira" INT
 );
 CREATE TABLE IF NOT EXISTS "UrunAgacIsemirleriOperasyonlari" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
-  "UrunAgaciIsEmriId" NVARCHAR COLLATE NOCASE,
+  "UrunAgaciIsEmriId" INT,
   "UrunAgaciId" INT,
   "SiraNo" INT,
   "Fason" NVARCHAR COLLATE NOCASE,
@@ -1989,7 +1988,7 @@ CREATE TABLE IF NOT EXISTS "UrunAgacIsemirleriOperasyonlari" (
 CREATE TABLE IF NOT EXISTS "UrunAgacIsemirleriOperasyonlariUretimleri" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
   "UrunAgacIsemirleriOperasyonId" INT NOT NULL,
-  "UrunAgaciIsEmriId" NVARCHAR COLLATE NOCASE,
+  "UrunAgaciIsEmriId" INT,
   "SirketKodu" NVARCHAR COLLATE NOCASE,
   "TSSeriNoId" INT,
   "TamamlananMiktar" DECIMAL(18,6),
@@ -2007,7 +2006,7 @@ CREATE TABLE IF NOT EXISTS "UrunAgacIsemirleriOperasyonlariUretimleri" (
   "FireNedeni" NVARCHAR COLLATE NOCASE,
   "OlusanSarfFisiId" INT,
   "OlusanFireFisId" INT NOT NULL,
-  "OlusanUretimdenGirisFisId" INT NOT NULL
+  "OlusanUretimdenGirisFisId" INT
 );
 CREATE TABLE IF NOT EXISTS "CrmGorusmeAksiyon" (
   "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -2276,7 +2275,7 @@ CREATE TABLE IF NOT EXISTS "IsIstasyonlari" (
 CREATE TABLE IF NOT EXISTS "UrunAgacIsemirDetaylari" (
   "ID" INTEGER PRIMARY KEY AUTOINCREMENT,
   "MalzemeId" INT,
-  "UrunAgaciIsEmriId" NVARCHAR COLLATE NOCASE,
+  "UrunAgaciIsEmriId" INT,
   "TuketimOperasyonId" INT,
   "Miktar" DECIMAL(18,6),
   "AmbarKodu" NVARCHAR COLLATE NOCASE,

@@ -422,7 +422,7 @@ namespace RenraLix.Helpers
                 erp.SaveChanges();
 
                 // The slip number counter is advanced only after all rows have been saved.
-                Erp.YeniKayitNumaraArtir(Erp.Modul.Malzeme, 25, sirketKodu);
+                Erp.YeniKayitNumaraArtir(Erp.Modul.Malzeme, 25, sirketKodu, erp, authResult.ErpSistem);
 
                 return sarfFisi.Id;
             }
@@ -1089,7 +1089,7 @@ namespace RenraLix.Helpers
                     Erp.LogEkle(msg1, msg1, 9, 1, uretimdeFisi.Id, false, false, true, authResult.User, sirketKodu, erp);
                 }
 
-                Erp.YeniKayitNumaraArtir(Erp.Modul.Malzeme, 26, sirketKodu);
+                Erp.YeniKayitNumaraArtir(Erp.Modul.Malzeme, 26, sirketKodu, erp, authResult.ErpSistem);
 
                 return uretimdeFisi.Id;
             }
@@ -1343,7 +1343,7 @@ namespace RenraLix.Helpers
                     Erp.LogEkle(msg2, msg2, 9, 1, uretimdeFisi.Id, false, false, true, authResult.User, sirketKodu, erp);
                 }
 
-                Erp.YeniKayitNumaraArtir(Erp.Modul.Malzeme, 26, sirketKodu);
+                Erp.YeniKayitNumaraArtir(Erp.Modul.Malzeme, 26, sirketKodu, erp, authResult.ErpSistem);
 
                 return uretimdeFisi.Id;
             }
