@@ -15,11 +15,11 @@ namespace ErpEntityLibrary
         public string BolumKodu { get; set; }
         public string ImalatTuruAdi { get; set; }
         public int ImalatTuruId { get; set; }
-        public decimal Miktar { get; set; }
-        public decimal BirimFiyat { get; set; }
+        public decimal? Miktar { get; set; }
+        public decimal? BirimFiyat { get; set; }
         public int? ProjeId { get; set; }
-        public DateTime Tarih { get; set; }
-        public decimal ToplamTutar { get; set; }
+        public DateTime? Tarih { get; set; }
+        public decimal? ToplamTutar { get; set; }
         public byte[] Resim { get; set; }
     }
 }

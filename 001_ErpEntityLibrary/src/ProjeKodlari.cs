@@ -7,7 +7,7 @@ namespace ErpEntityLibrary
     {
         [Key]
         public int Id { get; set; }
-        public int Durumu { get; set; }
+        public int? Durumu { get; set; }
         public string SirketKodu { get; set; }
         public string Kodu { get; set; }
         public string Adi { get; set; }

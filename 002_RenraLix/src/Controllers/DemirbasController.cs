@@ -2,7 +2,6 @@ using System.Data.SqlClient;
 
 using System.Linq;
 using System.Web.Http;
-using DevExpress.XtraPrinting.Native;
 using ErpEntityLibrary;
 using Newtonsoft.Json;
 using RenraLix.Helpers;

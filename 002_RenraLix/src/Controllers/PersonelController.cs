@@ -1,5 +1,4 @@
 using ErpEntityLibrary;
-using Kutuphanem.Veritabani;
 using RenraLix.Helpers;
 using RenraLix.Models.Personel;
 using RenraLix.Utilities;

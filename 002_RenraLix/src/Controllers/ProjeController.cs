@@ -1,10 +1,8 @@
 using ErpEntityLibrary;
 using RenraLix.Helpers;
 using RenraLix.Models.Banka;
-using RenraLix.Models.Ceki;
 using RenraLix.Models.Insaat;
 using RenraLix.Models.Proje;
-using RenraLix.Models.Yazarkasa;
 using RenraLix.Utilities;
 using System;
 using System.Collections.Generic;
