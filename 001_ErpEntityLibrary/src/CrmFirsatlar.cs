@@ -12,7 +12,7 @@ namespace ErpEntityLibrary
         public string FırsatKonusu { get; set; }
         public string Detay { get; set; }
         public byte[] Ek { get; set; }
-        public int? HedefCiro { get; set; }
+        public decimal? HedefCiro { get; set; }
         public string KonumLan { get; set; }
         public string KonumLat { get; set; }
     }

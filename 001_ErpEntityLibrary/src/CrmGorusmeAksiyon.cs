@@ -9,7 +9,7 @@ namespace ErpEntityLibrary
         public int Id { get; set; }
         public int CrmGorusmeId { get; set; }
         public int CariId { get; set; }
-        public DateTime Tarih { get; set; }
+        public DateTime? Tarih { get; set; }
         public string AksiyonTipi { get; set; }
         public string Aciklama { get; set; }
         public string Olusturan { get; set; }

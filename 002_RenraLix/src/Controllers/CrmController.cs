@@ -406,7 +406,7 @@ namespace RenraLix.Controllers
                         KonumLan = h.f.KonumLan ?? "",
                         KonumLat = h.f.KonumLat ?? "",
                         Ek = h.f.Ek,
-                        CariAdi = g != null ? g.CariAdi : ""
+                        CariAdi = g != null ? g.CariAdi : (h.cari != null ? (h.cari.Adi ?? "") : "")
                     }).FirstOrDefault();
 
                 if (dto == null)
