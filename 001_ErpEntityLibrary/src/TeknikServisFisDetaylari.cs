@@ -9,8 +9,8 @@ namespace ErpEntityLibrary
         public int Id { get; set; }
         public int FisId { get; set; }
         public int Tur { get; set; }
-        public decimal BirimFiyat { get; set; }
-        public decimal Miktar { get; set; }
+        public decimal? BirimFiyat { get; set; }
+        public decimal? Miktar { get; set; }
         public int? MalzemeId { get; set; }
         public string Aciklama { get; set; }
         public int SektorKodu { get; set; }

@@ -64,6 +64,7 @@ namespace RenraLix.Controllers
                     Tarih = x.Tarih,
                     TeslimTarihi = x.TeslimTarihi,
                     Durumu = x.Durumu,
+                    DurumKodu = x.DurumKodu,
                     ServisKonusu = x.ServisKonusu,
                     ServisTipi = x.ServisTipi,
                     MalzemeId = x.MalzemeId,
@@ -128,7 +129,7 @@ namespace RenraLix.Controllers
                                 {
                                     det.Id,
                                     det.MalzemeId,
-                                    MalzemeAdi = authResult.Erp.TeknikServisMalzemeler.FirstOrDefault(x => x.MalzemeId == det.MalzemeId).Adi ?? "",
+                                    MalzemeAdi = authResult.Erp.Malzemeler.FirstOrDefault(x => x.MalzemeId == det.MalzemeId).Adi ?? "",
                                     det.Miktar,
                                     det.BirimFiyat,
                                     det.Aciklama,
@@ -330,7 +331,7 @@ namespace RenraLix.Controllers
                         if (string.IsNullOrWhiteSpace(cariKodu))
                             return BadRequest("Cari Kodu boş olamaz.");
 
-                        cari = authResult.Erp.Cariler.Where(c => c.Kodu == cariKodu).FirstOrDefault();
+                        cari = authResult.Erp.Cariler.Where(c => c.Kodu == cariKodu && c.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
 
                         if (cari == null)
                             return BadRequest("Cari Kodu ile Cari Bulunamadı!!");
@@ -424,7 +425,7 @@ namespace RenraLix.Controllers
                     if (string.IsNullOrWhiteSpace(request.No))
                     {
                         fis.FisNo = Utilities.Erp.YeniKayitNumarasiGetir(Utilities.Erp.Modul.TeknikServis, request.Turu, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
-                        Utilities.Erp.YeniKayitNumaraArtir(Utilities.Erp.Modul.TeknikServis, request.Turu, authResult.Company.SirketKodu);
+                        Utilities.Erp.YeniKayitNumaraArtir(Utilities.Erp.Modul.TeknikServis, request.Turu, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
                     }
                     else
                     {
