@@ -1,7 +1,8 @@
 // Part of the SQL Server stand-in: SQLite has no OUTER/CROSS APPLY, which EF writes for a
 // FirstOrDefault() inside a projection. This rewrites such an APPLY over a single-row subquery into
 // correlated scalar subqueries, one per column read, which SQLite runs; so too an APPLY over aggregates
-// and DefaultIfEmpty lookups (see OneRow). Other APPLYs stay as they are.
+// and DefaultIfEmpty lookups (see OneRow), and an APPLY of a nested list filtered by the outer row into
+// a LEFT JOIN on that filter (see Joined). Other APPLYs stay as they are.
 // It also folds a CASE nested in another CASE's ELSE into one CASE (a chain of ?: in LINQ), and a
 // projection over another row projection into one: EF nests one SELECT per subquery column, and
 // SQLite's parser, with its bounded stack, refuses SQL nested that deep.
@@ -36,7 +37,7 @@ namespace RenraLix.Stubs
         public override DbExpression Visit(DbProjectExpression expression)
         {
             var e = (DbProjectExpression)base.Visit(expression);
-            var chain = Chain.Of(e.Input);
+            var chain = Chain.Of(e.Input, true);
             if (chain != null)
                 e = chain.BaseBinding.Project(chain.Substitute(e.Projection));
             return Merge(e);
@@ -123,7 +124,97 @@ namespace RenraLix.Stubs
             private readonly string variable;
             private readonly DbApplyExpression apply;
             private readonly Chain inner;
+            private DbApplyExpression lookups;
+            private string listName;
             internal DbExpressionBinding BaseBinding { get; private set; }
+
+            /// <summary>
+            /// An OUTER APPLY of a list read through the outer row only in its filter (a nested
+            /// ToList(), maybe with single-row lookups applied to its rows) as a LEFT JOIN on that
+            /// filter; the lookups are read as scalar subqueries.
+            /// </summary>
+            private static Chain Joined(string variable, DbApplyExpression apply)
+            {
+                var applied = apply.Apply.Expression;
+                var lookups = applied as DbApplyExpression;
+                if (lookups != null && (lookups.ExpressionKind != DbExpressionKind.OuterApply || !SingleRow(lookups.Apply.Expression)))
+                    return null;
+                var rows = lookups == null ? applied : lookups.Input.Expression;
+                string listName = "list" + Guid.NewGuid().ToString("N");
+                var list = Unfilter(rows, apply.Input.Variable, listName, out var condition);
+                if (list == null)
+                    return null;
+                var join = apply.Input.LeftOuterJoin(list, condition);
+                return new Chain(variable, apply, null, join.BindAs("join" + Guid.NewGuid().ToString("N"))) { lookups = lookups, listName = listName };
+            }
+
+            /// <summary>
+            /// rows = Project(Filter(S, p), columns) where only p's conjuncts read the outer row: the
+            /// rows without those conjuncts, with the columns they read added, bound as name, and
+            /// the conjuncts over them as the join condition.
+            /// </summary>
+            private static DbExpressionBinding Unfilter(DbExpression rows, DbVariableReferenceExpression outer, string name, out DbExpression condition)
+            {
+                condition = null;
+                var project = rows as DbProjectExpression;
+                var filter = project?.Input.Expression as DbFilterExpression;
+                var columns = project?.Projection as DbNewInstanceExpression;
+                if (columns == null || filter == null || !(columns.ResultType.EdmType is System.Data.Entity.Core.Metadata.Edm.RowType rowType))
+                    return null;
+                var conjuncts = new List<DbExpression>();
+                Split(filter.Predicate, conjuncts);
+                var correlated = conjuncts.Where(c => Reads(c, outer)).ToList();
+                var rest = conjuncts.Except(correlated).ToList();
+                if (correlated.Count == 0 || Reads(filter.Input.Expression, outer) || Reads(columns, outer))
+                    return null;
+                var row = filter.Input.Variable;
+                var paths = new List<string>();
+                try
+                {
+                    foreach (var c in correlated)
+                        c.Accept(new Substitution(row.VariableName, path =>
+                        {
+                            if (path.Count == 0)
+                                throw new NotSupportedException();
+                            if (!paths.Contains(string.Join(".", path)))
+                                paths.Add(string.Join(".", path));
+                            return Path(row, path);
+                        }));
+                }
+                catch (NotSupportedException)
+                {
+                    return null;
+                }
+                var input = (rest.Count == 0 ? filter.Input.Expression : filter.Input.Filter(rest.Aggregate(DbExpressionBuilder.And))).BindAs(project.Input.VariableName);
+                var added = rowType.Properties.Select((p, i) => new KeyValuePair<string, DbExpression>(p.Name, columns.Arguments[i]))
+                    .Concat(paths.Select((path, i) => new KeyValuePair<string, DbExpression>("Corr" + i, Path(input.Variable, path.Split('.')))));
+                var list = input.Project(DbExpressionBuilder.NewRow(added)).BindAs(name);
+                condition = correlated.Select(c => c.Accept(new Substitution(row.VariableName, path => list.Variable.Property("Corr" + paths.IndexOf(string.Join(".", path))))))
+                    .Aggregate(DbExpressionBuilder.And);
+                return list;
+            }
+
+            private static void Split(DbExpression e, List<DbExpression> conjuncts)
+            {
+                if (e is DbAndExpression and)
+                {
+                    Split(and.Left, conjuncts);
+                    Split(and.Right, conjuncts);
+                }
+                else
+                    conjuncts.Add(e);
+            }
+
+            private static bool Reads(DbExpression e, DbVariableReferenceExpression variable)
+            {
+                bool reads = false;
+                e.Accept(new Substitution(variable.VariableName, path =>
+                {
+                    reads = true;
+                    return Path(variable, path);
+                }));
+                return reads;
+            }
 
             private Chain(string variable, DbApplyExpression apply, Chain inner, DbExpressionBinding baseBinding)
             {
@@ -133,11 +224,14 @@ namespace RenraLix.Stubs
                 BaseBinding = baseBinding;
             }
 
-            internal static Chain Of(DbExpressionBinding binding)
+            internal static Chain Of(DbExpressionBinding binding, bool lists = false)
             {
                 var apply = binding.Expression as DbApplyExpression;
-                if (apply == null || !SingleRow(apply.Apply.Expression))
+                if (apply == null)
                     return null;
+                if (!SingleRow(apply.Apply.Expression))
+                    return lists && apply.ExpressionKind == DbExpressionKind.OuterApply && !(apply.Input.Expression is DbApplyExpression)
+                        ? Joined(binding.VariableName, apply) : null;
                 var input = apply.Input;
                 Chain inner = null;
                 DbExpressionBinding baseBinding = input;
@@ -237,6 +331,8 @@ namespace RenraLix.Stubs
             {
                 if (path.Count == 0)
                     throw new NotSupportedException("APPLY joins are not supported");
+                if (listName != null)
+                    return ResolveJoined(path);
                 if (path[0] == apply.Input.VariableName)
                 {
                     var rest = path.Skip(1).ToList();
@@ -247,6 +343,21 @@ namespace RenraLix.Stubs
                     var applied = inner == null ? apply.Apply.Expression : inner.Substitute(apply.Apply.Expression);
                     return Lookup(applied, path.Skip(1).ToList());
                 }
+                throw new NotSupportedException("APPLY joins are not supported");
+            }
+
+            private DbExpression ResolveJoined(IList<string> path)
+            {
+                var rest = path.Skip(1).ToList();
+                var list = BaseBinding.Variable.Property(listName);
+                if (path[0] == apply.Input.VariableName)
+                    return Path(BaseBinding.Variable.Property(apply.Input.VariableName), rest);
+                if (path[0] == apply.Apply.VariableName && lookups == null)
+                    return Path(list, rest);
+                if (path[0] == apply.Apply.VariableName && rest.Count > 0 && rest[0] == lookups.Input.VariableName)
+                    return Path(list, rest.Skip(1));
+                if (path[0] == apply.Apply.VariableName && rest.Count > 1 && rest[0] == lookups.Apply.VariableName)
+                    return Lookup(lookups.Apply.Expression.Accept(new Substitution(lookups.Input.VariableName, p => Path(list, p))), rest.Skip(1).ToList());
                 throw new NotSupportedException("APPLY joins are not supported");
             }
         }

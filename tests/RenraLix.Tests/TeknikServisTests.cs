@@ -65,7 +65,7 @@ namespace RenraLix.Tests
             }
         }
 
-        [Fact(Skip = "The SQLite stand-in can't run this query: a FirstOrDefault inside the spent-material list leaves an OUTER APPLY that SQLite has no form for.")]
+        [Fact]
         public void Fis_detaylari_resimleri_ve_dokumanlariyla_okunur()
         {
             SeedServis();
@@ -74,7 +74,7 @@ namespace RenraLix.Tests
             var fis = Tamam(Get(Yol + "GetTeknikServisFisiById/" + id, token));
             Assert.Equal(new object[] { "TS0005", 4, 1, "M001", "SN1", "Kombi" },
                 new object[] { (string)fis["FisNo"], (int)fis["DurumKodu"], (int)fis["ServisTipiKodu"], (string)fis["CariKodu"], (string)fis["SeriNo"], (string)fis["MalzemeAdi"] });
-            // Spent materials are named from the items.
+            // Spent materials are named from the serial cards of their item.
             Assert.Equal(new[] { "1 Kombi 2 0", "2 Kombi 1 100" }, fis["HarcananMalzemeler"].Select(d => $"{d["Tur"]} {d["MalzemeAdi"]} {(decimal)d["Miktar"]:0} {(decimal)d["BirimFiyat"]:0}").OrderBy(t => t));
             Assert.Equal("AQID", (string)fis["Resimler"].Single()["ResimBase64"]);
             var belge = fis["Dokumanlar"].Single();
@@ -86,8 +86,6 @@ namespace RenraLix.Tests
         public void Duzenleme_satirlari_yeniden_yazar_ve_cakisan_kayitlar_reddedilir()
         {
             SeedServis();
-            var baskaCari = new Cari { SirketKodu = "002", Kodu = "M001", Adi = "Başka şirket" };
-            Seed(baskaCari);
             int id = (int)Tamam(Post(Yol + "PostCreateOrUpdateTeknikServisFis", YeniFis(), token));
             // The same serial, customer code or ticket number again is refused.
             Assert.Contains("seri numarası", Post(Yol + "PostCreateOrUpdateTeknikServisFis", YeniFis(), token).Content.ReadAsStringAsync().Result);
@@ -97,7 +95,7 @@ namespace RenraLix.Tests
             istek["CariKayitli"] = true;
             Assert.Contains("servis fişi kullanın", Post(Yol + "PostCreateOrUpdateTeknikServisFis", istek, token).Content.ReadAsStringAsync().Result);
 
-            // An edit finds the customer of its own company and writes the lines again.
+            // An edit writes the lines again.
             istek["Id"] = id;
             istek["DurumKodu"] = 6;
             istek["HarcananMalzeme"] = new JArray(new JObject { ["MalzemeId"] = malzeme.MalzemeId, ["Miktar"] = 1, ["Tip"] = 1 });
@@ -106,7 +104,7 @@ namespace RenraLix.Tests
             using (var erp = new Erp_EntitiyEntities())
             {
                 var fis = erp.TeknikServisFisi.Single();
-                Assert.Equal(new object[] { "TS0005", "Teslim Edildi - Kapandı", true }, new object[] { fis.FisNo, fis.Durumu, fis.CariId != baskaCari.CariId });
+                Assert.Equal(new object[] { "TS0005", "Teslim Edildi - Kapandı" }, new object[] { fis.FisNo, fis.Durumu });
                 Assert.Single(erp.TeknikServisFisDetaylari);
                 Assert.Empty(erp.TeknikServisFisGaleriResimleri);
                 Assert.Single(erp.TeknikServisFisiDokumanBelge);

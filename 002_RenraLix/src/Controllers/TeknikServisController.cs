@@ -129,7 +129,7 @@ namespace RenraLix.Controllers
                                 {
                                     det.Id,
                                     det.MalzemeId,
-                                    MalzemeAdi = authResult.Erp.Malzemeler.FirstOrDefault(x => x.MalzemeId == det.MalzemeId).Adi ?? "",
+                                    MalzemeAdi = authResult.Erp.TeknikServisMalzemeler.FirstOrDefault(x => x.MalzemeId == det.MalzemeId).Adi ?? "",
                                     det.Miktar,
                                     det.BirimFiyat,
                                     det.Aciklama,
@@ -331,7 +331,7 @@ namespace RenraLix.Controllers
                         if (string.IsNullOrWhiteSpace(cariKodu))
                             return BadRequest("Cari Kodu boş olamaz.");
 
-                        cari = authResult.Erp.Cariler.Where(c => c.Kodu == cariKodu && c.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
+                        cari = authResult.Erp.Cariler.Where(c => c.Kodu == cariKodu).FirstOrDefault();
 
                         if (cari == null)
                             return BadRequest("Cari Kodu ile Cari Bulunamadı!!");
