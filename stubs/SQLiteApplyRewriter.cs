@@ -176,8 +176,9 @@ namespace RenraLix.Stubs
                         {
                             if (path.Count == 0)
                                 throw new NotSupportedException();
-                            if (!paths.Contains(string.Join(".", path)))
-                                paths.Add(string.Join(".", path));
+                            string key = string.Join(".", path);
+                            if (!paths.Contains(key))
+                                paths.Add(key);
                             return Path(row, path);
                         }));
                 }
@@ -349,14 +350,16 @@ namespace RenraLix.Stubs
             private DbExpression ResolveJoined(IList<string> path)
             {
                 var rest = path.Skip(1).ToList();
-                var list = BaseBinding.Variable.Property(listName);
                 if (path[0] == apply.Input.VariableName)
                     return Path(BaseBinding.Variable.Property(apply.Input.VariableName), rest);
-                if (path[0] == apply.Apply.VariableName && lookups == null)
+                if (path[0] != apply.Apply.VariableName)
+                    throw new NotSupportedException("APPLY joins are not supported");
+                var list = BaseBinding.Variable.Property(listName);
+                if (lookups == null)
                     return Path(list, rest);
-                if (path[0] == apply.Apply.VariableName && rest.Count > 0 && rest[0] == lookups.Input.VariableName)
+                if (rest.Count > 0 && rest[0] == lookups.Input.VariableName)
                     return Path(list, rest.Skip(1));
-                if (path[0] == apply.Apply.VariableName && rest.Count > 1 && rest[0] == lookups.Apply.VariableName)
+                if (rest.Count > 1 && rest[0] == lookups.Apply.VariableName)
                     return Lookup(lookups.Apply.Expression.Accept(new Substitution(lookups.Input.VariableName, p => Path(list, p))), rest.Skip(1).ToList());
                 throw new NotSupportedException("APPLY joins are not supported");
             }

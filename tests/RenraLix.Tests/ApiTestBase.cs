@@ -156,6 +156,14 @@ namespace RenraLix.Tests
                 return System.Text.RegularExpressions.Regex.Replace(string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text)), @"\s+", " ");
         }
 
+        /// <summary>Asserts a success answer (naming the call and its text otherwise) and gives its JSON, if it has any.</summary>
+        protected static JToken Tamam(HttpResponseMessage cevap)
+        {
+            string metin = cevap.Content?.ReadAsStringAsync().Result ?? "";
+            Assert.True(cevap.IsSuccessStatusCode, cevap.RequestMessage?.RequestUri + " " + metin);
+            return metin == "" ? null : JToken.Parse(metin);
+        }
+
         protected string Token(string kullaniciAdi = "admin")
         {
             var response = Post("api/RestLogin/Login", new { Email = kullaniciAdi, Parola = "1234", SirketNo = Sirket });

@@ -19,13 +19,6 @@ namespace RenraLix.Tests
             token = Token();
         }
 
-        private JToken Tamam(HttpResponseMessage cevap)
-        {
-            string metin = cevap.Content?.ReadAsStringAsync().Result ?? "";
-            Assert.True(cevap.IsSuccessStatusCode, cevap.RequestMessage.RequestUri + " " + metin);
-            return metin == "" ? null : JToken.Parse(metin);
-        }
-
         private HttpResponseMessage Sil(string yol) => Send(HttpMethod.Delete, Yol + yol, null, token);
 
         private int Gorusme(object istek)

@@ -18,13 +18,6 @@ namespace RenraLix.Tests
             token = Token();
         }
 
-        private JToken Tamam(HttpResponseMessage cevap)
-        {
-            Assert.True(cevap.IsSuccessStatusCode, cevap.RequestMessage.RequestUri + " " + cevap.Content?.ReadAsStringAsync().Result);
-            string metin = cevap.Content?.ReadAsStringAsync().Result ?? "";
-            return metin == "" ? null : JToken.Parse(metin);
-        }
-
         private static T[] Tablo<T>() where T : class
         {
             using (var erp = new Erp_EntitiyEntities())

@@ -57,8 +57,6 @@ namespace RenraLix.Tests
             return satir;
         }
 
-        private static void Tamam(HttpResponseMessage cevap) => Assert.True(cevap.IsSuccessStatusCode, cevap.RequestMessage.RequestUri + " " + cevap.Content.ReadAsStringAsync().Result);
-
         private HttpResponseMessage Satir(string islem, string sorgu) => Post("RestOrderV1/" + islem + "?" + sorgu, new { }, token);
 
         [Fact]

@@ -23,12 +23,6 @@ namespace RenraLix.Tests
             token = Token();
         }
 
-        private JToken Tamam(HttpResponseMessage cevap)
-        {
-            Assert.True(cevap.IsSuccessStatusCode, cevap.RequestMessage.RequestUri + " " + cevap.Content.ReadAsStringAsync().Result);
-            return Json(cevap);
-        }
-
         private int Rezervasyon(object istek) => (int)Tamam(Post(Yol + "CreateOrUpdateRezervasyon", istek, token))["Id"];
 
         private HttpResponseMessage Durum(int id, int islem, int? masaId = null) =>

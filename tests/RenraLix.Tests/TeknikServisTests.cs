@@ -24,12 +24,6 @@ namespace RenraLix.Tests
             token = Token();
         }
 
-        private JToken Tamam(HttpResponseMessage cevap)
-        {
-            Assert.True(cevap.IsSuccessStatusCode, cevap.RequestMessage.RequestUri + " " + cevap.Content.ReadAsStringAsync().Result);
-            return Json(cevap);
-        }
-
         private object YeniFis(int id = 0, string no = null) => new
         {
             Id = id, No = no, CariKayitli = false, CariKodu = "M001", CariAdi = "Veli Yılmaz", CariTcVkNo = "12345678901",

@@ -38,8 +38,6 @@ namespace RenraLix.Tests
         private HttpResponseMessage Giris(UrunAgacIsemirleriOperasyonlari op, decimal miktar, object ek = null) =>
             Post("api/Uretim/PostUrunAgacIsEmirOperasyonUretimGirisi", ek ?? new { UrunAgacIsEmriOperasyonId = op.Id, Miktar = miktar }, token);
 
-        private static void Tamam(HttpResponseMessage cevap) => Assert.True(cevap.IsSuccessStatusCode, cevap.Content?.ReadAsStringAsync().Result);
-
         private static void Red(HttpResponseMessage cevap, string metin)
         {
             Assert.Equal(400, (int)cevap.StatusCode);
