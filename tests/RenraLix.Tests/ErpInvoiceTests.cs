@@ -101,7 +101,6 @@ namespace RenraLix.Tests
             Seed(new Efaturalar { FaturaNo = no, XmlUbl = new byte[] { 60, 120, 62 } });
             var xml = Json(Post("api/Erp/InvoiceGetDocumentXml", no, token));
             Assert.Equal(Convert.ToBase64String(new byte[] { 60, 120, 62 }), (string)xml["Data"]);
-            Assert.Equal(HttpStatusCode.OK, Post("api/Erp/InvoiceGetDocumentPdf", no, token).StatusCode);
             Assert.False((bool)Json(Post("api/Erp/InvoiceCancel", no, token))["hata"]);
             using (var erp = new Erp_EntitiyEntities())
                 Assert.Equal(1, erp.Belgeler.Single().Durumu);

@@ -114,17 +114,12 @@ namespace RenraLix.Tests
                     Assert.True(erp.Belgeler.Find(id).GibeGonderildi);
                 Assert.Equal(HttpStatusCode.BadRequest, Kaydet(efaturaMusterisi, "EFA2026000000001", id).StatusCode);
 
-                using (var erp = new Erp_EntitiyEntities())
-                {
-                    // The issue date and amounts of an outgoing e-invoice come to its row from outside
-                    // the API, as the desktop ERP writes them.
-                    var kayit = erp.Efaturalar.Single();
-                    kayit.IssueDate = new DateTime(2026, 3, 1);
-                    kayit.TaxInclusiveAmount = 120m;
-                    erp.SaveChanges();
-                }
-                var giden = Json(Get("api/Invoice/GetGidenEfaturalar?baslangicTarih=2026-03-01&bitisTarih=2026-03-31", token));
-                Assert.Equal("EFA2026000000001", (string)giden.Single()["InvoiceNo"]);
+                var giden = Json(Get("api/Invoice/GetGidenEfaturalar?baslangicTarih=2026-03-01&bitisTarih=2026-03-31", token)).Single();
+                Assert.Equal("EFA2026000000001", (string)giden["InvoiceNo"]);
+                Assert.Equal(120m, (decimal)giden["VergiDahilFiyat"]);
+                var erpPdf = Json(Post("api/Erp/InvoiceGetDocumentPdf", "EFA2026000000001", token));
+                Assert.Contains("EFA2026000000001 ", PdfText((string)erpPdf["Data"]));
+                Assert.Contains("Vida Kutusu", PdfText((string)erpPdf["Data"]));
                 var gidenPdf = Get("api/Invoice/GetGidenEDokuman?No=EFA2026000000001", token);
                 Assert.True(gidenPdf.IsSuccessStatusCode, gidenPdf.Content.ReadAsStringAsync().Result);
                 Assert.StartsWith("%PDF", Encoding.ASCII.GetString(Convert.FromBase64String((string)Json(gidenPdf))).Substring(0, 4));
@@ -161,6 +156,8 @@ namespace RenraLix.Tests
                     Assert.Equal("EARSIVFATURA", erp.Belgeler.Find(id).EfaturaSenaryoText);
                 var gonder = Get("api/Invoice/GetGibFaturaGonder/" + id, token);
                 Assert.True(gonder.IsSuccessStatusCode, gonder.Content.ReadAsStringAsync().Result);
+                var arsivListesi = Json(Get("api/Invoice/GetGidenEfaturalar?baslangicTarih=2026-03-01&bitisTarih=2026-03-31&earsiv=true", token));
+                Assert.Equal("ARS2026000000001", (string)arsivListesi.Single()["InvoiceNo"]);
                 var arsivPdf = Get("api/Invoice/GetGidenEDokuman?No=ARS2026000000001", token);
                 Assert.True(arsivPdf.IsSuccessStatusCode, arsivPdf.Content.ReadAsStringAsync().Result);
 

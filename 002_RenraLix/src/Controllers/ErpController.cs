@@ -3,6 +3,7 @@ using Microsoft.IdentityModel.Tokens;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RenraLix.Helpers;
+using RenraLix.Helpers.SmartDonusum;
 using RenraLix.Models.Cari;
 using RenraLix.Models.Kasa;
 using RenraLix.Models.Tahsilat;
@@ -989,7 +990,12 @@ namespace RenraLix.Controllers
                         Efaturalar gel = erp.Efaturalar.Where(x => x.FaturaNo == belgem.No).FirstOrDefault();
                         if (gel != null)
                         {
-                            return Ok("");
+                            // The integrator's PDF of the sent invoice, asked for by the row's UUID
+                            // as InvoiceController.GetGidenEDokuman asks for it.
+                            var pdf = new EfaturaSmart().GetInvoiceFile(aktifsirket, belgem.Earsivfatura == true || gel.ProfileID == "EARSIVFATURA" ? 3 : 2, gel.UUID, "PDF");
+                            pdf.action = "InvoiceGetDocumentPdf";
+                            pdf.controller = "Erp";
+                            return Ok(pdf);
                         }
                         else
                         {

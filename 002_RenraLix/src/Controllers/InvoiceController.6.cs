@@ -108,6 +108,9 @@ namespace RenraLix.Controllers
                     efaturalar.ProfileID = belge.EfaturaSenaryoText;
                     efaturalar.UUID = uuid;
                     efaturalar.TarihSaat = DateTime.Now;
+                    efaturalar.IssueDate = belge.Tarih;
+                    efaturalar.TaxInclusiveAmount = belge.GenelToplam;
+                    efaturalar.TaxExclusiveAmount = belge.Net;
                     efaturalar.FaturaNo = belge.No;
                     efaturalar.SirketKodu = authResult.Company.SirketKodu;
                     efaturalar.InvoiceTypeCode = belge.EfaturaTipiText;
