@@ -61,6 +61,7 @@ namespace RenraLix.Tests
             SeedFirma();
             Assert.Equal("IRS0000001", (string)Json(Get("api/Irsaliye/GetIrsaliyeNumaraGetir?type=18", token))["numara"]);
             var irsaliye = KaydetVeGetir("api/Irsaliye/CreateOrUpdateIrsaliye", "IRS0000001", 18);
+            Assert.Equal("IRS0000002", (string)Json(Get("api/Irsaliye/GetIrsaliyeNumaraGetir?type=18", token))["numara"]);
             Assert.Equal(HttpStatusCode.OK, Kaydet("api/Irsaliye/CreateOrUpdateIrsaliye", "IRS0000001", 18, irsaliye.Id, 6m).StatusCode);
             using (var erp = new Erp_EntitiyEntities())
             {
@@ -105,15 +106,27 @@ namespace RenraLix.Tests
             using (StartStub("entegrator_servisi.py", 5002))
             {
                 SeedFirma();
-                var irsaliye = KaydetVeGetir("api/Irsaliye/CreateOrUpdateIrsaliye", "IRS0000001", 18);
+                Seed(new NumaraSablonu { SirketKodu = Sirket, ModulNo = 16, Islemtipi = 10, Onek = "EIR", Uzunluk = 16, No = 0 });
+                string numara = "api/Irsaliye/GetIrsaliyeNumaraGetir?type=18&cariId=" + musteri.CariId;
+                Assert.Equal("EIR0000000000001", (string)Json(Get(numara, token))["numara"]);
+                var irsaliye = KaydetVeGetir("api/Irsaliye/CreateOrUpdateIrsaliye", "EIR0000000000001", 18);
+                Assert.Equal("EIR0000000000002", (string)Json(Get(numara, token))["numara"]);
                 Assert.Equal(HttpStatusCode.OK, Post("api/Irsaliye/PostIrsaliyeyiSevkAmacliIsaretle?id=" + irsaliye.Id, null, token).StatusCode);
-                var gonder = Post("api/Irsaliye/EIrsaliyeGonder?No=IRS0000001", null, token);
+                var gonder = Post("api/Irsaliye/EIrsaliyeGonder?No=EIR0000000000001", null, token);
                 Assert.True(gonder.IsSuccessStatusCode, gonder.Content?.ReadAsStringAsync().Result);
+                string uuid;
                 using (var erp = new Erp_EntitiyEntities())
+                {
                     Assert.True(erp.EIrsaliyeler.Single().GibeGonderildi);
+                    uuid = erp.EIrsaliyeler.Single().UUID;
+                }
+                Assert.Equal(HttpStatusCode.BadRequest, Kaydet("api/Irsaliye/CreateOrUpdateIrsaliye", "EIR0000000000001", 18, irsaliye.Id, 6m).StatusCode);
+                Assert.Equal(HttpStatusCode.BadRequest, Post("api/Irsaliye/EIrsaliyeGonder?No=EIR0000000000001", null, token).StatusCode);
+                using (var erp = new Erp_EntitiyEntities())
+                    Assert.Equal(uuid, erp.EIrsaliyeler.Single().UUID);
                 var giden = Json(Get("api/Irsaliye/GetGidenEIrsaliyeler?baslangicTarih=2026-03-01&bitisTarih=2026-03-31", token));
-                Assert.Equal("IRS0000001", (string)giden.Single()["IrsaliyeNo"]);
-                var pdf = Get("api/Irsaliye/GetEDokuman?No=IRS0000001", token);
+                Assert.Equal("EIR0000000000001", (string)giden.Single()["IrsaliyeNo"]);
+                var pdf = Get("api/Irsaliye/GetEDokuman?No=EIR0000000000001", token);
                 Assert.True(pdf.IsSuccessStatusCode, pdf.Content.ReadAsStringAsync().Result);
                 Assert.Contains("Vida Kutusu", PdfText((string)Json(pdf)));
             }

@@ -76,10 +76,19 @@ namespace RenraLix.Controllers
                         irsaliye = new MalzemeFisleri();
 
                         int belgeTuru = request.GizliBelge ? request.Turu + 30 : request.Turu;
-                        var turnoNumara = YeniKayitNumarasiGetir(Modul.Efatura, belgeTuru, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
+                        // GetIrsaliyeNumaraGetir gives the number from the despatch series, or for
+                        // types 16 and 18 with a known customer from the e-invoice one (type 10
+                        // unless hidden): the series whose next number it is advances.
+                        var modul = Modul.FaturaIrsaliye;
+                        if ((request.Turu == 16 || request.Turu == 18) && YeniKayitNumarasiGetir(modul, belgeTuru, authResult.Company.SirketKodu, erp, erpSistem) != request.No.Trim())
+                        {
+                            modul = Modul.Efatura;
+                            belgeTuru = request.GizliBelge ? belgeTuru : 10;
+                        }
+                        var turnoNumara = YeniKayitNumarasiGetir(modul, belgeTuru, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
                         if (turnoNumara == request.No.Trim())
                         {
-                            YeniKayitNumaraArtir(Modul.Efatura, belgeTuru, authResult.Company.SirketKodu);
+                            YeniKayitNumaraArtir(modul, belgeTuru, authResult.Company.SirketKodu, erp, erpSistem);
                         }
 
                         irsaliye.EklemeZamani = DateTime.Now;

@@ -526,7 +526,6 @@ namespace RenraLix.Controllers
 					{
 						eirsaliye.IrsaliyeNo = belge.No;
 						eirsaliye.SirketKodu = authResult.Company.SirketKodu;
-						eirsaliye.UUID = UuId;
 						eirsaliye.AliciUnvani = carix.Adi;
 						eirsaliye.IssueDate = belge.Tarih;
 					}

@@ -108,6 +108,7 @@ namespace RenraLix.Helpers.SmartDonusum
                     kayit.XmlUbl = System.Text.Encoding.UTF8.GetBytes(olusturma.Data);
                     kayit.GibeGonderildi = true;
                 }
+                irsaliye.GibeGonderildi = true;
                 erp.SaveChanges();
                 return IslemResult<bool>.Success(true);
             }
