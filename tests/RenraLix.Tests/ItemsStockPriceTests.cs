@@ -54,7 +54,7 @@ namespace RenraLix.Tests
             var satir = rapor.Single(r => (string)r["MalzemeKodu"] == "M001");
             Assert.Equal("Bağlantı", (string)satir["Kategori"]);
             Assert.Equal("8690001", (string)satir["Barkod"]);
-            Assert.True((decimal)satir["StokMiktari"] > 0);
+            Assert.Equal(11m, (decimal)satir["StokMiktari"]);
         }
 
         [Fact]

@@ -215,8 +215,9 @@ namespace RenraLix.Tests
             Tamam(Post("api/RestLogin/Post", new { MasaId = masa.Id, MalzemeId = kofte.MalzemeId, Miktar = 1m }, token));
             using (var erp = new Erp_EntitiyEntities())
                 Assert.Equal(kofte.MalzemeId, erp.RestaurantAdisyonDetay.Single().MalzemeId);
-            Assert.Equal("Masa 1", (string)Json(Get("api/RestLogin/GetStatus?Status=2", token)).Single()["Adi"]);
-            Tamam(Get("api/RestLogin/GetGarson?GarsonId=" + kullanici.ID, token));
+            var acik = Json(Get("api/RestLogin/GetStatus?Status=1", token)).Single();
+            Assert.Equal(220m, (decimal)acik["Toplam"]);
+            Assert.Equal("Masa 1", (string)Json(Get("api/RestLogin/GetGarson?GarsonId=" + kullanici.ID, token)).Single()["Adi"]);
             Assert.Equal("Masa 1", (string)Json(Get("api/ServiceV1/GetStatus?Status=1", token)).Single()["Adi"]);
             Assert.Equal("Salon", (string)Json(Get("api/ServiceV1/GetMasaGruplari", token)).Single()["GrupAdi"]);
             Tamam(Post("api/RestOrderV1/PostTemp", new { MasaId = masa.Id, MalzemeId = kofte.MalzemeId, Miktar = 1m }, token));

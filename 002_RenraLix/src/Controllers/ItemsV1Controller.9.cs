@@ -147,19 +147,11 @@ namespace RenraLix.Controllers
                             belgeDetaylariQuery = belgeDetaylariQuery.Where(x => x.AmbarKodu == secilenAmbarKodu);
                         }
 
-                        // Rows are materialised so the two sums below run in memory over the same
-                        // list instead of issuing two more queries.
+                        // Rows are materialised, so the sum below runs in memory over the list.
                         var belgeDetaylari = belgeDetaylariQuery.ToList();
                         
                         // Toplam stok miktarını hesapla (Giriş - Çıkış)
                         decimal stokMiktari = belgeDetaylari.Sum(x => (decimal?)(x.GirisCikisKodu * x.AnaMiktari) ?? 0);
-                        
-                        // Negatif miktarları da hesaba kat (çıkış belgelerinde miktar negatif olabilir)
-                        decimal cikisMiktari = Math.Abs(belgeDetaylari
-                            .Where(x => (int)(x.GirisCikisKodu ?? 0) < 0)
-                            .Sum(x => (decimal?)(x.GirisCikisKodu * x.AnaMiktari) ?? 0));
-                        
-                        stokMiktari = stokMiktari - cikisMiktari;
 
                         // Seçilen birime göre miktarı dönüştür
                         string birimAdi;

@@ -672,9 +672,9 @@ namespace RenraLix.Controllers
                                              masa.Adi,
                                              masa.GrupKodu,
                                              masa.No,
-                                             AdisyonID = (from m in entity.RestaurantAdisyonTemp
-                                                          where m.MasaId == masa.Id
-                                                          select m.AdisyonID).FirstOrDefault()
+                                             AdisyonID = (from m in entity.RestaurantAdisyonlar
+                                                          where m.MasaId == masa.Id && m.Kapatildi != true
+                                                          select m.Id).FirstOrDefault()
                                          }).ToList();
 
 
@@ -1158,9 +1158,9 @@ namespace RenraLix.Controllers
                                              masa.Adi,
                                              masa.GrupKodu,
                                              masa.No,
-                                             AdisyonID = (from m in entity.RestaurantAdisyonTemp
-                                                          where m.MasaId == masa.Id
-                                                          select m.AdisyonID).FirstOrDefault()
+                                             AdisyonID = (from m in entity.RestaurantAdisyonlar
+                                                          where m.MasaId == masa.Id && m.Kapatildi != true
+                                                          select m.Id).FirstOrDefault()
                                          }).ToList();
 
 
