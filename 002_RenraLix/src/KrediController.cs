@@ -61,7 +61,7 @@ namespace RenraLix
                 // 2. Tüm döviz kurlarını çek
                 var dovizKurlari = authResult.Erp.DovizKurlari
                     .Where(d => d.SirketKodu == authResult.Company.SirketKodu)
-                    .OrderByDescending(x => x.DovizTuru)
+                    .OrderByDescending(x => x.Tarih)
 
                     .ToList();
 
@@ -140,12 +140,11 @@ namespace RenraLix
                         ? 0
                         : odemePlani.Count(x => (x.TaksitTutari ?? 0) - (x.OdenenTutar??0) > 0);
 
-                    // Only installments with a nonzero OdenenTutar are considered here, ordered by
-                    // due date. If none qualify, the result is null even though the plan is not
-                    // empty.
+                    // The earliest due installment not yet fully paid; null once every installment
+                    // is paid.
                     kayit.SonrakiTaksitOdemeTarihi = (odemePlani?.Count > 0)
                         ? odemePlani
-                            .Where(x => x.OdenenTutar != 0)
+                            .Where(x => (x.TaksitTutari ?? 0) - (x.OdenenTutar ?? 0) > 0)
                             .OrderBy(x => x.Vade)
                             .Select(x => x.Vade)
                             .FirstOrDefault()
@@ -253,7 +252,7 @@ namespace RenraLix
                 // Döviz cinsi ve kuru
                 var dovizKurlari = authResult.Erp.DovizKurlari
                     .Where(d => d.SirketKodu == authResult.Company.SirketKodu)
-                    .OrderByDescending(x => x.DovizTuru)
+                    .OrderByDescending(x => x.Tarih)
                     .ToList();
 
                 // This copies the projected view model field by field; the derived fields below
@@ -312,7 +311,7 @@ namespace RenraLix
 
                 kayit.SonrakiTaksitOdemeTarihi = (odemePlani?.Count > 0)
                     ? odemePlani
-                        .Where(x => x.OdenenTutar != 0)
+                        .Where(x => (x.TaksitTutari ?? 0) - (x.OdenenTutar ?? 0) > 0)
                         .OrderBy(x => x.Vade)
                         .Select(x => x.Vade)
                         .FirstOrDefault()

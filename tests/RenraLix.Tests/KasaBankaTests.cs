@@ -24,9 +24,9 @@ namespace RenraLix.Tests
             token = Token();
         }
 
-        private object KasaFisi(int id = 0, decimal tutar = 100m, DateTime? tarih = null) => new
+        private object KasaFisi(int id = 0, decimal tutar = 100m, DateTime? tarih = null, bool odeme = false) => new
         {
-            Id = id, Odeme = false, CariId = cari.CariId, KasaId = kasa.ID, Tarih = tarih ?? new DateTime(2026, 3, 1), Vade = tarih ?? new DateTime(2026, 3, 1),
+            Id = id, Odeme = odeme, CariId = cari.CariId, KasaId = kasa.ID, Tarih = tarih ?? new DateTime(2026, 3, 1), Vade = tarih ?? new DateTime(2026, 3, 1),
             No = "KT0001", Tutar = tutar, DovizTutar = tutar, DovizTuru = 1, DovizKuru = 1m, Aciklama = "Tahsilat"
         };
 
@@ -52,6 +52,9 @@ namespace RenraLix.Tests
             Assert.Equal(150m, (decimal)kasalar.Single(k => (string)k["KasaKodu"] == "100")["Bakiye"]);
             using (var erp = new Erp_EntitiyEntities())
                 Assert.Equal(150m, erp.CariHareketleri.Single().Alacak);
+            Assert.True(Post("api/Kasa/KasaFisiKaydet", KasaFisi(fisId, 150m, odeme: true), token).IsSuccessStatusCode);
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Equal((short)10, erp.CariHareketleri.Single().Turu);
         }
 
         [Fact]
@@ -125,20 +128,23 @@ namespace RenraLix.Tests
         {
             SeedFinans();
             var hesap = new BankaHesaplari { SirketKodu = Sirket, HesapAdi = "Ziraat TL", HesapKodu = "B1", DovizTuru = 1, Aktif = true, CanliBakiye = 500m };
-            Seed(hesap, new NumaraSablonu { SirketKodu = Sirket, ModulNo = 7, Islemtipi = 2, Onek = "BF", Uzunluk = 6, No = 0 });
-            var fis = Post("api/BankaHesaplari/BankaFisiKaydet", new { Turu = 2, CariId = cari.CariId, BankaId = hesap.ID, Tarih = new DateTime(2026, 3, 1), Vade = new DateTime(2026, 3, 1), No = "", DovizTutar = 250m, DovizKuru = 1m, DovizTuru = 1, Aciklama = "Gelen EFT" }, token);
+            // another company's slip first, so the slip's id is not its movement's id
+            Seed(hesap, new BankaFisleri { SirketKodu = "999" }, new NumaraSablonu { SirketKodu = Sirket, ModulNo = 7, Islemtipi = 2, Onek = "BF", Uzunluk = 6, No = 0 });
+            var fis = Post("api/BankaHesaplari/BankaFisiKaydet", new { Turu = 2, CariId = cari.CariId, BankaId = hesap.ID, Tarih = new DateTime(2026, 3, 1), Vade = new DateTime(2026, 4, 15), No = "", DovizTutar = 250m, DovizKuru = 1m, DovizTuru = 1, Aciklama = "Gelen EFT" }, token);
             Assert.True(fis.IsSuccessStatusCode, fis.Content.ReadAsStringAsync().Result);
             int fisId;
             using (var erp = new Erp_EntitiyEntities())
             {
                 var hareket = erp.BankaHareketleri.Single();
-                fisId = erp.BankaFisleri.Single().ID;
+                fisId = erp.BankaFisleri.Single(f => f.SirketKodu == Sirket).ID;
                 Assert.Equal(250m, hareket.Borc);
                 Assert.Equal((short)72, erp.CariHareketleri.Single().Turu);
             }
             var hesaplar = Json(Get("api/BankaHesaplari/Get", token));
             Assert.Equal(250m, (decimal)hesaplar.Single()["TicariBakiye"]);
-            Assert.Equal(250m, (decimal)Json(Get("api/BankaHesaplari/GetBankaHareketiById?hareketid=" + fisId, token))["Tutar"]);
+            var okunan = Json(Get("api/BankaHesaplari/GetBankaHareketiById?hareketid=" + fisId, token));
+            Assert.Equal(250m, (decimal)okunan["Tutar"]);
+            Assert.Equal(new DateTime(2026, 4, 15), (DateTime)okunan["Vade"]);
         }
 
         [Fact]
@@ -172,13 +178,20 @@ namespace RenraLix.Tests
             SeedFinans();
             var hesap = new BankaHesaplari { SirketKodu = Sirket, HesapAdi = "Kredi Hesabı", DovizTuru = 1, Aktif = true };
             Seed(hesap);
-            var kredi = new Kredi { SirketKodu = Sirket, No = "KR1", Tarih = new DateTime(2026, 1, 1), TaksitSayisi = 2, BankaHesapId = hesap.ID, Tutar = 1000m, DovizTuru = 1, DovizKuru = 1m, Turu = 0, Kapandi = false };
-            Seed(kredi);
+            var kredi = new Kredi { SirketKodu = Sirket, No = "KR1", Tarih = new DateTime(2026, 1, 1), TaksitSayisi = 2, BankaHesapId = hesap.ID, Tutar = 1000m, DovizTuru = 2, DovizKuru = 30m, Turu = 0, Kapandi = false };
+            Seed(kredi, new DovizKurlari { SirketKodu = Sirket, DovizTuru = 2, Tarih = new DateTime(2026, 1, 1), SatisKuru = 30m },
+                 new DovizKurlari { SirketKodu = Sirket, DovizTuru = 2, Tarih = new DateTime(2026, 3, 1), SatisKuru = 32.5m });
             Seed(new KrediOdemePlani { SirketKodu = Sirket, KrediId = kredi.Id, TaksitNo = 1, Vade = new DateTime(2026, 2, 1), TaksitTutari = 510m, AnaParaTutar = 500m, OdenenTutar = 510m },
                  new KrediOdemePlani { SirketKodu = Sirket, KrediId = kredi.Id, TaksitNo = 2, Vade = new DateTime(2026, 3, 1), TaksitTutari = 505m, AnaParaTutar = 500m, OdenenTutar = 0m });
-            Assert.Equal("KR1", (string)Json(Get("api/Kredi/GetAllKredi", token)).Single()["No"]);
+            var liste = Json(Get("api/Kredi/GetAllKredi", token)).Single();
+            Assert.Equal("KR1", (string)liste["No"]);
             var tek = Json(Get("api/Kredi/GetKrediById/" + kredi.Id, token));
             Assert.Equal("Kredi Hesabı", (string)tek["BankaHesapAdi"]);
+            foreach (var k in new[] { liste, tek })
+            {
+                Assert.Equal(new DateTime(2026, 3, 1), (DateTime)k["SonrakiTaksitOdemeTarihi"]);
+                Assert.Equal(500m * 32.5m, (decimal)k["KalanAnaParaTRY"]);
+            }
             var plan = Json(Get("api/Kredi/GetKrediOdemePlaniById/" + kredi.Id, token));
             Assert.Equal(2, plan.Count());
         }

@@ -227,7 +227,7 @@ namespace RenraLix.Controllers
                     Tutar = s.bankhar.Tutar,
                     DovizTuru = (int)(s.bankhar.DovizTuru ?? (short)0),
                     Vade = authResult.Erp.CariHareketleri.Where(carihareket =>
-                        carihareket.HareketBelgeId == hareketid
+                        carihareket.HareketBelgeId == s.bankhar.ID
                         && carihareket.HareketModul == (short)Moduller.BankaHareket
                         && carihareket.Turu == (short?)(s.bankfis.Turu + 70)
                         && carihareket.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault().Vade ?? DateTime.Now

@@ -960,7 +960,7 @@ namespace RenraLix.Controllers
                         {
                             if (!yeniKayit)
                             {
-                                var miktarhareket = authResult.Erp.CariHareketleri.Where(x => x.HareketBelgeId == kasafis.ID && x.HareketModul == 4 && x.SirketKodu == authResult.Company.SirketKodu && x.Turu == carihareketTuru).FirstOrDefault();
+                                var miktarhareket = authResult.Erp.CariHareketleri.Where(x => x.HareketBelgeId == kasafis.ID && x.HareketModul == 4 && x.SirketKodu == authResult.Company.SirketKodu && (x.Turu == 1 || x.Turu == 10)).FirstOrDefault();
                                 if (miktarhareket != null)
                                     authResult.Erp.CariHareketleri.Remove(miktarhareket);
                             }
