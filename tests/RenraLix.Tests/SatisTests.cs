@@ -30,6 +30,13 @@ namespace RenraLix.Tests
             Detaylar = new[] { new { MalzemeId = malzeme.MalzemeId, Miktar = miktar, Brm = "AD", BrmCarpan = 1m, BrmFiyati = 100m, KdvOran = 20m, AmbarKodu = "1" } }
         };
 
+        /// <summary>The host's request as the mobile app sends it, with its device model header.</summary>
+        private sealed class CihazIstegi : System.Web.Hosting.SimpleWorkerRequest
+        {
+            public CihazIstegi() : base("", "", System.IO.TextWriter.Null) { }
+            public override string[][] GetUnknownRequestHeaders() => new[] { new[] { "CihazModeli", "Pixel 8" } };
+        }
+
         private int TeklifOlustur()
         {
             var teklif = Post("api/Teklif/CreateOrUpdateTeklif", Belge(), token);
@@ -141,7 +148,9 @@ namespace RenraLix.Tests
         public void An_order_is_written_read_approved_summarised_and_deleted()
         {
             SeedSatis();
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new CihazIstegi());
             var siparis = Post("api/Siparis/CreateOrUpdateSiparis", Belge(no: "S0001"), token);
+            System.Web.HttpContext.Current = null;
             Assert.True(siparis.IsSuccessStatusCode, siparis.Content.ReadAsStringAsync().Result);
             int siparisId;
             using (var erp = new Erp_EntitiyEntities())
@@ -149,6 +158,7 @@ namespace RenraLix.Tests
                 var belge = erp.Siparisler.Single();
                 siparisId = belge.SiparisId;
                 Assert.Equal(240m, belge.GenelToplam);
+                Assert.Equal("Pixel 8", belge.Ozelkod);
             }
             Assert.Equal("S0001-Merkez", (string)Json(Get("api/Siparis/GetMobilErpById/" + siparisId, token))["No"]);
             Assert.True(Send(HttpMethod.Put, "api/Siparis/PutMobilSiparisDurumGuncelle", new { Id = siparisId, MobilDurum = 2 }, token).IsSuccessStatusCode);
