@@ -117,9 +117,9 @@ namespace RenraLix.Tests
                 var giden = Json(Get("api/Invoice/GetGidenEfaturalar?baslangicTarih=2026-03-01&bitisTarih=2026-03-31", token)).Single();
                 Assert.Equal("EFA2026000000001", (string)giden["InvoiceNo"]);
                 Assert.Equal(120m, (decimal)giden["VergiDahilFiyat"]);
-                var erpPdf = Json(Post("api/Erp/InvoiceGetDocumentPdf", "EFA2026000000001", token));
-                Assert.Contains("EFA2026000000001 ", PdfText((string)erpPdf["Data"]));
-                Assert.Contains("Vida Kutusu", PdfText((string)erpPdf["Data"]));
+                string erpPdf = PdfText((string)Json(Post("api/Erp/InvoiceGetDocumentPdf", "EFA2026000000001", token))["Data"]);
+                Assert.Contains("EFA2026000000001 ", erpPdf);
+                Assert.Contains("Vida Kutusu", erpPdf);
                 var gidenPdf = Get("api/Invoice/GetGidenEDokuman?No=EFA2026000000001", token);
                 Assert.True(gidenPdf.IsSuccessStatusCode, gidenPdf.Content.ReadAsStringAsync().Result);
                 Assert.StartsWith("%PDF", Encoding.ASCII.GetString(Convert.FromBase64String((string)Json(gidenPdf))).Substring(0, 4));

@@ -80,12 +80,13 @@ namespace RenraLix.Controllers
                         // types 16 and 18 with a known customer from the e-invoice one (type 10
                         // unless hidden): the series whose next number it is advances.
                         var modul = Modul.FaturaIrsaliye;
-                        if ((request.Turu == 16 || request.Turu == 18) && YeniKayitNumarasiGetir(modul, belgeTuru, authResult.Company.SirketKodu, erp, erpSistem) != request.No.Trim())
+                        var turnoNumara = YeniKayitNumarasiGetir(modul, belgeTuru, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
+                        if ((request.Turu == 16 || request.Turu == 18) && turnoNumara != request.No.Trim())
                         {
                             modul = Modul.Efatura;
                             belgeTuru = request.GizliBelge ? belgeTuru : 10;
+                            turnoNumara = YeniKayitNumarasiGetir(modul, belgeTuru, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
                         }
-                        var turnoNumara = YeniKayitNumarasiGetir(modul, belgeTuru, authResult.Company.SirketKodu, authResult.Erp, authResult.ErpSistem);
                         if (turnoNumara == request.No.Trim())
                         {
                             YeniKayitNumaraArtir(modul, belgeTuru, authResult.Company.SirketKodu, erp, erpSistem);
