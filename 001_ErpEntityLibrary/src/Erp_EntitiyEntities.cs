@@ -881,14 +881,16 @@ namespace ErpEntityLibrary
                 }
 
                 // For a Deleted entry the entity still carries the values it was loaded or last
-                // set with. Those are the values that identify the row being removed, so they
-                // decide whether the deletion is allowed.
+                // set with, which may have been edited in memory. The original values identify
+                // the stored row being removed, so both decide whether the deletion is allowed.
                 if (entry.State == System.Data.Entity.EntityState.Deleted)
                 {
                     // Silme — eski tarih kilitli dönemde olmamalı
                     KasaFisiTarihKilitliMi(entry.Entity.KasaId, entry.Entity.Tarih, kilitCache);
-                    // This continue skips the original-value check. For a deleted row, the values
-                    // checked just above already describe the stored record.
+                    KasaFisiTarihKilitliMi(entry.OriginalValues.GetValue<int?>("KasaId"),
+                        entry.OriginalValues.GetValue<DateTime?>("Tarih"), kilitCache);
+                    // This continue skips the Modified checks below. For a deleted row, the
+                    // values checked just above already describe the stored record.
                     continue;
                 }
 
