@@ -311,7 +311,7 @@ namespace RenraLix.Controllers
                     catch (Exception ex)
                     {
                         // A failed rollback is swallowed so that it cannot replace the original
-                        // exception that is logged and returned below.
+                        // exception that is logged below.
                         try { transaction.Rollback(); } catch { }
 
                         try
@@ -320,7 +320,7 @@ namespace RenraLix.Controllers
                         }
                         catch { }
 
-                        return BadRequest("Hata Oluştu!" + ex);
+                        return BadRequest("Hata Oluştu!");
                     }
                 }
             }
@@ -389,7 +389,7 @@ namespace RenraLix.Controllers
                         }
                         catch { }
 
-                        return BadRequest("Hata Oluştu!" + ex);
+                        return BadRequest("Hata Oluştu!");
                     }
                 }
             }
@@ -442,7 +442,7 @@ namespace RenraLix.Controllers
                     }
                     catch { }
 
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
@@ -496,7 +496,7 @@ namespace RenraLix.Controllers
                     }
                     catch { }
 
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
@@ -630,7 +630,7 @@ namespace RenraLix.Controllers
                     }
                     catch { }
 
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
@@ -680,7 +680,7 @@ namespace RenraLix.Controllers
                     }
                     catch { }
 
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
