@@ -240,8 +240,8 @@ namespace RenraLix.Controllers
                     // A failure while logging is swallowed so the error response is still
                     // returned.
                     try { Log.Error(ex, "ButceController GetButceHareketleri Hata"); } catch { }
-                    // The response text includes the full exception string.
-                    return BadRequest("Hata Oluştu!" + ex);
+                    // The response text is a fixed message; the exception details are only logged.
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
