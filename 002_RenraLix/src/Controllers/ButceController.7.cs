@@ -166,9 +166,11 @@ namespace RenraLix.Controllers
                 var ids = erp.ButceTanimlari.Select(x => x.Id).ToList();
                 var detayHareket = (await ButceHareketService.DetayHareketleriGetir(erp, null, null, null, null, null, null, null, null, null, null))
                     .Where(x => x.ButceId.HasValue && ids.Contains(x.ButceId.Value))
+                    .Select(x => new GiderButceHareketDto { ButceId = x.ButceId, Tutar = x.Tutar, KdvliTutar = Math.Abs(x.GenelTutar), Turu = (short?)x.Turu })
                     .ToList();
                 var serbestHareket = (await ButceHareketService.SerbestHareketleriGetir(erp, null, null, null, null, null, null))
                     .Where(x => x.ButceId.HasValue && ids.Contains(x.ButceId.Value))
+                    .Select(x => new GiderButceHareketDto { ButceId = x.ButceId, Tutar = x.Tutar ?? 0, KdvliTutar = x.Tutar ?? 0, Turu = (short?)x.Turu })
                     .ToList();
 
                 var liste = erp.ButceTanimlari
@@ -343,25 +345,25 @@ namespace RenraLix.Controllers
                         Id = x.Id,
                         Tarih = x.Tarih,
                         Tur = x.TuruYazi,
-                        HedefTuru = (() =>
+                        HedefTuru = Degerlendir(() =>
                         {
                             var t = x.Tahsilat ?? 0;
                             var o = x.Odeme ?? 0;
                             if (t > 0) return "Tahsilat";
                             if (t == 0 && o == 0 && (x.Turu ?? 0) == 1) return "Tahsilat";
                             return "Odeme";
-                        })(),
-                        HedefTutar = (() =>
+                        }),
+                        HedefTutar = Degerlendir(() =>
                         {
                             var t = x.Tahsilat ?? 0;
                             var o = x.Odeme ?? 0;
                             if (t > 0) return t;
                             if (t == 0 && o == 0 && (x.Turu ?? 0) == 1) return t;
                             return o;
-                        })(),
+                        }),
                         GerceklesenTutar = HesaplaButceTahminGerceklesen(cariHareket, x.Tarih, x.TuruYazi,
                             ((x.Tahsilat ?? 0) > 0) || (((x.Tahsilat ?? 0) == 0) && ((x.Odeme ?? 0) == 0) && ((x.Turu ?? 0) == 1))),
-                        GerceklesmeOrani = (() =>
+                        GerceklesmeOrani = Degerlendir(() =>
                         {
                             var hedef = (x.Tahsilat ?? 0) > 0
                                 ? x.Tahsilat
@@ -372,7 +374,7 @@ namespace RenraLix.Controllers
                             var gerceklesen = HesaplaButceTahminGerceklesen(cariHareket, x.Tarih, x.TuruYazi,
                                 ((x.Tahsilat ?? 0) > 0) || (((x.Tahsilat ?? 0) == 0) && ((x.Odeme ?? 0) == 0) && ((x.Turu ?? 0) == 1)));
                             return Math.Round((gerceklesen / hedef.Value) * 100, 2);
-                        })(),
+                        }),
                         Onaylandi = x.Onaylandi,
                         Aciklama = x.Aciklama,
                     }).ToList();
@@ -391,6 +393,11 @@ namespace RenraLix.Controllers
             return tahsilat
                 ? filtreli.Sum(x => Math.Max(x.KdvliBorc, x.Borc))
                 : filtreli.Sum(x => Math.Max(x.KdvliAlacak, x.Alacak));
+        }
+
+        private static T Degerlendir<T>(Func<T> hesap)
+        {
+            return hesap();
         }
 
         [HttpPost]
