@@ -96,7 +96,7 @@ namespace RenraLix.Controllers
                     // returned.
                     try { Log.Error(ex, "ButceController GetSatisButceleri Hata"); }
                     catch { }
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             } }
         }
@@ -192,7 +192,7 @@ namespace RenraLix.Controllers
                 {
                     try { Log.Error(ex, "ButceController GetSatisButcesiById Hata"); }
                     catch { }
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             } }
         }
