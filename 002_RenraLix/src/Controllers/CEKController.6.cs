@@ -51,6 +51,8 @@ namespace RenraLix.Controllers
                         if (portfoyCek == null)
                             return BadRequest("Portföy çeki bulunamadı.");
                     }
+                    if (portfoyCek == null && request.Tutar <= 0)
+                        return BadRequest("Tutar sıfırdan büyük olmalıdır.");
 
 
                     CekSenetBordrolari bordro = null;
@@ -85,7 +87,7 @@ namespace RenraLix.Controllers
                                     erp.Cekler.Remove(BordroControlCek);
                                 }
                             }
-                            var CariHareketControl = erp.CariHareketleri.Where(x => x.HareketBelgeId == bordro.ID && x.Turu == ((short)CariHareket_Turleri.Cek) && x.SirketKodu == authResult.Company.SirketKodu && x.HareketModul == (int)Modul.CekSenet).FirstOrDefault();
+                            var CariHareketControl = erp.CariHareketleri.Where(x => x.HareketBelgeId == bordro.ID && x.Turu == ((short)CariHareket_Turleri.BorcCeki) && x.SirketKodu == authResult.Company.SirketKodu && x.HareketModul == (int)Modul.CekSenet).FirstOrDefault();
                             if (CariHareketControl != null)
                             {
                                 erp.CariHareketleri.Remove(CariHareketControl);
