@@ -35,6 +35,8 @@ namespace RenraLix.Controllers
                 using (var erp = authResult.Erp)
                 {
                     #region Çek Senet Fişi Ekleme veya Güncelleme
+                    using (var transaction = erp.Database.BeginTransaction())
+                    {
                     try
                     {
                         Cari cariMusteri = erp.Cariler.Where(c => c.CariId == request.CariId).FirstOrDefault();
@@ -350,12 +352,14 @@ namespace RenraLix.Controllers
                         {
                             Erp.LogEkle("Müşteri Çeki Giriş Bordrosu Değiştirdi.Api. Fiş No " + bordro.No + " Tutar: " + bordro.Tutar.Value.ToString("N2") + " Tarih " + bordro.Tarih.Value.ToShortDateString(), "", (int)Erp.Modul.CekSenet, 1, bordro.ID, false, false, true, authResult.User, authResult.Company.SirketKodu, erp);
                         }
+                        transaction.Commit();
                     }
                     catch (Exception hata)
                     {
 
-                        string mesaj = request.No + " Nolu Fişde! Çek Senet Bordro Fişi Hata Var!.Hata : " + hata.ToString();
+                        string mesaj = request.No + " Nolu Fişde! Çek Senet Bordro Fişi Hata Var!";
                         return BadRequest(mesaj);
+                    }
                     }
 
                     return Ok(request.BordroId);
