@@ -407,9 +407,8 @@ namespace RenraLix.Controllers
                     try { dovizHareket += hareket.DovizBorc; dovizHareket -= hareket.DovizAlacak; } catch { }
 
                     decimal plainHareket = 0;
-                    // Borc.Value throws when Borc is null. The catch then leaves plainHareket
-                    // partly or fully at 0 for that movement.
-                    try { plainHareket += hareket.Borc.Value; plainHareket -= hareket.Alacak.Value; } catch { }
+                    // A null Borc or Alacak counts as 0 for that movement.
+                    try { plainHareket += hareket.Borc ?? 0; plainHareket -= hareket.Alacak ?? 0; } catch { }
 
                     // Movements before the range add up per currency text. A null currency is
                     // stored under the empty key. slDevir holds the foreign-currency total, and
@@ -540,9 +539,9 @@ namespace RenraLix.Controllers
                         string thisdoviz = deger.Key.ToString();
                         decimal diger = 0;
                         try { diger = Convert.ToDecimal(SlDevirdovz[thisdoviz]); } catch { }
-                        // Here onceBakiye is the balance after the last movement, which is also
-                        // the balance before the empty range.
-                        devir = onceBakiye;
+                        // Here devir adds up the per-currency local totals of the movements before
+                        // the empty range, which gives the balance before that range.
+                        devir += diger;
                         DataRow drDevir = dt.NewRow();
                         drDevir["Tarih"] = startLocal;
                         drDevir["Fisno"] = "";
