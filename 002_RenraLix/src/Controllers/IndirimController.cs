@@ -114,7 +114,9 @@ namespace RenraLix.Controllers
                         t.OnayKodu, t.Durum, t.Kapsam, t.TalepNedeni, t.IndirimDetayMesaji, t.RetMesaji,
                         t.OnaylayanKodu, t.OnaylayanAdi,
                         DetaySayisi = (SELECT COUNT(*) FROM dbo.IndirimTalepOnayDetaylari d WHERE d.TalepId = t.Id)
-                      FROM dbo.IndirimTalepOnaylari t WHERE t.Id=@p0", id).FirstOrDefault();
+                      FROM dbo.IndirimTalepOnaylari t WHERE t.Id=@p0
+                        AND (@p1='' OR ISNULL(t.SirketKodu,'')=@p1 OR t.SirketKodu IS NULL)",
+                    id, authResult.Company.SirketKodu ?? "").FirstOrDefault();
 
                 if (row == null) return NotFound();
 
@@ -156,13 +158,15 @@ namespace RenraLix.Controllers
                           RetZamani=CASE WHEN @p4=0 THEN GETDATE() ELSE RetZamani END,
                           RetMesaji=CASE WHEN @p4=0 THEN NULLIF(@p5,'') ELSE RetMesaji END,
                           HataMesaji=CASE WHEN @p4=0 THEN NULLIF(@p5,'') ELSE HataMesaji END
-                      WHERE Id=@p0 AND Durum='Bekliyor'",
+                      WHERE Id=@p0 AND Durum='Bekliyor'
+                        AND (@p6='' OR ISNULL(SirketKodu,'')=@p6 OR SirketKodu IS NULL)",
                     request.TalepId,
                     durum,
                     onayKodu,
                     onayAdi,
                     request.Onaylandi ? 1 : 0,
-                    aciklama);
+                    aciklama,
+                    authResult.Company.SirketKodu ?? "");
 
                 if (affected <= 0)
                     return BadRequest("Talep bulunamadı veya beklemede değil.");
