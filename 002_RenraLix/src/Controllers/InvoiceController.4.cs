@@ -123,7 +123,7 @@ namespace RenraLix.Controllers
                 }
                 catch (Exception ex)
                 {
-                    return BadRequest("Veri Getirme Hatası:" + ex.ToString());
+                    return BadRequest("Veri Getirme Hatası");
                 }
             }
 
