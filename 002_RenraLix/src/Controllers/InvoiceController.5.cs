@@ -58,6 +58,7 @@ namespace RenraLix.Controllers
                     Belgeler belge;
                     List<BelgeDetaylari> belgeDetaylar;
                     List<CariHareketleri> cariHareketleri;
+                    int? eskiBelgeTuru = null;
 
                     if (request.BelgeId != 0)
                     {
@@ -76,6 +77,7 @@ namespace RenraLix.Controllers
                         if (belge.Taksitlendirildi==true)
                             return BadRequest( "Bu fatura gibe gönderildiği için işlem yapılamaz.");
 
+                        eskiBelgeTuru = belge.Turu;
                         belgeDetaylar = authResult.Erp.BelgeDetaylari.Where(x => x.BelgeId == request.BelgeId && x.SirketKodu == authResult.Company.SirketKodu && x.Turu == (int?)belge.Turu).ToList();
                         // On an edit, old technical service and account movements are cleared
                         // first, because they are rebuilt from the request further down.
@@ -177,7 +179,7 @@ namespace RenraLix.Controllers
                     }
                     // The request scenario is used only when the e-archive branch did not already
                     // set one.
-                    if (!belge.EfaturaSenaryo.HasValue || string.IsNullOrWhiteSpace(belge.EfaturaSenaryoText))
+                    if (belge.Earsivfatura != true)
                     {
                         belge.EfaturaSenaryo = (int)request.EFaturaSenaryo;
                         belge.EfaturaSenaryoText = varsayılanEFaturaSenaryo;
@@ -301,7 +303,7 @@ namespace RenraLix.Controllers
                     else
                     {
                         authResult.Erp.Entry(belge).State = EntityState.Modified;
-                        belgeDetaylar = authResult.Erp.BelgeDetaylari.Where(x => x.BelgeId == belge.BelgeId && x.SirketKodu == authResult.Company.SirketKodu && x.Turu == (int?)belge.Turu).ToList();
+                        belgeDetaylar = authResult.Erp.BelgeDetaylari.Where(x => x.BelgeId == belge.BelgeId && x.SirketKodu == authResult.Company.SirketKodu && x.Turu == eskiBelgeTuru).ToList();
                         foreach (var eskiDetay in belgeDetaylar)
                         {
                             // Before the old lines are removed on an edit, their serial records
@@ -556,7 +558,7 @@ namespace RenraLix.Controllers
 
                         if (belge.EFaturaTipi == (int)FaturaTipi.Istisna)
                         {
-                            if (belge.EFaturaTipi == (int)FaturaTipi.Iade)
+                            if (belge.EFaturaTipi == (int)FaturaTipi.Istisna)
                             {
                                 var kdvTamIstisnaKodlari = authResult.Erp.KdvIstisnaKodlari.FirstOrDefault(x => x.Kodu == kalem.KdvMuafiyetKodu);
                                 if (kdvTamIstisnaKodlari == null)
