@@ -61,6 +61,16 @@ namespace RenraLix.Controllers
                                         x.SirketKodu == authResult.Company.SirketKodu &&
                                         x.Turu == irsaliye.Turu)
                             .ToList();
+                        foreach (var eski in oldDetails.Where(x => x.SiparisId != null && x.SiparisId != 0))
+                        {
+                            var eskiSiparisId = eski.SiparisId;
+                            var eskiSiparisDetay = erp.SiparisDetaylari.FirstOrDefault(p => p.ID == eskiSiparisId && p.SirketKodu == authResult.Company.SirketKodu);
+                            if (eskiSiparisDetay != null)
+                            {
+                                eskiSiparisDetay.GerceklesenMiktar = (eskiSiparisDetay.GerceklesenMiktar ?? 0) - (eski.Miktar ?? 0);
+                                eskiSiparisDetay.GerceklesenAnaMiktar = (eskiSiparisDetay.GerceklesenAnaMiktar ?? 0) - (eski.AnaMiktari ?? 0);
+                            }
+                        }
                         oldDetails.ForEach(x => erp.BelgeDetaylari.Remove(x));
 
                         irsaliye.DuzeltmeZamani = DateTime.Now;
@@ -492,7 +502,7 @@ namespace RenraLix.Controllers
                 catch (Exception ex)
                 {
                     erpTransaction.Rollback();
-                    return BadRequest("İşlem sırasında hata oluştu: " + ex.ToString());
+                    return BadRequest("İşlem sırasında hata oluştu.");
                 }
             }
         }
