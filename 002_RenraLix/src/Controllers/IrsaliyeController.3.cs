@@ -59,9 +59,12 @@ namespace RenraLix.Controllers
                     }
 
                     var fis = erp.MalzemeFisleri.Where(b => b.SirketKodu == authResult.Company.SirketKodu && b.Id == Id).FirstOrDefault();
-                    // fis is used unchecked in the filter; if no header matched Id for this
-                    // company, fis.Turu dereferences null and the request fails with an exception
-                    // rather than an empty list.
+                    // If no header matched Id for this company, the request ends with a
+                    // "Belge bulunamadı." response before fis.Turu is used in the filter.
+                    if (fis == null)
+                    {
+                        return BadRequest("Belge bulunamadı.");
+                    }
                     var data = (from bdet in erp.BelgeDetaylari
                                                 from pls in erp.Plasiyer.Where(pls=> pls.PlasiyerId == bdet.PlasiyerId).DefaultIfEmpty()
                                                 where bdet.SirketKodu == authResult.Company.SirketKodu && bdet.BelgeId == Id && bdet.Turu == fis.Turu
