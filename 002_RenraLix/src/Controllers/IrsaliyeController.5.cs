@@ -75,8 +75,7 @@ namespace RenraLix.Controllers
                         {
                             EIrsaliyeViewModel ws = new EIrsaliyeViewModel();
                             // Finds the source document by note number; if none matches, the
-                            // currency lookup below throws and the catch drops this note from the
-                            // result.
+                            // currency is left empty and the note is still returned.
                             var belge = db.MalzemeFisleri.FirstOrDefault(x => x.No == en.IrsaliyeNo);
                             ws.VergiHaricFiyat = en.TaxExclusiveAmount.GetValueOrDefault();
                             ws.VergiDahilFiyat = en.TaxInclusiveAmount.GetValueOrDefault();
@@ -87,7 +86,7 @@ namespace RenraLix.Controllers
                             ws.Vkno = en.AliciVkno;
                             ws.TypeCode = en.TypeCode;
                             ws.IrsaliyeNo = en.IrsaliyeNo;
-                            ws.DovizTuru = dovizlistesi.Where(x => x.DovizTuru == belge.DovizTuru).Select(x => x.MerkezBankasıKodu).FirstOrDefault();
+                            ws.DovizTuru = belge == null ? null : dovizlistesi.Where(x => x.DovizTuru == belge.DovizTuru).Select(x => x.MerkezBankasıKodu).FirstOrDefault();
                             ws.GibeGonderildi = en.GibeGonderildi;
                             ws.DurumKodu = en.DurumKodu;
                             ws.DurumYazi = en.DurumYazi;
