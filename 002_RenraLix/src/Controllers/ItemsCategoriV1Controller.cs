@@ -88,6 +88,7 @@ namespace RenraLix.Controllers
                     Utilities.MalzemeKategori malzemeItem = new Utilities.MalzemeKategori();
                     malzemeItem.Id = item.ID;
                     malzemeItem.Adi = item.Adi;
+                    malzemeItem.Kodu = item.Kategorikodu;
                     malzemeList.Add(malzemeItem);
                 }
                 return Ok(malzemeList.ToArray());
