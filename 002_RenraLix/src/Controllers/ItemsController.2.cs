@@ -246,7 +246,7 @@ namespace RenraLix.Controllers
                         GrupKodu = c.GrupKodu,
                         Kategori = c.Kategorikodu,
                         AltKategori = c.AltKategorikodu,
-                        Aktif = c.Aktif.Value,
+                        Aktif = c.Aktif.GetValueOrDefault(),
                         Stok = (c.Bakiye == null) ? 0 : (decimal)(c.Bakiye),
                         Fiyat1 = (c.FiyatS1 == null) ? 0 : (decimal)(c.FiyatS1),
                         Fiyat1Dahil = (c.FiyatS1 == null) ? 0 : (decimal)((decimal)c.FiyatS1 + ((decimal)c.FiyatS1 / 100 * (decimal)(c.Kdv == null ? 0 : c.Kdv))),
