@@ -223,10 +223,9 @@ namespace RenraLix.Controllers
                     malzeme1.GrupKodu = item.GrupKodu;
                     malzeme1.Kategori = item.Kategorikodu;
                     malzeme1.AltKategori = item.AltKategorikodu;
-                    // Aktif is nullable, and .Value throws InvalidOperationException for any item
-                    // whose Aktif is null. In that case the whole request fails rather than
-                    // skipping the item.
-                    malzeme1.Aktif = item.Aktif.Value;
+                    // Aktif is nullable. An item whose Aktif is null is reported as inactive
+                    // rather than failing the whole request.
+                    malzeme1.Aktif = item.Aktif ?? false;
                     // The query sum is taken over decimal? values, so an item with no movement
                     // rows comes back as null here. This line maps that null to a stock of 0.
                     malzeme1.Stok = item.Bakiye is null ? 0 : item.Bakiye.Value;
