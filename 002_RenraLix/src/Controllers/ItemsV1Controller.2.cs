@@ -79,9 +79,9 @@ namespace RenraLix.Controllers
             }
             catch (Exception ex)
             {
-                // Any failure in the query or mapping is returned as 200 OK with an empty list, so
-                // the caller sees the same result as having no categories and gets no error.
-                return Ok(new List<string>());
+                // Any failure in the query or mapping is returned as 500 Internal Server Error, so
+                // the caller can tell it apart from having no categories.
+                return InternalServerError();
             }
         }
 
