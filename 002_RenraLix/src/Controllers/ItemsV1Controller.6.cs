@@ -202,6 +202,10 @@ namespace RenraLix.Controllers
                         return BadRequest($"Ürün Bulunamadı.");
 
                     }
+                    if (string.IsNullOrWhiteSpace(request.Kodu))
+                    {
+                        request.Kodu = en.Kodu;
+                    }
                     en.DuzeltenKullaniciAdiSoyadi = authResult.User.AdiSoyadi;
                     en.DuzeltenKullaniciId = authResult.User.ID;
                     en.DuzeltmeZamani = DateTime.Now;
