@@ -44,9 +44,10 @@ namespace RenraLix.Controllers
                     ambarKodu = ambar.AmbarKodu;
                 }
 
-                // malzemeTurleri defaults to null, so a call with no types reaches Any on a null
+                // malzemeTurleri defaults to null, so a call with no types is treated as an empty
                 // array; an empty array matches no material.
-                var malzemeler = erpT.Malzemeler.Where(x=> malzemeTurleri.Any(t=> t == x.Turu) && x.SirketKodu == sirketKodu && x.Aktif == true);
+                var turler = malzemeTurleri ?? new short[0];
+                var malzemeler = erpT.Malzemeler.Where(x=> turler.Any(t=> t == x.Turu) && x.SirketKodu == sirketKodu && x.Aktif == true);
 
                 // The stock subquery runs inside the same database query, not once per material in
                 // memory.
