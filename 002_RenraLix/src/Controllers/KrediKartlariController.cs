@@ -74,6 +74,14 @@ namespace RenraLix.Controllers
 
                     try
                     {
+                        OdemeHesapKesimGunSayisi = Convert.ToInt32(m.OdemeHesapKesimGunSayisi);
+                    }
+                    catch (Exception)
+                    {
+                    }
+
+                    try
+                    {
                         model2.HesapKesimGunu = Convert.ToInt32(m.HesapKesimGunu);
                     }
                     catch (Exception)
