@@ -373,13 +373,6 @@ namespace RenraLix.Controllers
                         // rolls back the slip, its rows and the number increment.
                         transaction.Commit();
 
-                        // This second increment runs after commit and outside the transaction, and
-                        // only when the number was generated.
-                        if (string.IsNullOrWhiteSpace(request.No))
-                        {
-                            Erp.YeniKayitNumaraArtir(Erp.Modul.Malzeme, (short)RenraLix.Utilities.Erp.MalzemeFisleriTurleri.AmbarTransferi, sirketKodu);
-                        }
-
                         return Ok(new { Id = fis.Id, No = yeniFisNo });
                     }
                     catch (Exception ex)
