@@ -228,6 +228,12 @@ namespace RenraLix.Controllers
                 DateTime today = DateTime.Today;
 
                 PersonelCalismaMain main = null;
+                string sirketKodu = authResult.Company.SirketKodu;
+
+                if (!Erp.Personel.Any(x => x.SirketKodu == sirketKodu && x.PersonelId == request.PersonelId))
+                {
+                    return BadRequest("Personel bulunamadı.");
+                }
 
                 if (request.MainId != 0)
                 {
@@ -247,10 +253,12 @@ namespace RenraLix.Controllers
                                 .FirstOrDefault();
                 }
 
+                bool yeniMain = false;
                 if (main == null)
                 {
                     // Yoksa yeni ekle
                     main = new PersonelCalismaMain();
+                    yeniMain = true;
                     Erp.PersonelCalismaMain.Add(main);
                 }
                 else
@@ -262,8 +270,11 @@ namespace RenraLix.Controllers
                 main.VardiyaId = 0;
                 main.Durumu = 1;
                 main.DurumYazi = "Gerçek";
-                main.Aciklama = today.ToString("dd.MM.yyyy") + " tarihli çalışma";
-                main.Tarih = today;
+                if (yeniMain)
+                {
+                    main.Aciklama = today.ToString("dd.MM.yyyy") + " tarihli çalışma";
+                    main.Tarih = today;
+                }
 
                 Erp.SaveChanges();
 
@@ -345,7 +356,10 @@ namespace RenraLix.Controllers
             {
                 var user = authResult.User;
 
-                var calisma = Erp.PersonelCalisma.Where(x => x.Id == calismaid).FirstOrDefault();
+                string sirketKodu = authResult.Company.SirketKodu;
+                var calisma = Erp.PersonelCalisma.Where(x => x.Id == calismaid
+                                && Erp.Personel.Any(p => p.PersonelId == x.PersonelId && p.SirketKodu == sirketKodu))
+                                .FirstOrDefault();
                 if (calisma == null)
                 {
                     return BadRequest("Belirtilen Id’ye sahip çalışma bulunamadı.");
