@@ -134,10 +134,10 @@ namespace RenraLix.Controllers
                     return BadRequest("Belirtilen Id'ye sahip imalat türü bulunamadı.");
                 }
 
-                // This check is not filtered by SirketKodu, unlike the work-type and project
-                // checks, so any existing CariId passes.
+                // Like the work-type and project checks, this check is limited to the caller's
+                // company.
                 var cariExists = authResult.Erp.Cariler
-                    .Where(x => x.CariId == request.CariId).Any();
+                    .Where(x => x.CariId == request.CariId && x.SirketKodu == authResult.Company.SirketKodu).Any();
                 if (!cariExists)
                 {
                     return BadRequest("Belirtilen Id'ye sahip cari bulunamadı.");
