@@ -99,7 +99,7 @@ namespace RenraLix.Controllers
             catch (Exception ex)
             {
                 Erp.LogYazDosya("Login Failed: " + ex.ToString());
-                return BadRequest(ex.ToString());
+                return BadRequest("Giriş sırasında bir hata oluştu.");
             }
         }
 
@@ -244,7 +244,7 @@ namespace RenraLix.Controllers
             catch (Exception ex)
             {
                 Erp.LogYazDosya("Login Failed: " + ex.ToString());
-                return BadRequest(ex.ToString());
+                return BadRequest("Giriş sırasında bir hata oluştu.");
             }
         }
 
@@ -480,7 +480,7 @@ namespace RenraLix.Controllers
             catch (Exception ex)
             {
                 Erp.LogYazDosya("Login Failed: " + ex.ToString());
-                return BadRequest(ex.ToString());
+                return BadRequest("Giriş sırasında bir hata oluştu.");
             }
         }
 
@@ -625,7 +625,7 @@ namespace RenraLix.Controllers
             catch (Exception ex)
             {
                 Erp.LogYazDosya("Login Failed: " + ex.ToString());
-                return BadRequest(ex.ToString());
+                return BadRequest("Giriş sırasında bir hata oluştu.");
             }
         }
 
