@@ -43,7 +43,7 @@ namespace RenraLix.Controllers
                                 AdisyonId = detay.AdisyonId,
                                 Id = detay.Id,
                                 Adi = erp.Malzemeler.Where(m => m.MalzemeId == detay.MalzemeId).FirstOrDefault().Adi,
-                                Fiyat = detay.Genel / detay.Miktar,
+                                Fiyat = detay.Miktar == 0 ? null : detay.Genel / detay.Miktar,
                                 Miktar = detay.Miktar,
                                 Genel = detay.Genel,
                                 IndirimOran = detay.IndirimOran,
