@@ -204,7 +204,7 @@ namespace RenraLix.Controllers
                         Log.Error(ex, "RestOrderV1Controller Post Hata");
                 }
                 catch { }
-                return BadRequest("Hata Oluştu!" + ex.ToString());
+                return BadRequest("Hata Oluştu!");
             }
         }
 
@@ -261,7 +261,7 @@ namespace RenraLix.Controllers
             catch (Exception ex)
             {
                 try { Log.Error(ex, "RestOrderV1Controller PostDetails Hata"); } catch { }
-                return BadRequest("Hata Oluştu!" + ex.ToString());
+                return BadRequest("Hata Oluştu!");
             }
         }
 
