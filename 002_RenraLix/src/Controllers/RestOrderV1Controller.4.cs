@@ -35,6 +35,8 @@ namespace RenraLix.Controllers
 
                     if (Siparis.Id == 0)
                     {
+                        if (malzeme == null)
+                            return BadRequest("Malzeme bulunamadı.");
                         var fiyatNet = RestaurantMobilOrderHelper.GetRestaurantFiyatNet(malzeme, Kullanici.AktifSirket, d, p, Siparis.Fiyat);
                         var fiyatKdvli = RestaurantMobilOrderHelper.GetRestaurantFiyatKdvli(malzeme, fiyatNet);
                         var sip = new RestaurantAdisyonTemp
@@ -42,7 +44,7 @@ namespace RenraLix.Controllers
                             Miktar = Siparis.Miktar,
                             MasaId = Siparis.MasaId,
                             GarsonId = Kullanici.ID,
-                            KdvOran = malzeme.Kdv.Value,
+                            KdvOran = malzeme.Kdv ?? 0m,
                             MalzemeId = malzeme.MalzemeId,
                             FiyatNet = fiyatNet,
                             FiyatKdvli = fiyatKdvli,
@@ -130,10 +132,12 @@ namespace RenraLix.Controllers
                         }
                         else
                         {
+                            if (malzeme == null)
+                                return BadRequest("Malzeme bulunamadı.");
                             sa.Miktar = Siparis.Miktar;
                             sa.MasaId = Siparis.MasaId;
                             sa.GarsonId = Kullanici.ID;
-                            sa.KdvOran = malzeme.Kdv.Value;
+                            sa.KdvOran = malzeme.Kdv ?? sa.KdvOran;
                             sa.MalzemeId = malzeme.MalzemeId;
                             var oldNet = sa.FiyatNet ?? 0m;
                             var netResolved = RestaurantMobilOrderHelper.GetRestaurantFiyatNet(malzeme, Kullanici.AktifSirket, d, p, Siparis.Fiyat);
