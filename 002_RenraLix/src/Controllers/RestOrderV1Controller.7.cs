@@ -42,6 +42,7 @@ namespace RenraLix.Controllers
                         .Where(x => x.Adisyon.AcilisZaman >= bugun && x.Adisyon.AcilisZaman < yarin)
                         .Select(x => new
                         {
+                            AdisyonId = x.Detay.AdisyonId,
                             MalzemeId = x.Detay.MalzemeId,
                             Adi = erpEntitiy.Malzemeler.Where(m => m.MalzemeId == x.Detay.MalzemeId).Select(m => m.Adi).FirstOrDefault() ?? "",
                             Miktar = x.Detay.Miktar ?? 0,
@@ -57,9 +58,9 @@ namespace RenraLix.Controllers
 
                     // Genel Stats
                     var toplamCiro = tumDetaylar.Where(d => !d.IkramEdildi).Sum(d => d.Net);
-                    // This counts joined detail rows, so an order with three lines adds 3. Treated
-                    // items are included here, unlike the revenue total.
-                    var toplamAdisyon = tumDetaylar.Count;
+                    // This counts distinct orders that have at least one line, so an order with
+                    // three lines adds 1. Treated items are included here, unlike the revenue total.
+                    var toplamAdisyon = tumDetaylar.Select(d => d.AdisyonId).Distinct().Count();
                     // Quantities are summed across every line, treated items included.
                     var toplamMiktar = tumDetaylar.Sum(d => d.Miktar);
 
@@ -134,7 +135,7 @@ namespace RenraLix.Controllers
 
                     // Aktif adisyonlar ozeti
                     var aktifAdisyonToplam = acikMasalar.Sum(a => a.Toplam);
-                    var aktifAdisyonSayisi = acikMasalar.Where(a => a.Toplam > 0).Sum(a => a.Toplam);
+                    var aktifAdisyonSayisi = acikMasalar.Count(a => a.Toplam > 0);
 
                     // Money and quantity figures are rounded only here, after all sums are taken,
                     // so rounding error does not build up across the groups.
