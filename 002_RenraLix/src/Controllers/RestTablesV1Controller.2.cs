@@ -52,7 +52,7 @@ namespace RenraLix.Controllers
             {
                 // Logging failures are swallowed so the error response is still returned.
                 try { Log.Error(ex, "RestTablesV1Controller GetMasaGruplari Hata"); } catch { }
-                return BadRequest("Hata Oluştu : " + ex.ToString());
+                return BadRequest("Hata Oluştu");
             }
         }
     }
