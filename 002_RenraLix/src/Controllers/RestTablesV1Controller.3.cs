@@ -131,8 +131,8 @@ namespace RenraLix.Controllers
             catch (Exception ex)
             {
                 try { Serilog.Log.Error(ex, "RestTablesV1Controller GetStatus Hata"); } catch {}
-                // The response carries the full exception text, including the stack trace.
-                return BadRequest("Hata Oluştu : " + ex.ToString());
+                // The response carries only a generic message; details go to the log.
+                return BadRequest("Hata Oluştu");
             }
         }
     }
