@@ -187,7 +187,7 @@ namespace RenraLix.Controllers
             {
                 // Logging failure is swallowed so the error response is still returned.
                 try { Log.Error(ex, "RestTablesV1Controller Get Hata"); } catch { }
-                return BadRequest("Hata Oluştu : " + ex.ToString());
+                return BadRequest("Hata Oluştu");
             }
         }
     }
