@@ -71,6 +71,7 @@ namespace RenraLix.Controllers
             {
                 using (authResult.ErpSistem)
                 using (var db = authResult.Erp)
+                using (var tx = db.Database.BeginTransaction())
                 {
                     var kullanici = authResult.User;
                     var Cari = db.Cariler.Where(c => c.CariId == request.CariId).FirstOrDefault();
@@ -143,20 +144,20 @@ namespace RenraLix.Controllers
                     try { hSenet.Aciklama = "Api Kayıt " + request.SeriNo; } catch { }
                     try
                     {
-                        if (request.BorcluAdi == "") hSenet.BorcluAdi = Cari.Adi;
+                        if (string.IsNullOrEmpty(request.BorcluAdi)) hSenet.BorcluAdi = Cari.Adi;
                         else hSenet.BorcluAdi = request.BorcluAdi;
                     }
                     catch { }
                     try { hSenet.GizliBelge = bordro.GizliBelge; } catch { }
                     try
                     {
-                        if (request.BorcluVkno == "") hSenet.BorcluVergiNoTckNo = Cari.VergiNo;
+                        if (string.IsNullOrEmpty(request.BorcluVkno)) hSenet.BorcluVergiNoTckNo = Cari.VergiNo;
                         else hSenet.BorcluVergiNoTckNo = request.BorcluVkno;
                     }
                     catch { }
                     try
                     {
-                        if (request.BorcluVkno == "") hSenet.Ciro = false;
+                        if (string.IsNullOrEmpty(request.BorcluVkno)) hSenet.Ciro = false;
                         else hSenet.Ciro = true;
                     }
                     catch { }
@@ -248,6 +249,7 @@ namespace RenraLix.Controllers
 
                     if (yeniBordro) Erp.LogEkle("Müşteri Senedi Giriş Bordrosu Ekledi.Api. Fiş No " + bordro.No + " Tutar: " + bordro.Tutar.Value.ToString("N2") + " Tarih " + bordro.Tarih.Value.ToShortDateString(), "", (int)Erp.Modul.CekSenet, (int)Erp.Tablo.CekSenetBordrolari, bordro.ID, false, false, true, authResult.User, authResult.Company.SirketKodu, db);
                     if (bordroUpdated) Erp.LogEkle("Müşteri Senedi Giriş Bordrosu Değiştirdi.Api. Fiş No " + bordro.No + " Tutar: " + bordro.Tutar.Value.ToString("N2") + " Tarih " + bordro.Tarih.Value.ToShortDateString(), "", (int)Erp.Modul.CekSenet, (int)Erp.Tablo.CekSenetBordrolari, bordro.ID, false, false, true, authResult.User, authResult.Company.SirketKodu, db);
+                    tx.Commit();
                 }
             }
             catch (Exception ex)
@@ -311,6 +313,11 @@ namespace RenraLix.Controllers
                             {
                                 if ((int?)(senet.Tur) == 2)
                                     db.Senetler.Remove(senet);
+                                else if ((int?)(senet.Tur) == 1)
+                                {
+                                    senet.Durumu = bordroControl.OncekiDurum.HasValue ? (short)bordroControl.OncekiDurum.Value : (short)0;
+                                    senet.VerilenCariId = 0;
+                                }
                             }
                         }
                         CariHareketleri BordroCariControl = db.CariHareketleri.Where(x => x.HareketBelgeId == bordro.ID
