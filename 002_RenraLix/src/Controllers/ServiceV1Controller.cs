@@ -55,9 +55,9 @@ namespace RenraLix.Controllers
                     return Ok(list);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return BadRequest("Hata Oluştu : " + ex.ToString());
+                return BadRequest("Hata Oluştu.");
             }
         }
         public IHttpActionResult GetMasaGruplari()
