@@ -81,6 +81,14 @@ namespace RenraLix.Controllers
                 };
                 erp.Talepler.Add(talepEntity);
             }
+            else
+            {
+                if (talepEntity.TalepEdenKullaniciId != authResult.User.ID)
+                    return BadRequest("Talep Eden Kullanıcı Değilsiniz.Talep Güncellenemez!!.");
+
+                if (talepEntity.Onaylandi.GetValueOrDefault())
+                    return BadRequest("Talep Onaylanmış.Talep Güncellenemez!!.");
+            }
 
             // Set properties
             talepEntity.Aciklama = request.Aciklama;
