@@ -408,18 +408,17 @@ namespace RenraLix.Controllers
                     // exception is swallowed.
                     try { decimal? bakiyeDegeri = ilkCari.FirstOrDefault().Bakiye; cariBakiye = bakiyeDegeri.Value; } catch { }
                     // For type 2 the quote total is subtracted from the previous balance, and
-                    // every other type adds it. "OncekiBakiye" (34) therefore holds the projected
-                    // balance and "SonBakiye" (35) holds the current balance, the reverse of what
-                    // the column names suggest.
+                    // every other type adds it. "OncekiBakiye" (34) therefore holds the current
+                    // balance and "SonBakiye" (35) holds the projected balance.
                     if (((int?)teklif.Turu) == 2)
                     {
-                        dtBaslikRow[34] = cariBakiye - (teklif.GenelToplam);
+                        dtBaslikRow[35] = cariBakiye - (teklif.GenelToplam);
                     }
                     else
                     {
-                        dtBaslikRow[34] = cariBakiye + (teklif.GenelToplam);
+                        dtBaslikRow[35] = cariBakiye + (teklif.GenelToplam);
                     }
-                    dtBaslikRow[35] = cariBakiye;
+                    dtBaslikRow[34] = cariBakiye;
                     try
                     {
                         // Nullable division by a DovizKuru of 0 throws DivideByZeroException,
