@@ -27,6 +27,7 @@ namespace RenraLix.Controllers
 
             using (authResult.ErpSistem)
             using (var db = authResult.Erp)
+            using (var tx = db.Database.BeginTransaction())
             {
 
                 // 1) Teklif ve detayları al
@@ -34,10 +35,10 @@ namespace RenraLix.Controllers
                 var teklifDetaylari = db.TeklifDetaylari.Where(x => x.TeklifId == request.TeklifId).ToList();
                 if (teklif == null)
                     return BadRequest("Teklif bulunamadı.");
-                // The duplicate-number check also runs when updating an existing contract (Id >
-                // 0). Resending that contract's own number is therefore rejected. An empty
+                // The duplicate-number check skips the contract being updated (Id > 0), so
+                // resending that contract's own number is accepted. An empty
                 // SozlesmeNo only matches a stored contract with an empty number.
-                if (db.SatisSozlesmeleri.Any(x => x.SirketKodu == authResult.SirketKodu && x.No == request.SozlesmeNo))
+                if (db.SatisSozlesmeleri.Any(x => x.SirketKodu == authResult.SirketKodu && x.No == request.SozlesmeNo && x.Id != request.Id))
                     return BadRequest("Bulunan sözleşme numarasını tekrar ekleyemezsiniz.");
                 // 2) Ödeme planı toplamı = Teklif toplamı?
                 decimal planToplam = request.OdemePlanlari.Sum(x => x.DovizTutar);
@@ -89,7 +90,8 @@ namespace RenraLix.Controllers
                 satisSozlesmesi.TaksitBaslangici = request.OdemePlanlari.FirstOrDefault()?.Vade;
                 // 4) Masterı kaydet, Id al
 
-                db.SatisSozlesmeleri.Add(satisSozlesmesi);
+                if (request.Id <= 0)
+                    db.SatisSozlesmeleri.Add(satisSozlesmesi);
                 db.SaveChanges();
 
                 // When no contract number was sent, the GUID stored above only fills the column
@@ -196,8 +198,8 @@ namespace RenraLix.Controllers
                 }
 
                 // The quote is flagged as converted only after the contract, its lines and its
-                // plan are saved. A failure earlier leaves the quote unflagged, but any contract
-                // rows already saved remain.
+                // plan are saved. A failure earlier leaves the quote unflagged, and any contract
+                // rows already saved are rolled back.
                 teklif.SozlesmeId = satisSozlesmesi.Id;
                 teklif.SozlesmeOlustu = true;
                 db.SaveChanges();
@@ -237,6 +239,7 @@ namespace RenraLix.Controllers
                           db
                       );
 
+                tx.Commit();
                 return Ok(satisSozlesmesi.Id);
             }
         }
