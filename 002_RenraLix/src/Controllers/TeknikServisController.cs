@@ -331,7 +331,7 @@ namespace RenraLix.Controllers
                         if (string.IsNullOrWhiteSpace(cariKodu))
                             return BadRequest("Cari Kodu boş olamaz.");
 
-                        cari = authResult.Erp.Cariler.Where(c => c.Kodu == cariKodu).FirstOrDefault();
+                        cari = authResult.Erp.Cariler.Where(c => c.Kodu == cariKodu && c.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
 
                         if (cari == null)
                             return BadRequest("Cari Kodu ile Cari Bulunamadı!!");
