@@ -220,10 +220,10 @@ namespace RenraLix.Controllers
                                 if (gecerliSeriSayisi != secilenSeriIdler.Count)
                                     return BadRequest("Seçilen seriler bu malzemeye ait değil!");
 
-                                uretilenMiktar = (decimal)request.BakimTsMalzemeIds.Count;
-                                kullanilanSeriIdler = request.BakimTsMalzemeIds.ToList();
+                                uretilenMiktar = (decimal)secilenSeriIdler.Count;
+                                kullanilanSeriIdler = secilenSeriIdler.ToList();
                                 // TSSeriNoId olarak listedeki ilk ID kullanılır
-                                olusanSeriAdayiId = request.BakimTsMalzemeIds[0];
+                                olusanSeriAdayiId = secilenSeriIdler[0];
                             }
                             else if (uretimSeriDavranimi == 2)
                             {
