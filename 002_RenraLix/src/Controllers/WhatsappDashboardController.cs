@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -17,7 +18,7 @@ namespace RenraLix.Controllers
         /// Every dashboard user shares this single value, which both JSON routes compare against
         /// the X-Dashboard-Password header.
         /// </summary>
-        private const string DashboardPassword = "CHANGE_ME_DASHBOARD_PASSWORD";
+        private static readonly string DashboardPassword = ConfigurationManager.AppSettings["WhatsappDashboardPassword"];
 
         private bool IsAuthorized()
         {
@@ -28,7 +29,7 @@ namespace RenraLix.Controllers
                 // A missing header, or one whose first value differs, fails the check. The
                 // comparison is ordinal and case-sensitive, and only the first header value is
                 // checked even when the header repeats.
-                return pw == DashboardPassword;
+                return !string.IsNullOrEmpty(DashboardPassword) && pw == DashboardPassword;
             }
             return false;
         }
