@@ -228,7 +228,7 @@ namespace RenraLix.Helpers
             {
                 if (IsDatabaseException(ee))
                 {
-                    return SetAuthFailure(result, "Veritabanı bağlantı hatası." + ee.ToString(), StatusInternalServerError);
+                    return SetAuthFailure(result, "Veritabanı bağlantı hatası.", StatusInternalServerError);
                 }
                 else
                 {
