@@ -35,8 +35,8 @@ namespace RenraLix.Helpers
 
             // Rows are grouped by currency. A null currency counts as 1, the same bucket
             // BelgeDovizKirilimEkle adds to Try. Each group sums Net × GirisCikisKodu, so entries
-            // and exits offset one another. It also averages the rate, treating a null rate as 1,
-            // and the foreign amount is derived from that average.
+            // and exits offset one another. It also sums each line's amount divided by its own rate,
+            // treating a null or non-positive rate as 1, and the foreign amount is derived from that sum.
             var satirlar = sorgu
                 .GroupBy(d => new { DovizTuru = (int)(d.DovizTuru ?? (short)1) })
                 .Select(g => new
@@ -44,6 +44,9 @@ namespace RenraLix.Helpers
                     g.Key.DovizTuru,
                     NetCarpan = g.Sum(x =>
                         (decimal?)((x.Net ?? 0m) * (x.GirisCikisKodu ?? (short)0))) ?? 0m,
+                    DovizNet = g.Sum(x =>
+                        (decimal?)((x.Net ?? 0m) * (x.GirisCikisKodu ?? (short)0)
+                            / ((x.DovizKuru ?? 1m) > 0m ? (x.DovizKuru ?? 1m) : 1m))) ?? 0m,
                     OrtKur = g.Average(x => (decimal?)(x.DovizKuru ?? 1m)) ?? 1m
                 })
                 .ToList();
@@ -54,7 +57,8 @@ namespace RenraLix.Helpers
                 decimal netTutar = satir.NetCarpan;
                 // A zero or negative average rate falls back to 1 so DovizTutarHesapla never gets
                 // a non-positive rate.
-                decimal ortKur = satir.OrtKur > 0 ? satir.OrtKur : 1m;
+                decimal agirlikliKur = satir.DovizNet != 0m ? netTutar / satir.DovizNet : satir.OrtKur;
+                decimal ortKur = agirlikliKur > 0 ? agirlikliKur : 1m;
                 BelgeDovizKirilimEkle(kirilim, satir.DovizTuru, DovizTutarHesapla(netTutar, satir.DovizTuru, ortKur), netTutar);
             }
 
