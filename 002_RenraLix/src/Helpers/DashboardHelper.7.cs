@@ -220,13 +220,14 @@ namespace RenraLix.Helpers
 
         /// <summary>
         /// Unlike the breakdowns, monthly totals keep their sign, so months with net returns come
-        /// out negative. Rows are grouped by year and month, but the result is sorted only by month
-        /// number.
+        /// out negative. Rows are grouped and sorted by year and month.
         /// </summary>
         private static List<AylikNetToplamDto> AylikSatisAlisSatirlardan(List<DonemDetaySatir> satirlar)
         {
             return satirlar
                 .GroupBy(s => new { s.Yil, s.Ay })
+                .OrderBy(g => g.Key.Yil)
+                .ThenBy(g => g.Key.Ay)
                 .Select(g => new AylikNetToplamDto
                 {
                     Ay = g.Key.Ay,
@@ -234,7 +235,6 @@ namespace RenraLix.Helpers
                     ToplamNetAlis = g.Where(x => AlisTurleri.Contains(x.Turu)).Sum(x => x.Net * x.GirisCikisKodu),
                     ToplamNetSatis = g.Where(x => SatisTurleri.Contains(x.Turu)).Sum(x => x.Net * x.GirisCikisKodu * -1)
                 })
-                .OrderBy(x => x.Ay)
                 .ToList();
         }
     }
