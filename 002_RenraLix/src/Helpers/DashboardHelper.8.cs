@@ -20,6 +20,8 @@ namespace RenraLix.Helpers
             return satirlar
                 .Where(s => s.Turu == 4 || s.Turu == 9)
                 .GroupBy(s => new { s.Yil, s.Ay })
+                .OrderBy(g => g.Key.Yil)
+                .ThenBy(g => g.Key.Ay)
                 .Select(g => new AylikHizmetToplamDto
                 {
                     Ay = g.Key.Ay,
@@ -27,7 +29,6 @@ namespace RenraLix.Helpers
                     ToplamNetGelir = g.Where(x => x.Turu == 9).Sum(x => x.Net),
                     ToplamNetGider = g.Where(x => x.Turu == 4).Sum(x => x.Net)
                 })
-                .OrderBy(x => x.Ay)
                 .ToList();
         }
 
