@@ -21,7 +21,7 @@ namespace RenraLix.Helpers
             sb.AppendLine($"Metod        : {request?.Method?.Method}");
             sb.AppendLine($"URL          : {request?.RequestUri?.AbsoluteUri}");
 
-            // Authorization header'ı loglamıyoruz; tüm diğer header'lar loglanır
+            // Authorization header'ı loglamıyoruz; hassas header'ların değeri gizlenir, diğerleri loglanır
             if (request?.Headers != null)
             {
                 // Only the presence of the authorization header is recorded, never its value.
@@ -33,7 +33,7 @@ namespace RenraLix.Helpers
                     // The match ignores case so every spelling of the authorization header is
                     // skipped.
                     if (!string.Equals(header.Key, "Authorization", StringComparison.OrdinalIgnoreCase))
-                        sb.AppendLine($"Header [{header.Key}]: {string.Join(", ", header.Value)}");
+                        sb.AppendLine($"Header [{header.Key}]: {(IsSensitiveHeader(header.Key) ? "(gizli)" : string.Join(", ", header.Value))}");
                 }
             }
 
@@ -58,6 +58,13 @@ namespace RenraLix.Helpers
             // The whole report is passed as one structured property, so it is stored as a single
             // multi-line entry.
             Serilog.Log.Error("{ErrorDetails}", sb.ToString());
+        }
+
+        private static bool IsSensitiveHeader(string name)
+        {
+            var n = (name ?? string.Empty).ToLowerInvariant();
+            return n.Contains("cookie") || n.Contains("auth") || n.Contains("token") || n.Contains("key")
+                || n.Contains("secret") || n.Contains("session") || n.Contains("password");
         }
     }
 }
