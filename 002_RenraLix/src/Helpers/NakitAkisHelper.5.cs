@@ -49,7 +49,7 @@ namespace RenraLix.Helpers
                 else
                 {
                     tarih1 = DateTime.Today;
-                    tarih2 = tarih1.AddDays(-(int)tarih1.DayOfWeek + 1);
+                    tarih2 = tarih1.AddDays(-(((int)tarih1.DayOfWeek - 1 + 7) % 7));
                     var haftaBaslangicTemp = new DateTime(tarih2.Year, tarih2.Month, tarih2.Day, 0, 0, 0);
                     // Period 1 is the week starting this Monday and period 2 the next one, each
                     // shifted by 7 days.
@@ -86,7 +86,7 @@ namespace RenraLix.Helpers
                     switch (vadeTarihi.DayOfWeek)
                     {
                         case DayOfWeek.Monday: vadeTarihi = vadeTarihi.AddDays(-3); break;
-                        case DayOfWeek.Tuesday: vadeTarihi = vadeTarihi.AddDays(-3); break;
+                        case DayOfWeek.Tuesday: vadeTarihi = vadeTarihi.AddDays(-1); break;
                         case DayOfWeek.Wednesday: vadeTarihi = vadeTarihi.AddDays(-1); break;
                         case DayOfWeek.Thursday: vadeTarihi = vadeTarihi.AddDays(-1); break;
                         case DayOfWeek.Friday: vadeTarihi = vadeTarihi.AddDays(-1); break;
