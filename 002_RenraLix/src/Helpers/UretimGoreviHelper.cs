@@ -1759,16 +1759,16 @@ namespace RenraLix.Helpers
                 decimal toplamGiris = girisMiktari;
 
                 var tumUretimEntr = erp.UrunAgacIsemirleriOperasyonlariUretimleri
-                    .Where(uret => uret.UrunAgacIsemirleriOperasyonId == urunAgacIsemirleri.Id && uret.SirketKodu == sirketKodu && uret.TamamlananMiktar > 0)
+                    .Where(uret => uret.UrunAgacIsemirleriOperasyonId == urunAgacIsemirleri.Id && uret.SirketKodu == sirketKodu && uret.TamamlananMiktar > 0
+                                   && uret.OlusanUretimdenGirisFisId == null)
                     .OrderBy(uret => uret.Tarih)
                     .ThenBy(uret => uret.Id)
                     .ToList();
 
-                // In the serial case, each production record is taken as one unit. The
-                // already-received amount, floored, gives how many records to skip, and the
-                // floored remainder gives how many to take. This stays correct only while each
-                // record holds one unit.
-                int baslangicIndex = (int)Math.Floor(toplamGiris);
+                // In the serial case, each production record is taken as one unit. Records
+                // already linked to a receipt are left out, and the floored remainder gives how
+                // many to take. This stays correct only while each record holds one unit.
+                int baslangicIndex = 0;
                 int kalanAdet = (int)Math.Floor(kalanMiktar);
                 if (kalanAdet <= 0) return;
 
