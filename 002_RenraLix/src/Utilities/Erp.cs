@@ -844,7 +844,7 @@ namespace RenraLix.Utilities
             var nos = erp.NumaraSablonu.Where(sab => sab.SirketKodu == SirketNo && sab.ModulNo == modulno && sab.Islemtipi == Islemtipi).FirstOrDefault();
             if (nos != null)
             {
-                nonumaraonek = nos.Onek;
+                nonumaraonek = nos.Onek ?? "";
                 nouzunluk = nos.Uzunluk.Value;
                 nono = nos.No.Value + 1;
 
@@ -903,7 +903,7 @@ namespace RenraLix.Utilities
             // search.
             if (tarih.DayOfWeek == DayOfWeek.Saturday)
             {
-                DateTime yenitarih = tarih.AddDays(-1.0);
+                DateTime yenitarih = tarih.Date.AddDays(-1.0);
                 kur = erp.DovizKurlari.Where(p => p.DovizTuru == dovizturu && p.Tarih == yenitarih && p.SirketKodu == SirketNo).FirstOrDefault();
                 if (kur != null)
                 {
@@ -920,7 +920,7 @@ namespace RenraLix.Utilities
             }
             if (tarih.DayOfWeek == DayOfWeek.Sunday)
             {
-                DateTime yenitarih = tarih.AddDays(-2.0);
+                DateTime yenitarih = tarih.Date.AddDays(-2.0);
                 kur = erp.DovizKurlari.Where(p => p.DovizTuru == dovizturu && p.Tarih == yenitarih && p.SirketKodu == SirketNo).FirstOrDefault();
                 if (kur != null)
                 {
@@ -937,9 +937,9 @@ namespace RenraLix.Utilities
             }
             // For weekdays without an exact rate, the newest rate dated on or after maxgeritarih
             // days earlier is taken. For example, Monday the 20th with 10 days searches from the
-            // 10th. The filter has no upper bound on the date.
+            // 10th. Rates dated after the requested date are not used.
             DateTime yenitarih3 = tarih.AddDays((double)(maxgeritarih * -1));
-            kur = erp.DovizKurlari.Where(p => p.DovizTuru == dovizturu && p.Tarih >= yenitarih3 && p.SirketKodu == SirketNo).OrderByDescending(p => p.Tarih).FirstOrDefault();
+            kur = erp.DovizKurlari.Where(p => p.DovizTuru == dovizturu && p.Tarih >= yenitarih3 && p.Tarih <= tarih && p.SirketKodu == SirketNo).OrderByDescending(p => p.Tarih).FirstOrDefault();
             if (kur != null)
             {
                 try
