@@ -443,7 +443,7 @@ namespace RenraLix.Controllers
                         catch (Exception ex)
                         {
                             trans.Rollback();
-                            return BadRequest("İşlem sırasında hata oluştu: " + ex.ToString());
+                            return BadRequest("İşlem sırasında hata oluştu.");
                         }
                     }
                 }

@@ -100,7 +100,7 @@ namespace RenraLix.Controllers
                     // The logging call has its own guard so that a logging failure cannot hide the
                     // original error response.
                     try { Serilog.Log.Error(ex, "ButceController GetGiderButceTanimlari Hata"); } catch { }
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
@@ -156,7 +156,7 @@ namespace RenraLix.Controllers
                 catch (Exception ex)
                 {
                     try { Serilog.Log.Error(ex, "ButceController GetGiderButceTanimiById Hata"); } catch { }
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
@@ -285,7 +285,7 @@ namespace RenraLix.Controllers
                 catch (Exception ex)
                 {
                     try { Serilog.Log.Error(ex, "ButceController PostCreateOrUpdateGiderButceTanimi Hata"); } catch { }
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
@@ -317,7 +317,7 @@ namespace RenraLix.Controllers
                 catch (Exception ex)
                 {
                     try { Serilog.Log.Error(ex, "ButceController DeleteGiderButceTanimi Hata"); } catch { }
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }

@@ -92,7 +92,7 @@ namespace RenraLix.Controllers
                     // error response.
                     try { Log.Error(ex, "ButceController GetButceTahminleri Hata"); } catch { }
                     // The response body includes the full exception text, stack trace included.
-                    return BadRequest("Hata Oluştu!" + (ex != null ? ex.ToString() : null));
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
@@ -147,7 +147,7 @@ namespace RenraLix.Controllers
                 catch (Exception ex)
                 {
                     try { Log.Error(ex, "ButceController GetButceTahminById Hata"); } catch { }
-                    return BadRequest("Hata Oluştu!" + (ex != null ? ex.ToString() : null));
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
@@ -270,7 +270,7 @@ namespace RenraLix.Controllers
                 catch (Exception ex)
                 {
                     try { Log.Error(ex, "ButceController PostCreateOrUpdateButceTahmin Hata"); } catch { }
-                    return BadRequest("Hata Oluştu!" + (ex != null ? ex.ToString() : null));
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
@@ -348,7 +348,7 @@ namespace RenraLix.Controllers
                 catch (Exception ex)
                 {
                     try { Log.Error(ex, "ButceController PostButceTahminOnay Hata"); } catch { }
-                    return BadRequest("Hata Oluştu!" + (ex != null ? ex.ToString() : null));
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
@@ -385,7 +385,7 @@ namespace RenraLix.Controllers
                 catch (Exception ex)
                 {
                     try { Log.Error(ex, "ButceController DeleteButceTahmin Hata"); } catch { }
-                    return BadRequest("Hata Oluştu!" + (ex != null ? ex.ToString() : null));
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }

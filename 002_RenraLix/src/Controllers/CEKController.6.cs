@@ -332,7 +332,7 @@ namespace RenraLix.Controllers
                 }
                 catch (Exception ex)
                 {
-                    string hatamesaji = (request == null ? "" : request.No) + " Nolu Fişde! Çek Çıkış Bordro Fişi Hata Var!.Hata : " + ex.ToString();
+                    string hatamesaji = (request == null ? "" : request.No) + " Nolu Fişde! Çek Çıkış Bordro Fişi Hata Var!";
                     return BadRequest(hatamesaji);
                 }
             }

@@ -818,7 +818,7 @@ namespace RenraLix.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest("Belge Failed  : Log Detayları : " + Sb + "\n Exdetails : " + e.ToString());
+                return BadRequest("Belge Failed  : Log Detayları : " + Sb);
             }
         }
 
@@ -879,7 +879,7 @@ namespace RenraLix.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest("Belge Cancel Failed  : Exdetails : " + e.ToString());
+                return BadRequest("Belge Cancel Failed");
             }
         }
 
@@ -938,7 +938,7 @@ namespace RenraLix.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest("InvoiceGet Document Xml Failed  : Exdetails : " + e.ToString());
+                return BadRequest("InvoiceGet Document Xml Failed");
             }
         }
 
@@ -1013,7 +1013,7 @@ namespace RenraLix.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest("InvoiceGet Document Pdf Failed  : Exdetails : " + e.ToString());
+                return BadRequest("InvoiceGet Document Pdf Failed");
             }
         }
 
@@ -1068,7 +1068,7 @@ namespace RenraLix.Controllers
             }
             catch (Exception e)
             {
-                return BadRequest("CustomersAccotunGetAll Failed  : Exdetails : " + e.ToString());
+                return BadRequest("CustomersAccotunGetAll Failed");
             }
         }
 

@@ -544,7 +544,7 @@ namespace RenraLix.Controllers
                     {
                     }
 
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
@@ -767,7 +767,7 @@ namespace RenraLix.Controllers
                     {
                     }
 
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }
@@ -982,7 +982,7 @@ namespace RenraLix.Controllers
                     {
                     }
 
-                    return BadRequest("Hata Oluştu!" + ex);
+                    return BadRequest("Hata Oluştu!");
                 }
             }
         }

@@ -276,7 +276,7 @@ namespace RenraLix.Controllers
                     {
                         // The full exception text, including the stack trace, is returned to the
                         // caller.
-                        return BadRequest("Veri Getirme Hatası:" + ex.ToString());
+                        return BadRequest("Veri Getirme Hatası");
                     }
                 }
             }
@@ -399,7 +399,7 @@ namespace RenraLix.Controllers
                     }
                     catch (Exception ex)
                     {
-                        return BadRequest("Veri Getirme Hatası:" + ex.ToString());
+                        return BadRequest("Veri Getirme Hatası");
                     }
                 }
             }

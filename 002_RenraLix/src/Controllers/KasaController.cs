@@ -1053,7 +1053,7 @@ namespace RenraLix.Controllers
                     catch (Exception ex)
                     {
                         transaction.Rollback();
-                        return BadRequest("İşlem sırasında hata oluştu: " + ex.ToString());
+                        return BadRequest("İşlem sırasında hata oluştu: " + ex.Message);
                     }
                 }
             }
@@ -1226,7 +1226,7 @@ namespace RenraLix.Controllers
                 }
                 catch (Exception ex)
                 {
-                    return BadRequest("Rapor oluşturulurken bir hata oluştu: " + ex.ToString());
+                    return BadRequest("Rapor oluşturulurken bir hata oluştu.");
                 }
             }
         }

@@ -388,7 +388,7 @@ namespace RenraLix.Controllers
                 catch (Exception ex)
                 {
                     transaction.Rollback();
-                    return BadRequest("İşlem sırasında hata oluştu: " + ex.ToString());
+                    return BadRequest("İşlem sırasında hata oluştu.");
                 }
 
               
@@ -618,7 +618,7 @@ namespace RenraLix.Controllers
                 catch (Exception ex)
                 {
                     transaction.Rollback();
-                    return BadRequest("İşlem sırasında hata oluştu: " + ex.ToString());
+                    return BadRequest("İşlem sırasında hata oluştu.");
                 }
 
 

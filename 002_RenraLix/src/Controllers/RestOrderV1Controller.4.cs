@@ -197,7 +197,7 @@ namespace RenraLix.Controllers
             {
                 try { Serilog.Log.Error(ex, "RestOrderV1Controller PostTemp Hata"); }
                 catch { }
-                return BadRequest("Hata Oluştu!" + ex.ToString());
+                return BadRequest("Hata Oluştu!");
             }
         }
 
@@ -278,7 +278,7 @@ namespace RenraLix.Controllers
             {
                 try { Serilog.Log.Error(ex, "RestOrderV1Controller Delete Hata"); }
                 catch { }
-                return BadRequest("Hata Oluştu!" + ex.ToString());
+                return BadRequest("Hata Oluştu!");
             }
         }
 
@@ -384,7 +384,7 @@ namespace RenraLix.Controllers
             {
                 try { Serilog.Log.Error(ex, "RestOrderV1Controller DeletePrint Hata"); }
                 catch { }
-                return BadRequest("Hata Oluştu!" + ex.ToString());
+                return BadRequest("Hata Oluştu!");
             }
         }
     }

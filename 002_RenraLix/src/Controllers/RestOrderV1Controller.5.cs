@@ -108,7 +108,7 @@ namespace RenraLix.Controllers
             catch (Exception ex)
             {
                 try { Serilog.Log.Error(ex, "RestOrderV1Controller DeletePrintAll Hata"); } catch { }
-                return BadRequest("Hata Oluştu!" + ex.ToString());
+                return BadRequest("Hata Oluştu!");
             }
         }
         #endregion
@@ -142,7 +142,7 @@ namespace RenraLix.Controllers
             catch (Exception ex)
             {
                 try { Serilog.Log.Error(ex, "RestOrderV1Controller PostReplaceMasa Hata"); } catch { }
-                return BadRequest("Hata Oluştu!" + ex.ToString());
+                return BadRequest("Hata Oluştu!");
             }
         }
         #endregion

@@ -254,7 +254,7 @@ namespace RenraLix.Controllers
             }
             catch (Exception ex)
             {
-                var ErrMesaj = (request == null ? "" : request.No) + " Nolu Fişde! Çek Senet Bordro Fişi Hata Var!.Hata : " + ex.ToString();
+                var ErrMesaj = (request == null ? "" : request.No) + " Nolu Fişde! Çek Senet Bordro Fişi Hata Var!";
                 return BadRequest(ErrMesaj);
             }
 
@@ -491,7 +491,7 @@ namespace RenraLix.Controllers
                 }
                 catch (Exception ex)
                 {
-                    var ErrMesaj = (request == null ? "" : request.No) + " Nolu Fişde! Senet Çıkış Bordro Fişi Hata Var!.Hata : " + ex.ToString();
+                    var ErrMesaj = (request == null ? "" : request.No) + " Nolu Fişde! Senet Çıkış Bordro Fişi Hata Var!";
                     return BadRequest(ErrMesaj);
                 }
             }

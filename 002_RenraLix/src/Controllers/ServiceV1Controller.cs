@@ -95,7 +95,7 @@ namespace RenraLix.Controllers
             }
             catch (Exception ex)
             {
-                return BadRequest("Hata Oluştu : " + ex.ToString());
+                return BadRequest("Hata Oluştu.");
             }
         }
         public IHttpActionResult GetStatus(int Status)
@@ -298,7 +298,7 @@ namespace RenraLix.Controllers
             }
             catch (Exception ex)
             {
-                return BadRequest("Hata Oluştu!" + ex.ToString());
+                return BadRequest("Hata Oluştu!");
             }
         }
 

@@ -595,7 +595,7 @@ namespace RenraLix.Controllers
                 {
                     transaction.Rollback();
                     Log.Error(ex, "PostCreateOrUpdateTeknikServisFis Error: {@Request}", new { request?.Id, request?.No, request?.CariKodu, Error = ex.ToString(), InnerError = ex.InnerException?.Message, StackTrace = ex.StackTrace });
-                    return BadRequest("İşlem sırasında hata oluştu: " + ex.ToString());
+                    return BadRequest("İşlem sırasında hata oluştu.");
                 }
             }
         }
