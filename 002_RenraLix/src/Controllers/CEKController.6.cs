@@ -40,7 +40,7 @@ namespace RenraLix.Controllers
                     if (request == null)
                         return BadRequest("Geçersiz istek.");
 
-                    var cari = erp.Cariler.Where(c => c.CariId == request.CariId).FirstOrDefault();
+                    var cari = erp.Cariler.Where(c => c.CariId == request.CariId && c.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
                     if (cari == null)
                         return BadRequest("Lütfen aktif bir cari giriniz.");
 

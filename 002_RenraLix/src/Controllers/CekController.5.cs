@@ -39,7 +39,7 @@ namespace RenraLix.Controllers
                     {
                     try
                     {
-                        Cari cariMusteri = erp.Cariler.Where(c => c.CariId == request.CariId).FirstOrDefault();
+                        Cari cariMusteri = erp.Cariler.Where(c => c.CariId == request.CariId && c.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
                         if (cariMusteri == null)
                         {
                             return BadRequest("Lütfen aktif bir cari giriniz.");

@@ -32,7 +32,7 @@ namespace RenraLix.Controllers
             {
                 try
                 {
-                    Cari cari = authResult.Erp.Cariler.Where(c => c.CariId == request.CariId).FirstOrDefault();
+                    Cari cari = authResult.Erp.Cariler.Where(c => c.CariId == request.CariId && c.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
                     OdemeTipleri odemeTipi = authResult.Erp.OdemeTipleri.Where(a => a.ID == request.OdemeTuru).FirstOrDefault();
                     short turu = EN_FaturaTuru.FT_TOPTAN_SATIS;
                     // Only these invoice types are accepted from the client. Any other value falls

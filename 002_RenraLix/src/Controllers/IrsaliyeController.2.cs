@@ -116,7 +116,7 @@ namespace RenraLix.Controllers
                     irsaliye.Maliyet = 0;
                     irsaliye.Turu = request.Turu;
 
-                    var cari = erp.Cariler.Where(c => c.CariId == request.CariId).FirstOrDefault();
+                    var cari = erp.Cariler.Where(c => c.CariId == request.CariId && c.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
                     irsaliye.CariId = request.CariId;
                     if (cari == null) return BadRequest("Cari bulunamadı. Lütfen geçerli bir cari seçiniz.");
 

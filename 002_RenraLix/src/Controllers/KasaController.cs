@@ -934,7 +934,7 @@ namespace RenraLix.Controllers
                         kasafis.CariId = request.CariId;
                         kasafis.BankaHesapId = 0;
 
-                        var cari = authResult.Erp.Cariler.Where(h => h.CariId == request.CariId).FirstOrDefault();
+                        var cari = authResult.Erp.Cariler.Where(h => h.CariId == request.CariId && h.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
                         if (cari == null)
                             return BadRequest("Cari bulunamadı!");
 

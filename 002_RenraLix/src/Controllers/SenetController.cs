@@ -74,7 +74,7 @@ namespace RenraLix.Controllers
                 using (var tx = db.Database.BeginTransaction())
                 {
                     var kullanici = authResult.User;
-                    var Cari = db.Cariler.Where(c => c.CariId == request.CariId).FirstOrDefault();
+                    var Cari = db.Cariler.Where(c => c.CariId == request.CariId && c.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
                     if (Cari == null) return BadRequest("Lütfen aktif bir cari giriniz.");
 
                     CekSenetBordrolari bordro = null;
@@ -274,7 +274,7 @@ namespace RenraLix.Controllers
                 {
                     if (request == null) return BadRequest("Geçersiz istek.");
 
-                    var Cari = db.Cariler.Where(c => c.CariId == request.CariId).FirstOrDefault();
+                    var Cari = db.Cariler.Where(c => c.CariId == request.CariId && c.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
                     if (Cari == null) return BadRequest("Lütfen aktif bir cari giriniz.");
 
                     Senetler GirisCekSenet = null;

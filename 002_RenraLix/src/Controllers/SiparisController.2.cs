@@ -85,7 +85,7 @@ namespace RenraLix.Controllers
                     belge.BelgeNo = "Aktarım";
                     var tur = request.Turu;
                     belge.Turu = tur;
-                    var cari = _Erp.Cariler.Where(c => c.CariId == request.CariId).FirstOrDefault();
+                    var cari = _Erp.Cariler.Where(c => c.CariId == request.CariId && c.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
                     belge.CariId = request.CariId;
                     if (cari == null)
                     {
