@@ -117,6 +117,12 @@ namespace RenraLix.Tests
                 Assert.Equal(400m, erp.CariHareketleri.Single(h => h.Turu == 66).Borc);
             }
             Assert.Empty(Json(Get("api/Senet/GetGirisSenetKartlari", token)));
+            int cikisId;
+            using (var erp = new Erp_EntitiyEntities())
+                cikisId = erp.CekSenetBordrolari.Single(b => b.Turu != 11).ID;
+            var duzelt = Post("api/Senet/PostSenetCikisAktar", Evrak(satici.CariId, 400m, bordroId: cikisId), token);
+            Assert.True(duzelt.IsSuccessStatusCode, duzelt.Content.ReadAsStringAsync().Result);
+            Assert.Equal(senetId, (long)Json(Get("api/Senet/GetGirisSenetKartlari", token)).Single()["Id"]);
         }
     }
 }

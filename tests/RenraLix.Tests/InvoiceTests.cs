@@ -41,9 +41,9 @@ namespace RenraLix.Tests
             token = Token();
         }
 
-        private HttpResponseMessage Kaydet(Cari cari, string no, int belgeId = 0, decimal miktar = 10m) => Post("api/Invoice/PostFaturaEkleVeyaDuzenle", new
+        private HttpResponseMessage Kaydet(Cari cari, string no, int belgeId = 0, decimal miktar = 10m, int turu = 8) => Post("api/Invoice/PostFaturaEkleVeyaDuzenle", new
         {
-            BelgeId = belgeId, CariId = cari.CariId, No = no, Tarih = "2026-03-01", Vade = "2026-03-31", Turu = 8, EFaturaSenaryo = 0, EFaturaTipi = 0,
+            BelgeId = belgeId, CariId = cari.CariId, No = no, Tarih = "2026-03-01", Vade = "2026-03-31", Turu = turu, EFaturaSenaryo = 0, EFaturaTipi = 0,
             Detay = new[] { new { MalzemeId = vida.MalzemeId, Miktar = miktar, Fiyat = 10m, KdvOrani = 20m, Brm = "ADET", BrmCarpan = 1m, BrmSira = 1, AmbarKodu = "01" } }
         }, token);
 
@@ -80,6 +80,9 @@ namespace RenraLix.Tests
                 Assert.Equal((short)28, hareket.Turu);
                 Assert.Equal(60m, hareket.Borc);
             }
+            Assert.Equal(HttpStatusCode.OK, Kaydet(efaturaMusterisi, "FT2026000000001", id, 5m, turu: 9).StatusCode);
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Equal((short)9, erp.BelgeDetaylari.Single(d => d.BelgeId == id).Turu);
             Assert.Equal(HttpStatusCode.BadRequest, Kaydet(efaturaMusterisi, "FT2026000000001").StatusCode);
         }
 

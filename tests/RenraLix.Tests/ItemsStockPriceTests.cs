@@ -145,6 +145,7 @@ namespace RenraLix.Tests
             {
                 var fis = erp.MalzemeFisleri.Single();
                 Assert.Equal((short)20, fis.Turu);
+                Assert.Equal(1, erp.NumaraSablonu.Single().No);
                 var satirlar = erp.BelgeDetaylari.Where(d => d.BelgeId == fis.Id && d.Turu == 20 && d.MalzemeId == vida.MalzemeId).ToList();
                 Assert.Equal(-1, (int)satirlar.Single(d => d.AmbarKodu == "01").GirisCikisKodu);
                 Assert.Equal(1, (int)satirlar.Single(d => d.AmbarKodu == "02").GirisCikisKodu);

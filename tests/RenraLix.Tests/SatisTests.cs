@@ -102,9 +102,9 @@ namespace RenraLix.Tests
         {
             SeedSatis();
             int teklifId = TeklifOlustur();
-            object Sozlesme(decimal taksit) => new
+            object Sozlesme(decimal taksit, int id = 0) => new
             {
-                TeklifId = teklifId, SozlesmeNo = "S1", SozlesmeTarihi = new DateTime(2026, 3, 2), Aciklama = "Koltuk sözleşmesi",
+                Id = id, TeklifId = teklifId, SozlesmeNo = "S1", SozlesmeTarihi = new DateTime(2026, 3, 2), Aciklama = "Koltuk sözleşmesi",
                 OdemePlanlari = new[] { new { TaksitNo = 1, Vade = new DateTime(2026, 4, 1), DovizTutar = taksit, DovizTuru = 1 }, new { TaksitNo = 2, Vade = new DateTime(2026, 5, 1), DovizTutar = 120m, DovizTuru = 1 } }
             };
             Assert.Contains("uyuşmuyor", Post("api/Teklif/PostTeklifdenSozlesmeOlustur", Sozlesme(100m), token).Content.ReadAsStringAsync().Result);
@@ -117,6 +117,9 @@ namespace RenraLix.Tests
                 Assert.Equal(2, erp.SozlesmeOdemePlani.Count());
                 Assert.Equal(2m, erp.SatisSozlesmeDetaylari.Single().Miktar);
             }
+            Assert.True(Post("api/Teklif/PostTeklifdenSozlesmeOlustur", Sozlesme(120m, sozlesmeId), token).IsSuccessStatusCode);
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Equal(sozlesmeId, erp.SatisSozlesmeleri.Single().Id);
             Assert.Equal("S1", (string)Json(Get("api/SatisSozlesme/GetMobilErp", token)).Single()["SozlesmeNo"]);
             Assert.Equal("Müşteri Ltd", (string)Json(Get("api/SatisSozlesme/GetMobilErpById/" + sozlesmeId, token)).Single()["CariAdi"]);
 
