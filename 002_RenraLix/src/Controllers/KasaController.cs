@@ -934,7 +934,7 @@ namespace RenraLix.Controllers
                         kasafis.CariId = request.CariId;
                         kasafis.BankaHesapId = 0;
 
-                        var cari = authResult.Erp.Cariler.Where(h => h.CariId == request.CariId).FirstOrDefault();
+                        var cari = authResult.Erp.Cariler.Where(h => h.CariId == request.CariId && h.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
                         if (cari == null)
                             return BadRequest("Cari bulunamadı!");
 
@@ -1053,7 +1053,7 @@ namespace RenraLix.Controllers
                     catch (Exception ex)
                     {
                         transaction.Rollback();
-                        return BadRequest("İşlem sırasında hata oluştu: " + ex.ToString());
+                        return BadRequest("İşlem sırasında hata oluştu: " + ex.Message);
                     }
                 }
             }
@@ -1226,7 +1226,7 @@ namespace RenraLix.Controllers
                 }
                 catch (Exception ex)
                 {
-                    return BadRequest("Rapor oluşturulurken bir hata oluştu: " + ex.ToString());
+                    return BadRequest("Rapor oluşturulurken bir hata oluştu.");
                 }
             }
         }

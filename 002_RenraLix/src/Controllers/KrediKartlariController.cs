@@ -74,6 +74,14 @@ namespace RenraLix.Controllers
 
                     try
                     {
+                        OdemeHesapKesimGunSayisi = Convert.ToInt32(m.OdemeHesapKesimGunSayisi);
+                    }
+                    catch (Exception)
+                    {
+                    }
+
+                    try
+                    {
                         model2.HesapKesimGunu = Convert.ToInt32(m.HesapKesimGunu);
                     }
                     catch (Exception)
@@ -380,7 +388,7 @@ namespace RenraLix.Controllers
                 catch (Exception ex)
                 {
                     transaction.Rollback();
-                    return BadRequest("İşlem sırasında hata oluştu: " + ex.ToString());
+                    return BadRequest("İşlem sırasında hata oluştu.");
                 }
 
               
@@ -610,7 +618,7 @@ namespace RenraLix.Controllers
                 catch (Exception ex)
                 {
                     transaction.Rollback();
-                    return BadRequest("İşlem sırasında hata oluştu: " + ex.ToString());
+                    return BadRequest("İşlem sırasında hata oluştu.");
                 }
 
 

@@ -55,9 +55,9 @@ namespace RenraLix.Controllers
                     return Ok(list);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return BadRequest("Hata Oluştu : " + ex.ToString());
+                return BadRequest("Hata Oluştu.");
             }
         }
         public IHttpActionResult GetMasaGruplari()
@@ -95,7 +95,7 @@ namespace RenraLix.Controllers
             }
             catch (Exception ex)
             {
-                return BadRequest("Hata Oluştu : " + ex.ToString());
+                return BadRequest("Hata Oluştu.");
             }
         }
         public IHttpActionResult GetStatus(int Status)
@@ -298,7 +298,7 @@ namespace RenraLix.Controllers
             }
             catch (Exception ex)
             {
-                return BadRequest("Hata Oluştu!" + ex.ToString());
+                return BadRequest("Hata Oluştu!");
             }
         }
 
