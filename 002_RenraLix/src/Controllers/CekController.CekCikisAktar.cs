@@ -231,9 +231,9 @@ namespace RenraLix.Controllers
                         yenicek.VerilenCariId = (int)cari.CariId;
 
                         if ((bool)bordro.GizliBelge)
-                            yenicek.No = Erp.YeniKayitNumarasiGetir((Erp.Modul)(int)Erp.Modul.CekSenet, (int)yenicek.Tur + 24, authResult.Company.SirketKodu, erp, erpSistem);
+                            yenicek.No = Erp.YeniKayitNumarasiGetir(Erp.Modul.CekSenet, (int)yenicek.Tur + 24, authResult.Company.SirketKodu, erp, erpSistem);
                         else
-                            yenicek.No = Erp.YeniKayitNumarasiGetir((Erp.Modul)(int)Erp.Modul.CekSenet, (int)yenicek.Tur + 20, authResult.Company.SirketKodu, erp, erpSistem);
+                            yenicek.No = Erp.YeniKayitNumarasiGetir(Erp.Modul.CekSenet, (int)yenicek.Tur + 20, authResult.Company.SirketKodu, erp, erpSistem);
 
                         yenicek.ProjeId = request.ProjeId;
 
@@ -249,9 +249,9 @@ namespace RenraLix.Controllers
                             erp.Cekler.Add(yenicek);
 
                             if ((bool)bordro.GizliBelge)
-                                Erp.YeniKayitNumaraArtir((Erp.Modul)(int)Erp.Modul.CekSenet, (int)yenicek.Tur + 24, authResult.Company.SirketKodu, erp, erpSistem);
+                                Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, (int)yenicek.Tur + 24, authResult.Company.SirketKodu, erp, erpSistem);
                             else
-                                Erp.YeniKayitNumaraArtir((Erp.Modul)(int)Erp.Modul.CekSenet, (int)yenicek.Tur + 20, authResult.Company.SirketKodu, erp, erpSistem);
+                                Erp.YeniKayitNumaraArtir(Erp.Modul.CekSenet, (int)yenicek.Tur + 20, authResult.Company.SirketKodu, erp, erpSistem);
                         }
                     }
 
