@@ -156,15 +156,14 @@ namespace RenraLix
 
                     decimal anaPara = (odemePlani == null || odemePlani.Count == 0) ? 0m : odemePlani.Sum(x => x.AnaParaTutar.Value);
 
-                    decimal kalanToplam = 0;
+                    decimal odenenToplam = 0;
                     if (odemePlani != null && odemePlani.Count > 0)
                     {
-                        // Despite the name, this is the total already paid, so KalanTutar equals
-                        // the loan amount minus all payments, and goes negative once payments
-                        // exceed Tutar.
-                        kalanToplam = odemePlani.Sum(x => x.OdenenTutar??0);
+                        // KalanTutar is the loan amount minus all payments, and goes negative once
+                        // payments exceed Tutar.
+                        odenenToplam = odemePlani.Sum(x => x.OdenenTutar??0);
                     }
-                    kayit.KalanTutar = kayit.Tutar - kalanToplam;
+                    kayit.KalanTutar = kayit.Tutar - odenenToplam;
 
 
                     // Status compares payments against the loan amount Tutar, not against the
@@ -323,12 +322,12 @@ namespace RenraLix
 
                 decimal anaPara = (odemePlani == null || odemePlani.Count == 0) ? 0m : odemePlani.Sum(x => x.AnaParaTutar.Value);
 
-                decimal kalanToplam = 0;
+                decimal odenenToplam = 0;
                 if (odemePlani != null && odemePlani.Count > 0)
                 {
-                    kalanToplam = odemePlani.Sum(x => x.OdenenTutar ?? 0);
+                    odenenToplam = odemePlani.Sum(x => x.OdenenTutar ?? 0);
                 }
-                kayit.KalanTutar = kayit.Tutar - kalanToplam;
+                kayit.KalanTutar = kayit.Tutar - odenenToplam;
 
                 if (kayit.OdenenTaksitTutari == 0)
                     kayit.Durum = "Beklemede";

@@ -1794,18 +1794,17 @@ namespace RenraLix.Helpers
 
                 try
                 {
-                    // Despite its name, this variable holds the Id of the new receipt slip. That
-                    // Id is stamped on each record it covers.
-                    int islemTarihi = UretimdengirisFisiOlusturSerili(
+                    // The Id of the new receipt slip is stamped on each record it covers.
+                    int fisId = UretimdengirisFisiOlusturSerili(
                         erp, authResult, sirketKodu, isEmri, seriIdler, ambarKodu,
                         null, urunAgacIsemirleri.Id, fisTarihi);
 
                     // The same Skip/Take window is used, so that exactly the records whose serials
                     // went into the receipt are marked.
                     foreach (var uretimEntr in tumUretimEntr.Skip(baslangicIndex).Take(kalanAdet))
-                        uretimEntr.OlusanUretimdenGirisFisId = islemTarihi;
+                        uretimEntr.OlusanUretimdenGirisFisId = fisId;
 
-                    LogtxtUretimdenGirisFisiOlusturuldu(urunAgacIsemirleri, seriIdler.Count.ToString(), islemTarihi, authResult.User?.AdiSoyadi);
+                    LogtxtUretimdenGirisFisiOlusturuldu(urunAgacIsemirleri, seriIdler.Count.ToString(), fisId, authResult.User?.AdiSoyadi);
 
                     if (uretimSeriDavranimi != 1)
                     {
@@ -1830,7 +1829,7 @@ namespace RenraLix.Helpers
                 try
                 {
                     int uretimSeriNoId = 0;
-                    int islemTarihi = UretimdengirisFisiOlustur(
+                    int fisId = UretimdengirisFisiOlustur(
                         erp, authResult, sirketKodu, isEmri, kalanMiktar, out uretimSeriNoId,
                         ambarKodu, null, null, urunAgacIsemirleri.Id, fisTarihi);
 
@@ -1850,11 +1849,11 @@ namespace RenraLix.Helpers
                         if (dagitilacak <= 0) break;
                         decimal miktar = uretimEntr.TamamlananMiktar ?? 0;
                         if (miktar <= 0) continue;
-                        uretimEntr.OlusanUretimdenGirisFisId = islemTarihi;
+                        uretimEntr.OlusanUretimdenGirisFisId = fisId;
                         dagitilacak -= miktar;
                     }
 
-                    LogtxtUretimdenGirisFisiOlusturuldu(urunAgacIsemirleri, kalanMiktar.ToString(), islemTarihi, authResult.User?.AdiSoyadi);
+                    LogtxtUretimdenGirisFisiOlusturuldu(urunAgacIsemirleri, kalanMiktar.ToString(), fisId, authResult.User?.AdiSoyadi);
                 }
                 catch (Exception ex)
                 {
