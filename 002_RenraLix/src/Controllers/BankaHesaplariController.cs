@@ -312,7 +312,7 @@ namespace RenraLix.Controllers
                             fiche.Durumu = 0;
                             fiche.GizliBelge = request.GizliBelge;
                             fiche.BelgeNo = "MobilApp";
-                            fiche.BolumKodu = authResult.Bolumler.Select(x => x)?.FirstOrDefault() ?? "0";
+                            fiche.BolumKodu = authResult.Bolumler.FirstOrDefault() ?? "0";
                             fiche.SirketKodu = authResult.SirketKodu;
                             string x1 = erp.Cariler.Where(x => x.CariId == request.CariId).Select(x => x.Adi).FirstOrDefault() ?? "";
                             fiche.Aciklama = x1 + " " + request.Aciklama;

@@ -113,7 +113,6 @@ namespace RenraLix.Controllers
                     bordro.Turu = (int)CekSenet_Bordro_Turleri.Borc_CekCikisBordrosu;
                     bordro.IslemBordroTuru = (int)CekSenet_Bordro_IslemBordroTurleri.Normal;
                     bordro.BolumKodu = authResult.Bolumler
-    .Select(x => x)
     .OrderBy(x => x)
     .FirstOrDefault();
                     bordro.SirketKodu = authResult.Company.SirketKodu;

@@ -105,7 +105,7 @@ namespace RenraLix.Controllers
                         bordro.GizliBelge = request.GizliBelge;
                         bordro.Turu = 1;
                         bordro.IslemBordroTuru = 0;
-                        bordro.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                        bordro.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                         bordro.SirketKodu = authResult.Company.SirketKodu;
                         bordro.Tarih = request.Tarih;
                         try

@@ -127,7 +127,7 @@ namespace RenraLix.Controllers
                 cari.SirketKodu = authResult.Company.SirketKodu;
                 // Uses the lowest section code the user has. If the user has no sections, this is
                 // null.
-                cari.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                cari.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                 // Tags accounts written through this API in Ozelkod1, overwriting any earlier
                 // value on update.
                 cari.Ozelkod1 = "MobilApp";

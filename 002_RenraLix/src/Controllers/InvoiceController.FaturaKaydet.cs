@@ -122,7 +122,6 @@ namespace RenraLix.Controllers
                     belge.PerakendeSahisSoyadi = "";
                     belge.YuvarlamaTutari = 0;
                     belge.TuccarPlasiyerFaturasiCariEtkisiz = false;
-                    belge.TuccarPlasiyerFaturasiCariEtkisiz = false;
                     belge.Maliyet = 0;
                     belge.IadeFaturaNo = request.IadeFaturaNo;
                     belge.IadeFaturaTarihi = request.IadeFaturaTarihi;
@@ -231,7 +230,6 @@ namespace RenraLix.Controllers
                     try
                     {
                         belge.DovizKuru = varsayilanDovizKuru;
-                        belge.DovizKuru = varsayilanDovizKuru;
                     }
                     catch
                     {
@@ -269,7 +267,7 @@ namespace RenraLix.Controllers
                     belge.Vade = DateTime.Parse(request.Vade);
                     // The lowest department code the user is authorised for becomes the document's
                     // department.
-                    belge.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                    belge.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                     belge.BankaHareketId = 0;
                     belge.Personel = false;
                     belge.PersonelFisId = 0;

@@ -178,7 +178,7 @@ namespace RenraLix.Controllers
                     irsaliye.MiktarHacimDs = 0;
                     irsaliye.CariSubeId = 0;
                     irsaliye.Vade = DateTime.Parse(request.Vade);
-                    irsaliye.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();// bolumlerin ilki seçilecek
+                    irsaliye.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();// bolumlerin ilki seçilecek
                     irsaliye.PersonelId = 0;
                     irsaliye.PlasiyerId = request.PlasiyerId;
 

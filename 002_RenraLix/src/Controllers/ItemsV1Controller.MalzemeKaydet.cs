@@ -187,7 +187,6 @@ namespace RenraLix.Controllers
                     en.RestaurantSecenek6 = "";
                     en.RestaurantOtomatikUretilecek = false;
                     en.RestaurantYazicisi = "";
-                    en.RestaurantYazicisi = "";
                     en.ReelSonAlimdanSonraGecenGun = 0;
                     authResult.Erp.Malzemeler.Add(en);
 
@@ -222,7 +221,7 @@ namespace RenraLix.Controllers
                 en.SirketKodu = authResult.Company.SirketKodu;
                 // Uses the lowest section code the user has; this is null when the user has no
                 // sections.
-                en.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                en.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                 en.Kodu = request.Kodu;
                 en.Adi = request.Adi;
                 en.Aktif = request.Aktif;

@@ -521,7 +521,6 @@ namespace RenraLix.Controllers
                                 EkAciklama = ekAciklama,
                                 SirketKodu = authResult.Company.SirketKodu,
                                 BolumKodu = authResult.Bolumler
-                                    .Select(x => x)
                                     .OrderBy(x => x)
                                     .FirstOrDefault(),
                                 Tarih = tarih,
@@ -700,7 +699,6 @@ namespace RenraLix.Controllers
                                 EkAciklama = ekAciklama,
                                 SirketKodu = authResult.Company.SirketKodu,
                                 BolumKodu = authResult.Bolumler
-                                    .Select(x => x)
                                     .OrderBy(x => x)
                                     .FirstOrDefault(),
                                 Tarih = islemTarihi,
@@ -882,7 +880,6 @@ namespace RenraLix.Controllers
                         kasafis.BelgeNo = "MobilApp";
                         kasafis.DovizTuru = request.DovizTuru;
                         kasafis.BolumKodu = authResult.Bolumler
-                            .Select(x => x)
                             .OrderBy(x => x)
                             .FirstOrDefault();
                         kasafis.VadeTarihi = request.Vade;

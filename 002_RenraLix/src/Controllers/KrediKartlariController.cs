@@ -280,7 +280,7 @@ namespace RenraLix.Controllers
 
                     var hareket = new CariHareketleri();
                     hareket.Aciklama = request.Aciklama;
-                    hareket.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                    hareket.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                     hareket.CariId = harcama.CariId;
                     hareket.HareketBelgeId = harcama.HarcamaId;
                     hareket.HareketModul = 8;
@@ -340,7 +340,7 @@ namespace RenraLix.Controllers
                     BankaKart.Alacak = hareket.Tutar;
                     BankaKart.Borc = 0;
                     BankaKart.BankaId = kredikart.BankaHesapId;
-                    BankaKart.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                    BankaKart.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                     BankaKart.CariHesapNo = "";
                     BankaKart.CariIban = "";
                     BankaKart.CariId = cari.CariId;
@@ -471,7 +471,7 @@ namespace RenraLix.Controllers
                         carifis.EkleyenKullaniciId = authResult.User.ID;
                     }
                     carifis.GizliBelge = request.GizliBelge;
-                    carifis.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                    carifis.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                     carifis.Turu = 2;
                     carifis.Tutar = request.Tutar;
                     carifis.Durumu = 0;

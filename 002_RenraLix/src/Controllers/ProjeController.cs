@@ -194,7 +194,7 @@ namespace RenraLix.Controllers
                 img.CariId = request.CariId;
                 // BolumKodu takes the lowest section code the user belongs to after ordering. With
                 // no sections, FirstOrDefault yields the element type's default value.
-                img.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                img.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                 img.SirketKodu = authResult.Company.SirketKodu;
                 img.ImalatTuruAdi = imalatTuru.Adi;
                 img.ImalatTuruId = imalatTuru.Id;

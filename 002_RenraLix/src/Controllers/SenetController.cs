@@ -124,7 +124,7 @@ namespace RenraLix.Controllers
                     bordro.GizliBelge = request.GizliBelge;
                     bordro.Turu = (short)Erp.CekSenet_IslemTurleri.Musteri_Senedi_Giris;
                     bordro.IslemBordroTuru = 0;
-                    bordro.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                    bordro.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                     bordro.SirketKodu = authResult.Company.SirketKodu;
                     bordro.Tarih = request.Tarih;
                     try { bordro.Aciklama = "Api Senet Tahsilatı " + Cari.Adi.Substring(0, 10); } catch { bordro.Aciklama = "Api Senet Tahsilatı "; }
@@ -341,7 +341,7 @@ namespace RenraLix.Controllers
                     bordro.GizliBelge = request.GizliBelge;
                     bordro.Turu = (short)Erp.CekSenet_IslemTurleri.Musteri_Senedi_Cikis;
                     bordro.IslemBordroTuru = 0;
-                    bordro.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                    bordro.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                     bordro.SirketKodu = authResult.Company.SirketKodu;
                     bordro.Tarih = request.Tarih;
                     bordro.BankaId = request.BankaId > 0 ? (int?)request.BankaId : null;

@@ -241,7 +241,7 @@ namespace RenraLix.Controllers
                     belge.MiktarHacimDs = 0;
                     belge.CariSubeId = 0;
                     belge.Vade = DateTime.Parse(request.Vade);
-                    belge.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                    belge.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                     belge.PlasiyerId = request.PlasiyerId;
                     if (belge.PlasiyerId == null || belge.PlasiyerId == 0)
                     {

@@ -186,7 +186,7 @@ namespace RenraLix.Controllers
 
                                 TckNo = "",
                                 VergiNo = "",
-                                BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault(),
+                                BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault(),
                             };
                             if (adayCari.IletiOnayi != null)
                             {
@@ -261,7 +261,7 @@ namespace RenraLix.Controllers
                     belge.DovizTuru = request.DovizTuru;
                     belge.DovizKuru = request.DovizKuru;
                     belge.Vade = DateTime.Parse(request.Vade);
-                    belge.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                    belge.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                     belge.PlasiyerId = request.PlasiyerId;
                     belge.AmbarId = request.AmbarId;
 

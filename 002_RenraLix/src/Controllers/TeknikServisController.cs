@@ -301,7 +301,7 @@ namespace RenraLix.Controllers
                         cari.EkleyenKullaniciAdiSoyadi = authResult.User.AdiSoyadi;
                         cari.EkleyenKullaniciId = authResult.User.ID;
                         cari.EklemeZamani = DateTime.Now;
-                        cari.BolumKodu = authResult.Bolumler.Select(x => x).OrderBy(x => x).FirstOrDefault();
+                        cari.BolumKodu = authResult.Bolumler.OrderBy(x => x).FirstOrDefault();
                         cari.SirketKodu = authResult.Company.SirketKodu;
                         cari.Ozelkod1 = "MobilApp";
 
