@@ -25,19 +25,17 @@ namespace RenraLix.Controllers
                 using (var erpSistem = auth.ErpSistem)
                 using (var erp = auth.Erp)
                 {
-                    var p = erpSistem;
-                    var d = erp;
                     var Kullanici = auth.User;
                     if (Kullanici == null)
                         return BadRequest("Api Loginden Token Key Alınız.Auth Token Bulunamadı!!");
 
-                    var malzeme = d.Malzemeler.Where(m => m.MalzemeId == Siparis.MalzemeId).FirstOrDefault();
+                    var malzeme = erp.Malzemeler.Where(m => m.MalzemeId == Siparis.MalzemeId).FirstOrDefault();
 
                     if (Siparis.Id == 0)
                     {
                         if (malzeme == null)
                             return BadRequest("Malzeme bulunamadı.");
-                        var fiyatNet = RestaurantMobilOrderHelper.GetRestaurantFiyatNet(malzeme, Kullanici.AktifSirket, d, p, Siparis.Fiyat);
+                        var fiyatNet = RestaurantMobilOrderHelper.GetRestaurantFiyatNet(malzeme, Kullanici.AktifSirket, erp, erpSistem, Siparis.Fiyat);
                         var fiyatKdvli = RestaurantMobilOrderHelper.GetRestaurantFiyatKdvli(malzeme, fiyatNet);
                         var sip = new RestaurantAdisyonTemp
                         {
@@ -83,8 +81,8 @@ namespace RenraLix.Controllers
                         }
                         catch { }
 
-                        d.RestaurantAdisyonTemp.Add(sip);
-                        d.SaveChanges();
+                        erp.RestaurantAdisyonTemp.Add(sip);
+                        erp.SaveChanges();
 
                         try
                         {
@@ -93,13 +91,13 @@ namespace RenraLix.Controllers
                                 "Restaurant temp sipariş eklendi. TempId:", sip.Id, " MasaId:", Siparis.MasaId, " ",
                                 "Malzeme:", malzeme != null ? (malzeme.Kodu + " - " + malzeme.Adi) : Siparis.MalzemeId.ToString(), " ",
                                 string.Format("Miktar:{0:N2} FiyatNet:{1:N2} Genel:{2:N2}", sip.Miktar ?? 0m, sip.FiyatNet ?? 0m, sip.Genel ?? 0m));
-                            Erp.LogEkle(logIslem, logAck, 99, 1, sip.Id, false, false, true, Kullanici, Kullanici.AktifSirket, d);
+                            Erp.LogEkle(logIslem, logAck, 99, 1, sip.Id, false, false, true, Kullanici, Kullanici.AktifSirket, erp);
                         }
                         catch { }
                     }
                     else
                     {
-                        var sa = d.RestaurantAdisyonTemp.Where(r => r.Id == Siparis.Id).FirstOrDefault();
+                        var sa = erp.RestaurantAdisyonTemp.Where(r => r.Id == Siparis.Id).FirstOrDefault();
                         if (sa == null)
                             return BadRequest("Taslak sipariş bulunamadı.");
 
@@ -128,7 +126,7 @@ namespace RenraLix.Controllers
                                 sa.OzellikAciklama4 = string.IsNullOrWhiteSpace(Siparis.Secenek) ? "" : Siparis.Secenek;
                             }
                             catch { }
-                            d.SaveChanges();
+                            erp.SaveChanges();
                         }
                         else
                         {
@@ -140,7 +138,7 @@ namespace RenraLix.Controllers
                             sa.KdvOran = malzeme.Kdv ?? sa.KdvOran;
                             sa.MalzemeId = malzeme.MalzemeId;
                             var oldNet = sa.FiyatNet ?? 0m;
-                            var netResolved = RestaurantMobilOrderHelper.GetRestaurantFiyatNet(malzeme, Kullanici.AktifSirket, d, p, Siparis.Fiyat);
+                            var netResolved = RestaurantMobilOrderHelper.GetRestaurantFiyatNet(malzeme, Kullanici.AktifSirket, erp, erpSistem, Siparis.Fiyat);
                             if (netResolved <= 0m && oldNet > 0m)
                                 netResolved = oldNet;
                             sa.FiyatNet = netResolved;
@@ -175,7 +173,7 @@ namespace RenraLix.Controllers
                                 sa.OzellikAciklama4 = string.IsNullOrWhiteSpace(Siparis.Secenek) ? "" : Siparis.Secenek;
                             }
                             catch { }
-                            d.SaveChanges();
+                            erp.SaveChanges();
 
                             try
                             {
@@ -184,7 +182,7 @@ namespace RenraLix.Controllers
                                     "Restaurant temp sipariş güncellendi. TempId:", sa.Id, " MasaId:", Siparis.MasaId, " ",
                                     "Malzeme:", malzeme != null ? (malzeme.Kodu + " - " + malzeme.Adi) : Siparis.MalzemeId.ToString(), " ",
                                     string.Format("Miktar:{0:N2} FiyatNet:{1:N2} Genel:{2:N2}", sa.Miktar ?? 0m, sa.FiyatNet ?? 0m, sa.Genel ?? 0m));
-                                Erp.LogEkle(logIslem, logAck, 99, 1, sa.Id, false, true, false, Kullanici, Kullanici.AktifSirket, d);
+                                Erp.LogEkle(logIslem, logAck, 99, 1, sa.Id, false, true, false, Kullanici, Kullanici.AktifSirket, erp);
                             }
                             catch { }
                         }
