@@ -84,6 +84,10 @@ namespace RenraLix.Tests
             Assert.Contains("Devir", text);
             Assert.Contains("Toptan Satış Faturası", text);
             Assert.Contains("Nakit Tahsilat", text);
+            // A range after every movement opens with the whole balance, 110, not the 140 before the last movement.
+            string bos = PdfText((string)Json(Get("api/CurrentAccounts/GetCariExtre?cariid=" + musteri.CariId + "&baslangic=2026-02-01&bitis=2026-02-28", token)));
+            Assert.Contains("110", bos);
+            Assert.DoesNotContain("140", bos);
         }
 
         [Fact]

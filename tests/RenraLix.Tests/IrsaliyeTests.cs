@@ -41,15 +41,15 @@ namespace RenraLix.Tests
             token = Token();
         }
 
-        private HttpResponseMessage Kaydet(string url, string no, short turu, int id = 0, decimal miktar = 4m) => Post(url, new
+        private HttpResponseMessage Kaydet(string url, string no, short turu, int id = 0, decimal miktar = 4m, int siparisRef = 0) => Post(url, new
         {
             Id = id, No = no, CariId = musteri.CariId, Tarih = "2026-03-02", Vade = "2026-03-02", Turu = turu, Aciklama = "Sevk", TasiyiciPersonelId = sofor.Id, TasiyiciFirmaId = firma.Id,
-            Detay = new[] { new { MalzemeId = vida.MalzemeId, AmbarKodu = "01", Miktar = miktar, Fiyat = 10m, KdvOrani = 20m, Brm = "ADET", BrmSira = 1, BrmCarpan = 1m } }
+            Detay = new[] { new { MalzemeId = vida.MalzemeId, AmbarKodu = "01", Miktar = miktar, Fiyat = 10m, KdvOrani = 20m, Brm = "ADET", BrmSira = 1, BrmCarpan = 1m, SiparisRef = siparisRef } }
         }, token);
 
-        private MalzemeFisleri KaydetVeGetir(string url, string no, short turu)
+        private MalzemeFisleri KaydetVeGetir(string url, string no, short turu, int siparisRef = 0)
         {
-            var response = Kaydet(url, no, turu);
+            var response = Kaydet(url, no, turu, siparisRef: siparisRef);
             Assert.True(response.IsSuccessStatusCode, response.Content.ReadAsStringAsync().Result);
             using (var erp = new Erp_EntitiyEntities())
                 return erp.MalzemeFisleri.Single(f => f.No == no);
@@ -60,11 +60,14 @@ namespace RenraLix.Tests
         {
             SeedFirma();
             Assert.Equal("IRS0000001", (string)Json(Get("api/Irsaliye/GetIrsaliyeNumaraGetir?type=18", token))["numara"]);
-            var irsaliye = KaydetVeGetir("api/Irsaliye/CreateOrUpdateIrsaliye", "IRS0000001", 18);
+            var siparisSatiri = new SiparisDetaylari { SirketKodu = Sirket, SiparisId = 1, MalzemeId = vida.MalzemeId, Miktar = 10m, AnaMiktari = 10m };
+            Seed(siparisSatiri);
+            var irsaliye = KaydetVeGetir("api/Irsaliye/CreateOrUpdateIrsaliye", "IRS0000001", 18, siparisSatiri.ID);
             Assert.Equal("IRS0000002", (string)Json(Get("api/Irsaliye/GetIrsaliyeNumaraGetir?type=18", token))["numara"]);
-            Assert.Equal(HttpStatusCode.OK, Kaydet("api/Irsaliye/CreateOrUpdateIrsaliye", "IRS0000001", 18, irsaliye.Id, 6m).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, Kaydet("api/Irsaliye/CreateOrUpdateIrsaliye", "IRS0000001", 18, irsaliye.Id, 6m, siparisSatiri.ID).StatusCode);
             using (var erp = new Erp_EntitiyEntities())
             {
+                Assert.Equal(6m, erp.SiparisDetaylari.Single().GerceklesenMiktar);
                 var satir = erp.BelgeDetaylari.Single(d => d.BelgeId == irsaliye.Id);
                 Assert.Equal(6m, satir.Miktar);
                 Assert.Equal(-1, (int)satir.GirisCikisKodu);
