@@ -160,7 +160,7 @@ namespace RenraLix.Controllers
                         }
                         try
                         {
-                            if (request.BorcluAdi == "")
+                            if (string.IsNullOrEmpty(request.BorcluAdi))
                             {
                                 cek.BorcluAdi = cariMusteri.Adi;
                             }
@@ -181,7 +181,7 @@ namespace RenraLix.Controllers
                         }
                         try
                         {
-                            if (request.BorcluVkno == "")
+                            if (string.IsNullOrEmpty(request.BorcluVkno))
                             {
                                 cek.BorcluVergiNoTckNo = cariMusteri.VergiNo;
                             }
@@ -195,7 +195,7 @@ namespace RenraLix.Controllers
                         }
                         try
                         {
-                            if (request.BorcluVkno == "")
+                            if (string.IsNullOrEmpty(request.BorcluVkno))
                             {
                                 cek.Ciro = false;
                             }

@@ -285,7 +285,7 @@ namespace RenraLix.Controllers
                       .ToList();
 
                     var sonAlisFiyati = belgeDetaylar
-                        .Select(x => x.Net / x.Miktar)
+                        .Select(x => x.Miktar == 0 ? null : x.Net / x.Miktar)
                         .FirstOrDefault() ?? 0m;
 
                     var AkFiyatlar = from masa in _db.Fiyatlar
@@ -363,7 +363,7 @@ namespace RenraLix.Controllers
                             var sonAlisFiyatiAmbaraGore = belgeDetaylar
                                 .Where(x => x.AmbarKodu == ambarKodu)
                                 .Select(x =>
-                                    x.Net / x.Miktar)
+                                    x.Miktar == 0 ? null : x.Net / x.Miktar)
                                 .FirstOrDefault() ?? 0m;
 
                             FiyatNew f = new FiyatNew();

@@ -875,7 +875,7 @@ namespace RenraLix.Controllers
                         {
                             adisyonDetaylari.Miktar = (adisyonDetaylari.Miktar.GetValueOrDefault() + Siparis.Miktar);
                             decimal BirimHesap = (adisyonDetaylari.Fiyat.GetValueOrDefault());
-                            decimal HesaplananBirim = BirimHesap + ((BirimHesap / 100) * _malzeme.Kdv.Value);
+                            decimal HesaplananBirim = BirimHesap + ((BirimHesap / 100) * _malzeme.Kdv.GetValueOrDefault());
 
                             adisyonDetaylari.Genel = HesaplananBirim * adisyonDetaylari.Miktar;
                             adisyonDetaylari.Net = BirimHesap * adisyonDetaylari.Miktar;
@@ -894,15 +894,15 @@ namespace RenraLix.Controllers
                         {
                             RestaurantAdisyonDetay adisyonDetay = new RestaurantAdisyonDetay();
                             adisyonDetay.Miktar = Siparis.Miktar;
-                            adisyonDetay.KdvOran = _malzeme.Kdv.Value;
+                            adisyonDetay.KdvOran = _malzeme.Kdv.GetValueOrDefault();
 
                             adisyonDetay.MalzemeId = _malzeme.MalzemeId;
 
 
-                            decimal SatisFiyat = Erp.SatisFiyatGetir(_malzeme.MalzemeId, 0, _malzeme.Kdv.Value, System.DateTime.Now, User.AktifSirket, entity, erpSistem);
+                            decimal SatisFiyat = Erp.SatisFiyatGetir(_malzeme.MalzemeId, 0, _malzeme.Kdv.GetValueOrDefault(), System.DateTime.Now, User.AktifSirket, entity, erpSistem);
                             adisyonDetay.Fiyat = SatisFiyat;
                             decimal BirimHesap = (SatisFiyat);
-                            decimal HesaplananBirim = BirimHesap + ((BirimHesap / 100) * _malzeme.Kdv.Value);
+                            decimal HesaplananBirim = BirimHesap + ((BirimHesap / 100) * _malzeme.Kdv.GetValueOrDefault());
 
                             adisyonDetay.Genel = HesaplananBirim * adisyonDetay.Miktar;
                             adisyonDetay.Net = adisyonDetay.Fiyat * adisyonDetay.Miktar;
@@ -1068,15 +1068,15 @@ namespace RenraLix.Controllers
 
                                 //Tüm Durumlarda bilgiler güncellenecek.
                                 restaurantAdisyonTemp.Miktar = Siparis.Miktar;
-                                restaurantAdisyonTemp.KdvOran = _malzeme.Kdv.Value;
+                                restaurantAdisyonTemp.KdvOran = _malzeme.Kdv.GetValueOrDefault();
 
                                 restaurantAdisyonTemp.MalzemeId = _malzeme.MalzemeId;
 
 
-                                decimal SatisFiyat = Erp.SatisFiyatGetir(_malzeme.MalzemeId, 0, _malzeme.Kdv.Value, System.DateTime.Now, User.AktifSirket, entity, erpSistem);
+                                decimal SatisFiyat = Erp.SatisFiyatGetir(_malzeme.MalzemeId, 0, _malzeme.Kdv.GetValueOrDefault(), System.DateTime.Now, User.AktifSirket, entity, erpSistem);
                                 restaurantAdisyonTemp.Fiyat = SatisFiyat;
                                 decimal BirimHesap = (SatisFiyat);
-                                decimal HesaplananBirim = BirimHesap + ((BirimHesap / 100) * _malzeme.Kdv.Value);
+                                decimal HesaplananBirim = BirimHesap + ((BirimHesap / 100) * _malzeme.Kdv.GetValueOrDefault());
 
                                 restaurantAdisyonTemp.Genel = HesaplananBirim * restaurantAdisyonTemp.Miktar;
                                 restaurantAdisyonTemp.Net = restaurantAdisyonTemp.Fiyat * restaurantAdisyonTemp.Miktar;

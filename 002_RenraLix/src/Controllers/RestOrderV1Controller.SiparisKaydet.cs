@@ -30,6 +30,8 @@ namespace RenraLix.Controllers
                         erp = auth.Erp;
                         user = auth.User;
                         var malzeme = erp.Malzemeler.Where(m => m.MalzemeId == Siparis.MalzemeId).FirstOrDefault();
+                        if (Siparis.Id == 0 && malzeme == null)
+                            return BadRequest("Malzeme bulunamadı.");
 
                         var ADISYON = erp.RestaurantAdisyonlar.Where(f => f.Kapatildi != true && f.MasaId == Siparis.MasaId).FirstOrDefault();
 
@@ -56,7 +58,7 @@ namespace RenraLix.Controllers
                         {
                             RestaurantAdisyonDetay detay = new RestaurantAdisyonDetay();
                             detay.Miktar = Siparis.Miktar;
-                            detay.KdvOran = malzeme.Kdv.Value;
+                            detay.KdvOran = malzeme.Kdv.GetValueOrDefault();
                             detay.MalzemeId = malzeme.MalzemeId;
                             decimal fis = RestaurantMobilOrderHelper.GetRestaurantFiyatNet(malzeme, user.AktifSirket, erp, erpSistem, Siparis.Fiyat);
                             detay.Fiyat = fis;
@@ -65,7 +67,7 @@ namespace RenraLix.Controllers
                             decimal indTut = (topTut / 100) * ind;
                             decimal netAmk = topTut - indTut;
                             decimal kdvi = netAmk / 100;
-                            decimal kdvTut = kdvi * malzeme.Kdv.Value;
+                            decimal kdvTut = kdvi * malzeme.Kdv.GetValueOrDefault();
 
                             detay.Net = netAmk;
                             detay.Genel = netAmk + kdvTut;
@@ -130,8 +132,10 @@ namespace RenraLix.Controllers
                             }
                             else
                             {
+                                if (malzeme == null)
+                                    return BadRequest("Malzeme bulunamadı.");
                                 detay.Miktar = Siparis.Miktar;
-                                detay.KdvOran = malzeme.Kdv.Value;
+                                detay.KdvOran = malzeme.Kdv.GetValueOrDefault();
                                 detay.MalzemeId = malzeme.MalzemeId;
                                 decimal fis = RestaurantMobilOrderHelper.GetRestaurantFiyatNet(malzeme, user.AktifSirket, erp, erpSistem, Siparis.Fiyat);
                                 if (fis <= 0 && eskiFiyat > 0)
@@ -165,7 +169,7 @@ namespace RenraLix.Controllers
                                 decimal indTut = (topTut / 100) * ind;
                                 decimal netAmk = topTut - indTut;
                                 decimal kdvi = netAmk / 100;
-                                decimal kdvTut = kdvi * malzeme.Kdv.Value;
+                                decimal kdvTut = kdvi * malzeme.Kdv.GetValueOrDefault();
 
                                 detay.IndirimOran = ind;
                                 detay.IndirimTutar = indTut;
