@@ -34,6 +34,7 @@ namespace RenraLix.Controllers
 
             using (var erpSistem = authResult.ErpSistem)
             using (var erp = authResult.Erp)
+            using (var tx = erp.Database.BeginTransaction())
             {
                 try
                 {
@@ -327,6 +328,7 @@ namespace RenraLix.Controllers
                     {
                         LogEkle(((portfoyCek == null ? "Borç Çeki Çıkış Bordrosu Değiştirdi.Api. Fiş No " : "Portföy Çeki Çıkış Bordrosu Değiştirdi.Api. Fiş No ")) + bordro.No + " Tutar: " + ((decimal)bordro.Tutar).ToString("N2") + " Tarih " + ((DateTime)bordro.Tarih).ToShortDateString(), "", (short)Erp.Modul.CekSenet, 1, bordro.ID, false, false, true, authResult.User, authResult.Company.SirketKodu, erp);
                     }
+                    tx.Commit();
                     return Ok(request.BordroId);
                 }
                 catch (Exception ex)

@@ -269,6 +269,7 @@ namespace RenraLix.Controllers
 
             using (authResult.ErpSistem)
             using (var db = authResult.Erp)
+            using (var tx = db.Database.BeginTransaction())
             {
                 try
                 {
@@ -488,6 +489,7 @@ namespace RenraLix.Controllers
 
                     if (yeniBordro) Erp.LogEkle((GirisCekSenet == null ? "Borç Senedi Çıkış Bordrosu Ekledi.Api. Fiş No " : "Portföy Senedi Çıkış Bordrosu Ekledi.Api. Fiş No ") + bordro.No + " Tutar: " + bordro.Tutar.Value.ToString("N2") + " Tarih " + bordro.Tarih.Value.ToShortDateString(), "", (int)Erp.Modul.CekSenet, (int)Erp.Tablo.CekSenetBordrolari, bordro.ID, false, false, true, authResult.User, authResult.Company.SirketKodu, db);
                     else Erp.LogEkle((GirisCekSenet == null ? "Borç Senedi Çıkış Bordrosu Değiştirdi.Api. Fiş No " : "Portföy Senedi Çıkış Bordrosu Değiştirdi.Api. Fiş No ") + bordro.No + " Tutar: " + bordro.Tutar.Value.ToString("N2") + " Tarih " + bordro.Tarih.Value.ToShortDateString(), "", (int)Erp.Modul.CekSenet, (int)Erp.Tablo.CekSenetBordrolari, bordro.ID, false, false, true, authResult.User, authResult.Company.SirketKodu, db);
+                    tx.Commit();
                 }
                 catch (Exception ex)
                 {
