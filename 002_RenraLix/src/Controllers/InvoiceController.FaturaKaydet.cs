@@ -556,22 +556,19 @@ namespace RenraLix.Controllers
 
                         if (belge.EFaturaTipi == (int)FaturaTipi.Istisna)
                         {
-                            if (belge.EFaturaTipi == (int)FaturaTipi.Istisna)
+                            var kdvTamIstisnaKodlari = authResult.Erp.KdvIstisnaKodlari.FirstOrDefault(x => x.Kodu == kalem.KdvMuafiyetKodu);
+                            if (kdvTamIstisnaKodlari == null)
                             {
-                                var kdvTamIstisnaKodlari = authResult.Erp.KdvIstisnaKodlari.FirstOrDefault(x => x.Kodu == kalem.KdvMuafiyetKodu);
-                                if (kdvTamIstisnaKodlari == null)
-                                {
-                                    return BadRequest( "Fatura oluşturulamadı. Lütfen geçerli bir KDV muafiyet kodu giriniz.");
-                                }
-                                if (kdvTamIstisnaKodlari.TamIstisna == true)
-                                {
-                                    detay.KdvMuafiyetKodu = kdvTamIstisnaKodlari.Kodu;
-                                    detay.Kdv = 0;
-                                }
-                                else
-                                {
-                                    detay.KdvMuafiyetKodu = kdvTamIstisnaKodlari.Kodu ?? "";
-                                }
+                                return BadRequest( "Fatura oluşturulamadı. Lütfen geçerli bir KDV muafiyet kodu giriniz.");
+                            }
+                            if (kdvTamIstisnaKodlari.TamIstisna == true)
+                            {
+                                detay.KdvMuafiyetKodu = kdvTamIstisnaKodlari.Kodu;
+                                detay.Kdv = 0;
+                            }
+                            else
+                            {
+                                detay.KdvMuafiyetKodu = kdvTamIstisnaKodlari.Kodu ?? "";
                             }
                         }
 
