@@ -70,15 +70,7 @@ namespace RenraLix.Controllers
                         model2.SktTarihi = null;
 
 
-                    int OdemeHesapKesimGunSayisi = 0;
-
-                    try
-                    {
-                        OdemeHesapKesimGunSayisi = Convert.ToInt32(m.OdemeHesapKesimGunSayisi);
-                    }
-                    catch (Exception)
-                    {
-                    }
+                    int OdemeHesapKesimGunSayisi = m.OdemeHesapKesimGunSayisi;
 
                     try
                     {
