@@ -316,7 +316,7 @@ namespace RenraLix.Controllers
                                     db.Senetler.Remove(senet);
                                 else if ((int?)(senet.Tur) == 1)
                                 {
-                                    senet.Durumu = bordroControl.OncekiDurum.HasValue ? (short)bordroControl.OncekiDurum.Value : (short)0;
+                                    senet.Durumu = bordroControl.OncekiDurum ?? 0;
                                     senet.VerilenCariId = 0;
                                 }
                             }

@@ -55,8 +55,9 @@ namespace RenraLix.Helpers
             {
                 var satir = satirlar[i];
                 decimal netTutar = satir.NetCarpan;
-                // A zero or negative average rate falls back to 1 so DovizTutarHesapla never gets
-                // a non-positive rate.
+                // The rate is the net total over the summed per-line foreign amounts (the average
+                // rate when those sum to 0). A zero or negative rate falls back to 1 so
+                // DovizTutarHesapla never gets a non-positive rate.
                 decimal agirlikliKur = satir.DovizNet != 0m ? netTutar / satir.DovizNet : satir.OrtKur;
                 decimal ortKur = agirlikliKur > 0 ? agirlikliKur : 1m;
                 BelgeDovizKirilimEkle(kirilim, satir.DovizTuru, DovizTutarHesapla(netTutar, satir.DovizTuru, ortKur), netTutar);
