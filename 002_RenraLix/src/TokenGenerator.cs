@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Text;
@@ -9,14 +10,15 @@ using RenraLix.Utilities;
 namespace RenraLix
 {
     /// <summary>
-    /// Builds signed JWTs for a company code and an optional user id. The issuer, audience and key
-    /// are compile-time constants, so every token this class issues shares them.
+    /// Builds signed JWTs for a company code and an optional user id. The issuer and audience are
+    /// compile-time constants and the key is Web.config's JwtSigningKey setting, so every token this
+    /// class issues shares them.
     /// </summary>
     public class TokenGenerator
     {
         public const string Issuer = "http://localhost";
         public const string Audience = "http://localhost";
-        public const string SigningKey = "REPLACE_WITH_JWT_SIGNING_KEY_OF_AT_LEAST_32_BYTES";
+        public static readonly string SigningKey = ConfigurationManager.AppSettings["JwtSigningKey"];
 
         /// <summary>
         /// A null company code still yields a token, with an empty SIRKETKODU claim.

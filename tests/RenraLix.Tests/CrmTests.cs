@@ -60,12 +60,24 @@ namespace RenraLix.Tests
         {
             SeedAdmin();
             var temsilci = new Kullanicilar { KullaniciAdi = "temsilci", ParolaKey = new Kutuphanem._CryptoEngine("temsilci").Encrypt("1234", true), AktifSirket = Sirket, AdminYetki = true, MobilTemsilciKullanimi = true, MobilTemsilciId = 5 };
-            Seed(temsilci, new CrmMusteriGorusme { CariAdi = "Başkasının", PlasiyerId = 7 });
-            Seed(new KullaniciBolumYetki { KullaniciId = temsilci.ID, SirketNo = Sirket, BolumNo = "1", YetkiVar = true });
+            var baskasinin = new CrmMusteriGorusme { CariAdi = "Başkasının", PlasiyerId = 7 };
+            Seed(temsilci, baskasinin);
+            var aksiyon = new CrmGorusmeAksiyon { CrmGorusmeId = baskasinin.Id, AksiyonTipi = "Telefon" };
+            Seed(aksiyon, new KullaniciBolumYetki { KullaniciId = temsilci.ID, SirketNo = Sirket, BolumNo = "1", YetkiVar = true });
             token = Token("temsilci");
             Tamam(Post(Yol + "PostCrmMusteriGorusme", new { CariAdi = "Benim" }, token));
             Assert.Equal("Benim", (string)Tamam(Get(Yol + "GetCrmMusteriGorusmeleri", token)).Single()["CariAdi"]);
             Assert.Equal(400, (int)Sil("RemoveCrmMusteriGorusme/1").StatusCode);
+            // nor another representative's actions
+            Assert.Equal(400, (int)Post(Yol + "PostCrmMusteriGorusmeAksiyonu", new { Id = aksiyon.Id, CrmGorusmeId = baskasinin.Id, AksiyonTipi = "Ziyaret" }, token).StatusCode);
+            Assert.Equal(400, (int)Sil("RemoveCrmMusteriGorusmeAksiyonu/" + aksiyon.Id).StatusCode);
+            // an editor who is not its representative leaves the meeting with him
+            Tamam(Post(Yol + "PostCrmMusteriGorusme", new { Id = baskasinin.Id, CariAdi = "Başkasının" }, Token()));
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                Assert.Equal("Telefon", erp.CrmGorusmeAksiyon.Find(aksiyon.Id).AksiyonTipi);
+                Assert.Equal(7, erp.CrmMusteriGorusme.Find(baskasinin.Id).PlasiyerId);
+            }
         }
 
         [Fact]

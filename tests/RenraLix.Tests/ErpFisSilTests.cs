@@ -162,6 +162,38 @@ namespace RenraLix.Tests
             Assert.Contains("Yetki", response.Content.ReadAsStringAsync().Result);
             Seed(new KullaniciYetkileri { KullaniciId = user.ID, Program = RenraLix.Utilities.Erp.MenuKoduGetir("FormKasaIslemleri"), Oku = true, Cikar = true });
             Assert.Equal(HttpStatusCode.OK, FisSil(kasa.ID, 1, token));
+
+            // a cheque/note slip asks for its own form's delete right
+            var bordro = new CekSenetBordrolari { SirketKodu = Sirket, Turu = 1, No = "CB1", Tarih = Tarih };
+            Seed(bordro);
+            Assert.Contains("Yetki", Post("api/Erp/FisSil?fisId=" + bordro.ID + "&tur=61", null, token).Content.ReadAsStringAsync().Result);
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Single(erp.CekSenetBordrolari);
+        }
+
+        [Fact]
+        public void A_slip_that_may_not_be_deleted_keeps_its_accounting_voucher()
+        {
+            SeedAdmin();
+            var kasaMuhasebe = new MuhasebeFisleri { No = "M1", Turu = 1, KaynakTuru = 4, Tutar = 50m, Tarih = Tarih };
+            var bordroMuhasebe = new MuhasebeFisleri { No = "M2", Turu = 1, KaynakTuru = 6, Tutar = 50m, Tarih = Tarih };
+            Seed(kasaMuhasebe, bordroMuhasebe);
+            // a cash voucher of a contract's payment plan
+            var kasa = new KasaFisi { SirketKodu = Sirket, Turu = 1, No = "KT1", Tarih = Tarih, Toplam = 50m, Muhasebelesti = true, MuhasebeFisId = kasaMuhasebe.Id, SozlesmeOdemePlaniId = 3 };
+            // a cheque entry whose cheque has left the portfolio
+            var bordro = new CekSenetBordrolari { SirketKodu = Sirket, Turu = 1, No = "CB1", Tarih = Tarih, Muhasebelesti = true, MuhasebeFisId = bordroMuhasebe.Id };
+            var cek = new Cekler { SirketKodu = Sirket, Tur = 1, Durumu = 1 };
+            Seed(kasa, bordro, cek);
+            Seed(new CekSenetHareketleri { SirketKodu = Sirket, BordroId = bordro.ID, CekSenetId = cek.Id, Cek = true });
+            string token = Token();
+            Assert.Equal(HttpStatusCode.BadRequest, FisSil(kasa.ID, 1, token));
+            Assert.Equal(HttpStatusCode.BadRequest, FisSil(bordro.ID, 61, token));
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                Assert.Equal(2, erp.MuhasebeFisleri.Count());
+                Assert.Equal(true, erp.KasaFisleri.Single().Muhasebelesti);
+                Assert.Equal(true, erp.CekSenetBordrolari.Single().Muhasebelesti);
+            }
         }
 
         [Fact]

@@ -90,6 +90,15 @@ namespace RenraLix.Tests
             Assert.True((bool)body["hata"]);
             using (var erp = new Erp_EntitiyEntities())
                 Assert.Empty(erp.Belgeler);
+            // nor a cash invoice when the company has no register 100, before anything is saved
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                erp.KasaKartlari.RemoveRange(erp.KasaKartlari);
+                erp.SaveChanges();
+            }
+            Assert.Equal(HttpStatusCode.BadRequest, Post("api/Erp/InvoiceAdd", Invoice(1), token).StatusCode);
+            using (var erp = new Erp_EntitiyEntities())
+                Assert.Empty(erp.Belgeler);
         }
 
         [Fact]
@@ -98,7 +107,7 @@ namespace RenraLix.Tests
             string token = SeedInvoiceSetup();
             string no = (string)Json(Post("api/Erp/InvoiceAdd", Invoice(0), token))["Data"];
             Assert.Equal(HttpStatusCode.BadRequest, Post("api/Erp/InvoiceGetDocumentPdf", no, token).StatusCode);
-            Seed(new Efaturalar { FaturaNo = no, XmlUbl = new byte[] { 60, 120, 62 } });
+            Seed(new Efaturalar { SirketKodu = "999", FaturaNo = no, XmlUbl = new byte[] { 1 } }, new Efaturalar { SirketKodu = Sirket, FaturaNo = no, XmlUbl = new byte[] { 60, 120, 62 } });
             var xml = Json(Post("api/Erp/InvoiceGetDocumentXml", no, token));
             Assert.Equal(Convert.ToBase64String(new byte[] { 60, 120, 62 }), (string)xml["Data"]);
             Assert.False((bool)Json(Post("api/Erp/InvoiceCancel", no, token))["hata"]);

@@ -16,6 +16,8 @@ namespace RenraLix.Tests
             Assert.False((bool)body["hata"]);
             Assert.Equal(HttpStatusCode.OK, Get("api/RestLogin/Get", (string)body["Data"]).StatusCode);
             Assert.Equal(HttpStatusCode.BadRequest, Post("api/Erp/ApiLogin", new { Email = "admin", Parola = "x" }).StatusCode);
+            // a login that fails on its input shows no exception text
+            Assert.DoesNotContain("Exception", Post("api/Erp/ApiLogin", null).Content.ReadAsStringAsync().Result);
         }
 
         [Fact]
@@ -72,7 +74,8 @@ namespace RenraLix.Tests
             var user = SeedAdmin();
             Seed(new Kullanicilar { KullaniciAdi = "mobil", AdiSoyadi = "Mobil Kullanıcı", AktifSirket = Sirket, MobilKullanici = true });
             Assert.Equal("mobil", (string)Json(Get("api/Erp/GetMobilKullanicilar", Token())).Single()["KullaniciAdi"]);
-            Assert.Equal(Sirket, (string)Json(Get("api/Erp/GetAllSirketlerLite?kullaniciid=" + user.ID)).Single()["SirketNo"]);
+            Assert.Equal(Sirket, (string)Json(Get("api/Erp/GetAllSirketlerLite?kullaniciid=" + user.ID, Token())).Single()["SirketNo"]);
+            Assert.Equal(HttpStatusCode.Unauthorized, Get("api/Erp/GetAllSirketlerLite?kullaniciid=" + user.ID).StatusCode);
         }
 
         [Fact]

@@ -115,18 +115,21 @@ namespace RenraLix.Tests
                 var irsaliye = KaydetVeGetir("api/Irsaliye/CreateOrUpdateIrsaliye", "EIR0000000000001", 18);
                 Assert.Equal("EIR0000000000002", (string)Json(Get(numara, token))["numara"]);
                 Assert.Equal(HttpStatusCode.OK, Post("api/Irsaliye/PostIrsaliyeyiSevkAmacliIsaretle?id=" + irsaliye.Id, null, token).StatusCode);
+                // another company's e-despatch with the same number and scenario stays its own
+                Seed(new EIrsaliyeler { SirketKodu = "999", IrsaliyeNo = "EIR0000000000001", ProfileID = string.IsNullOrEmpty(irsaliye.EirsaliyeSenaryoText) ? "TEMELIRSALIYE" : irsaliye.EirsaliyeSenaryoText, UUID = Guid.NewGuid().ToString() });
                 var gonder = Post("api/Irsaliye/EIrsaliyeGonder?No=EIR0000000000001", null, token);
                 Assert.True(gonder.IsSuccessStatusCode, gonder.Content?.ReadAsStringAsync().Result);
                 string uuid;
                 using (var erp = new Erp_EntitiyEntities())
                 {
-                    Assert.True(erp.EIrsaliyeler.Single().GibeGonderildi);
-                    uuid = erp.EIrsaliyeler.Single().UUID;
+                    Assert.True(erp.EIrsaliyeler.Single(e => e.SirketKodu == Sirket).GibeGonderildi);
+                    Assert.NotEqual(true, erp.EIrsaliyeler.Single(e => e.SirketKodu == "999").GibeGonderildi);
+                    uuid = erp.EIrsaliyeler.Single(e => e.SirketKodu == Sirket).UUID;
                 }
                 Assert.Equal(HttpStatusCode.BadRequest, Kaydet("api/Irsaliye/CreateOrUpdateIrsaliye", "EIR0000000000001", 18, irsaliye.Id, 6m).StatusCode);
                 Assert.Equal(HttpStatusCode.BadRequest, Post("api/Irsaliye/EIrsaliyeGonder?No=EIR0000000000001", null, token).StatusCode);
                 using (var erp = new Erp_EntitiyEntities())
-                    Assert.Equal(uuid, erp.EIrsaliyeler.Single().UUID);
+                    Assert.Equal(uuid, erp.EIrsaliyeler.Single(e => e.SirketKodu == Sirket).UUID);
                 var giden = Json(Get("api/Irsaliye/GetGidenEIrsaliyeler?baslangicTarih=2026-03-01&bitisTarih=2026-03-31", token));
                 Assert.Equal("EIR0000000000001", (string)giden.Single()["IrsaliyeNo"]);
                 var pdf = Get("api/Irsaliye/GetEDokuman?No=EIR0000000000001", token);

@@ -55,6 +55,17 @@ namespace RenraLix.Tests
             Assert.Equal("Bağlantı", (string)satir["Kategori"]);
             Assert.Equal("8690001", (string)satir["Barkod"]);
             Assert.Equal(11m, (decimal)satir["StokMiktari"]);
+            // with a second unit of ten, the quantity is given in that unit
+            using (var erp = new Erp_EntitiyEntities())
+            {
+                var malzeme = erp.Malzemeler.Single();
+                malzeme.Brm2 = "PAKET";
+                malzeme.Brm2Carpan = 10m;
+                malzeme.Brm2Bolen = 1m;
+                erp.SaveChanges();
+            }
+            satir = Json(Get("api/ItemsV1/GetMalzemeStokDurumRaporu?BaslangicTarihi=2026-01-01&BitisTarihi=2026-12-31&MalzemeDurumu=0&Birim=1&MaliyetYontemi=0", token)).Single();
+            Assert.Equal(new object[] { "PAKET", 1.1m }, new object[] { (string)satir["Birim"], (decimal)satir["StokMiktari"] });
         }
 
         [Fact]

@@ -90,7 +90,9 @@ namespace RenraLix.Tests
             var market = new KasaKarti { SirketKodu = Sirket, KasaKodu = "200.001", Adi = "Market Kasa", DovizTuru = 1, Aktif = true };
             var marketUsd = new KasaKarti { SirketKodu = Sirket, KasaKodu = "200.002", Adi = "Market Dolar", DovizTuru = 2, Aktif = true };
             var plasiyerKasa = new KasaKarti { SirketKodu = Sirket, KasaKodu = "P01.001", Adi = "Plasiyer Kasa", DovizTuru = 1, Aktif = true };
+            // market 2001's register is not market 200's
             Seed(market, marketUsd, plasiyerKasa, new KasaKarti { SirketKodu = Sirket, KasaKodu = "999.001", Adi = "Transfer", DovizTuru = 1, Aktif = true },
+                 new KasaKarti { SirketKodu = Sirket, KasaKodu = "2001.001", Adi = "Başka Market", DovizTuru = 1, Aktif = true },
                  new MalzemeAmbarlari { SirketKodu = Sirket, AmbarKodu = "200", Adi = "Market A", Ozelkod3 = "C1" },
                  new DovizKurlari { SirketKodu = Sirket, DovizTuru = 2, Tarih = new DateTime(2026, 3, 1), SatisKuru = 30m, AlisKuru = 29m });
             Seed(new KasaFisi { SirketKodu = Sirket, KasaId = market.ID, Turu = 1, Borc = 100m, Alacak = 0m, Durumu = 0, Tarih = new DateTime(2026, 3, 1) },

@@ -139,10 +139,14 @@ namespace RenraLix.Tests
                 erp.SozlesmeOdemePlani.First().OdenenTutar = 0m;
                 erp.SaveChanges();
             }
+            // another company's contract is not this user's to delete
+            var baska = new SatisSozlesmeleri { SirketKodu = "999", No = "S9" };
+            Seed(baska);
+            Assert.Equal(400, (int)Send(HttpMethod.Delete, "api/SatisSozlesme/DeleteSatisSozlesmesi/" + baska.Id, null, token).StatusCode);
             Assert.True(Send(HttpMethod.Delete, "api/SatisSozlesme/DeleteSatisSozlesmesi/" + sozlesmeId, null, token).IsSuccessStatusCode);
             using (var erp = new Erp_EntitiyEntities())
             {
-                Assert.Empty(erp.SatisSozlesmeleri);
+                Assert.Equal("S9", erp.SatisSozlesmeleri.Single().No);
                 Assert.NotEqual(true, erp.Teklifler.Single().SozlesmeOlustu);
             }
         }

@@ -129,7 +129,7 @@ namespace RenraLix.Tests
         public void Mobil_kullanici_kendi_acik_fislerini_gorur_ve_kaydeder()
         {
             SeedServis();
-            var cari = new Cari { SirketKodu = Sirket, Kodu = "M9", Adi = "Ayşe", Tel1 = "555" };
+            var cari = new Cari { SirketKodu = Sirket, Kodu = "M9", Adi = "Ayşe", Tel1 = "555", CepTel = "532" };
             Seed(cari);
             Tamam(Post("api/ServiceV1/Post", new { Konu = "Klima", CariId = cari.CariId, Aciklama = "Soğutmuyor" }, token));
             int kullanici;
@@ -140,7 +140,7 @@ namespace RenraLix.Tests
                 new TeknikServisFisi { SirketKodu = Sirket, MobilKullaniciId = kullanici + 1, ServisKonusu = "Başkası" });
 
             var fis = Tamam(Get("api/ServiceV1/Get", token)).Single();
-            Assert.Equal(new object[] { "Klima", "Mobil Servis Açıldı", "Ayşe", "555" }, new object[] { (string)fis["ServisKonusu"], (string)fis["Durumu"], (string)fis["MusteriAdi"], (string)fis["MusteriTel"] });
+            Assert.Equal(new object[] { "Klima", "Mobil Servis Açıldı", "Ayşe", "555", "532" }, new object[] { (string)fis["ServisKonusu"], (string)fis["Durumu"], (string)fis["MusteriAdi"], (string)fis["MusteriTel"], (string)fis["MusteriCepTel"] });
 
             Tamam(Post("api/ServiceV1/Post", new { Id = (int)fis["Id"], Konu = "Klima bakımı", CariId = cari.CariId }, token));
             Assert.Equal("Klima bakımı", (string)Tamam(Get("api/ServiceV1/Get", token)).Single()["ServisKonusu"]);

@@ -114,7 +114,7 @@ namespace RenraLix.Controllers
 
                 kayit.CariAdi = request.CariAdi;
                 kayit.IletiOnayi = request.IletiOnayi;
-                kayit.PlasiyerId = plasiyerId;
+                kayit.PlasiyerId = yeniKayitMi ? plasiyerId : kayit.PlasiyerId;
                 kayit.Tel = request.Tel ?? kayit.Tel;
                 kayit.Email = request.Email ?? kayit.Email;
                 kayit.ReferansTuruYazi = request.ReferansTuruYazi ?? kayit.ReferansTuruYazi;
@@ -235,6 +235,12 @@ namespace RenraLix.Controllers
             using (var erpSistem = authResult.ErpSistem)
             using (var erp = authResult.Erp)
             {
+                int filtrePlasiyerId = 0;
+                if (authResult.User.MobilTemsilciKullanimi == true && authResult.User.MobilTemsilciId.HasValue)
+                {
+                    filtrePlasiyerId = authResult.User.MobilTemsilciId.Value;
+                }
+
                 var kullanici = authResult.User;
                 bool yeniKayitMi = request.Id == 0;
 
@@ -247,7 +253,7 @@ namespace RenraLix.Controllers
                 }
                 else
                 {
-                    kayit = erp.CrmGorusmeAksiyon.FirstOrDefault(x => x.Id == request.Id);
+                    kayit = erp.CrmGorusmeAksiyon.FirstOrDefault(x => x.Id == request.Id && (filtrePlasiyerId == 0 || x.CrmGorusmeId == 0 || erp.CrmMusteriGorusme.Any(g => g.Id == x.CrmGorusmeId && g.PlasiyerId == filtrePlasiyerId)));
                     if (kayit == null)
                     {
                         return BadRequest("Güncellenecek aksiyon bulunamadı.");
@@ -308,7 +314,13 @@ namespace RenraLix.Controllers
             using (var erpSistem = authResult.ErpSistem)
             using (var erp = authResult.Erp)
             {
-                var kayit = erp.CrmGorusmeAksiyon.FirstOrDefault(x => x.Id == id);
+                int filtrePlasiyerId = 0;
+                if (authResult.User.MobilTemsilciKullanimi == true && authResult.User.MobilTemsilciId.HasValue)
+                {
+                    filtrePlasiyerId = authResult.User.MobilTemsilciId.Value;
+                }
+
+                var kayit = erp.CrmGorusmeAksiyon.FirstOrDefault(x => x.Id == id && (filtrePlasiyerId == 0 || x.CrmGorusmeId == 0 || erp.CrmMusteriGorusme.Any(g => g.Id == x.CrmGorusmeId && g.PlasiyerId == filtrePlasiyerId)));
                 if (kayit == null)
                 {
                     return BadRequest("Silinecek aksiyon bulunamadı.");

@@ -66,7 +66,7 @@ namespace RenraLix.Controllers
             }
             catch (Exception M)
             {
-                return BadRequest("Login Failed  " + M.ToString());
+                return BadRequest("Login Failed  " + M.Message);
             }
         }
 
@@ -165,6 +165,8 @@ namespace RenraLix.Controllers
                                 };
                                 return Ok(result);
                             }
+                            if (belge.OdemeTuru == 1 && !erp.KasaKartlari.Any(k => k.SirketKodu == aktifsirket.SirketKodu && k.KasaKodu == "100"))
+                                return BadRequest("100 Kodlu Kasa Bulunamadı!");
                             Cari c = erp.Cariler.Where(x => x.Kodu == belge.CariKodu && x.SirketKodu == user.AktifSirket).FirstOrDefault();
                             if (c == null)
                             {
@@ -916,7 +918,7 @@ namespace RenraLix.Controllers
                     Belgeler belgem = erp.Belgeler.Where(b => b.No == No && b.SirketKodu == aktifsirket.SirketKodu).FirstOrDefault();
                     if (belgem != null)
                     {
-                        Efaturalar gel = erp.Efaturalar.Where(x => x.FaturaNo == belgem.No).FirstOrDefault();
+                        Efaturalar gel = erp.Efaturalar.Where(x => x.FaturaNo == belgem.No && x.SirketKodu == aktifsirket.SirketKodu).FirstOrDefault();
 
                         var result = new IslemResult<byte[]>
                         {
@@ -987,7 +989,7 @@ namespace RenraLix.Controllers
                             };
                             return Ok(result);
                         }
-                        Efaturalar gel = erp.Efaturalar.Where(x => x.FaturaNo == belgem.No).FirstOrDefault();
+                        Efaturalar gel = erp.Efaturalar.Where(x => x.FaturaNo == belgem.No && x.SirketKodu == aktifsirket.SirketKodu).FirstOrDefault();
                         if (gel != null)
                         {
                             // The integrator's PDF of the sent invoice, asked for by the row's UUID
@@ -1256,6 +1258,11 @@ namespace RenraLix.Controllers
 
         public IHttpActionResult GetAllSirketlerLite(int kullaniciid)
         {
+            var authResult = AuthenticationHelper.AuthenticateAndSetupDatabase(this);
+            if (!authResult.IsSuccess) return AuthenticationHelper.ToAuthErrorResponse(authResult);
+
+            using (authResult.ErpSistem)
+            using (authResult.Erp)
             using (var erpSistem = new Erp_EntitiyEntities())
             {
                 Utilities.Erp.SistemKatalogunuUygula(erpSistem);

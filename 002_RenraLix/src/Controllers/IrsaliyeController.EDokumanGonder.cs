@@ -535,7 +535,7 @@ namespace RenraLix.Controllers
 					bool yeniKayit = false;
 					// The row that gets sent is looked up by number and scenario, so a change of
 					// scenario creates a separate row.
-					var irsaliyeSenaryo = erp.EIrsaliyeler.Where(f => f.IrsaliyeNo == belge.No && f.ProfileID == senaryo).FirstOrDefault();
+					var irsaliyeSenaryo = erp.EIrsaliyeler.Where(f => f.IrsaliyeNo == belge.No && f.ProfileID == senaryo && f.SirketKodu == authResult.Company.SirketKodu).FirstOrDefault();
 					if (irsaliyeSenaryo != null)
 					{
 						UuId = irsaliyeSenaryo.UUID;

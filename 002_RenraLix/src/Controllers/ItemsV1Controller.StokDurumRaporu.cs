@@ -268,9 +268,9 @@ namespace RenraLix.Controllers
 
                         // A material with no KDV rate is taxed at 18. An explicit 0 is kept as 0.
                         decimal malzemeKdv = malzeme.Kdv ?? 18; // Default KDV %18
-                        // Net cost uses the converted quantity, but the StokMiktari field below
-                        // reports the main-unit quantity. Example: 5 kg at 20 per kg with KDV 18
-                        // gives net 100, KDV 18 and a gross of 118.
+                        // Net cost and the StokMiktari field below use the converted quantity, in
+                        // the unit Birim names. Example: 5 kg at 20 per kg with KDV 18 gives net
+                        // 100, KDV 18 and a gross of 118.
                         decimal stokToplamMaliyetNet = donusturulenMiktar * stokBirimMaliyet;
                         decimal stokKdvTutari = stokToplamMaliyetNet * (malzemeKdv / 100);
                         decimal stokKdvDahilTutari = stokToplamMaliyetNet + stokKdvTutari;
@@ -315,12 +315,12 @@ namespace RenraLix.Controllers
                             MalzemeAdi = malzeme.Adi,
                             KategoriKodu = malzeme.Kategorikodu,
                             Kategori = malzeme.KategoriAdi ?? "Kategori Yok",
-                            StokMiktari = stokMiktari,
+                            StokMiktari = donusturulenMiktar,
                             Birim = birimAdi ?? "Adet",
                             StokBirimMaliyeti = stokBirimMaliyet,
                             StokToplamMaliyetNet = stokToplamMaliyetNet,
                             RezerveEdilmis = 0m,
-                            RezervedenSonraMiktar = stokMiktari,
+                            RezervedenSonraMiktar = donusturulenMiktar,
                             EmanetMiktari = 0m,
                             Barkod = malzeme.Barkod ?? "",
                             Turu = malzeme.Turu == 0 ? "Ticari Ürün" : 
@@ -339,7 +339,7 @@ namespace RenraLix.Controllers
                             StokKdvTutari = stokKdvTutari,
                             StokKdvDahilTutari = stokKdvDahilTutari,
                             // Rezerve ve Emanet
-                            EmanetdenSonraMiktar = stokMiktari,
+                            EmanetdenSonraMiktar = donusturulenMiktar,
                             EmanetDusulmusStokTutari = donusturulenMiktar * stokBirimMaliyet,
                             // Ağırlık (Kodda yok - 0 olarak gönder)
                             StokNetKg = 0m,

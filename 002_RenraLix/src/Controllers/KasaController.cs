@@ -69,8 +69,8 @@ namespace RenraLix.Controllers
                 if (ozel.Equals(aday, StringComparison.OrdinalIgnoreCase)) return true;
                 if (grup.Equals(aday, StringComparison.OrdinalIgnoreCase)) return true;
                 if (kod.StartsWith(aday + ".", StringComparison.OrdinalIgnoreCase)) return true;
-                if (kod.StartsWith(aday, StringComparison.OrdinalIgnoreCase)) return true;
-                if (ozel.StartsWith(aday, StringComparison.OrdinalIgnoreCase)) return true;
+                if (kod.Equals(aday, StringComparison.OrdinalIgnoreCase)) return true;
+                if (ozel.StartsWith(aday + ".", StringComparison.OrdinalIgnoreCase)) return true;
             }
 
             return false;

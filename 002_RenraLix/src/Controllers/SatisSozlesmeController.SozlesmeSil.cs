@@ -24,7 +24,7 @@ namespace RenraLix.Controllers
                 return AuthenticationHelper.ToAuthErrorResponse(authResult);
             using var erpSistem = authResult.ErpSistem;
             using var erp = authResult.Erp;
-            var sozlesme = erp.SatisSozlesmeleri.FirstOrDefault(x => x.Id == id);
+            var sozlesme = erp.SatisSozlesmeleri.FirstOrDefault(x => x.Id == id && x.SirketKodu == authResult.Company.SirketKodu);
             if (sozlesme == null)
                 return BadRequest("Sözleşme bulunamadı.");
             // Faturalandırılmış satır kontrolü

@@ -49,7 +49,7 @@ namespace RenraLix.Controllers
                                     masa.Durumu,
                                     MusteriAdi = (from m in erp.Cariler where m.CariId == masa.CariId select m.Adi).FirstOrDefault(),
                                     MusteriTel = (from m in erp.Cariler where m.CariId == masa.CariId select m.Tel1).FirstOrDefault(),
-                                    MusteriCepTel = (from m in erp.Cariler where m.CariId == masa.CariId select m.Tel1).FirstOrDefault(),
+                                    MusteriCepTel = (from m in erp.Cariler where m.CariId == masa.CariId select m.CepTel).FirstOrDefault(),
                                     masa.TeknisyenNot1
                                 }).ToList();
                     return Ok(list);

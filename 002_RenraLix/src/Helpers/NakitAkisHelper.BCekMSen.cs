@@ -64,7 +64,7 @@ namespace RenraLix.Helpers
                     }
                 }
             }
-            catch { }
+            catch { throw; }
 
             // The total is in the base currency until converted to the currency chosen by
             // currentDovizTuruIndex.
@@ -120,7 +120,7 @@ namespace RenraLix.Helpers
                     }
                 }
             }
-            catch { }
+            catch { throw; }
 
             return ConvertToSelectedCurrency(toplamMSen, currentDovizTuruIndex);
         }

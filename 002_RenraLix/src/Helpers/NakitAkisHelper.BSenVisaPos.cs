@@ -76,6 +76,7 @@ namespace RenraLix.Helpers
             }
             catch
             {
+                throw;
             }
 
             // The total is summed first and converted to the selected currency once at the end.

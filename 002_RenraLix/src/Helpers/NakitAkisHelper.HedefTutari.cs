@@ -192,6 +192,7 @@ namespace RenraLix.Helpers
             }
             catch
             {
+                throw;
             }
             
             return ConvertToSelectedCurrency(mCekTutari, currentDovizTuruIndex);

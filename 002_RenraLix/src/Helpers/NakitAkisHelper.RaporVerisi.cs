@@ -12,6 +12,7 @@ namespace RenraLix.Helpers
         public List<object> LoadRaporData(string selectedPeriyot, int dovizTuruIndex = 0)
         {
             var raporData = new List<object>();
+            currentDovizTuruIndex = dovizTuruIndex;
             
             try
             {

@@ -209,20 +209,20 @@ namespace RenraLix.Utilities
                     return new IslemResult() { hata = true, mesaj = hata };
                 }
 
-                if (kasafis.Muhasebelesti == true)
-                {
-                    var islemsonuc = MuhasebeFisiSil(kasafis.MuhasebeFisId.Value, sirketKodu, erpsistem, erp, userId);
-                    if (islemsonuc.hata)
-                    {
-                        return islemsonuc;
-                    }
-                }
                 if (kasafis.SozlesmeOdemePlaniId != null)
                 {
                     if (kasafis.SozlesmeOdemePlaniId > 0 && kasafis.SozlesmeOdemePlaniId != null)
                     {
                         var hata = "Sözleşme Modülünden!.İlgili Fiş Sözleşme Modülünden İşlenmiş! Sözleşme Modülünden siliniz ÖdemePlanlarından.";
                         return new IslemResult() { hata = true, mesaj = hata };
+                    }
+                }
+                if (kasafis.Muhasebelesti == true)
+                {
+                    var islemsonuc = MuhasebeFisiSil(kasafis.MuhasebeFisId.Value, sirketKodu, erpsistem, erp, userId);
+                    if (islemsonuc.hata)
+                    {
+                        return islemsonuc;
                     }
                 }
 
@@ -870,6 +870,12 @@ namespace RenraLix.Utilities
 
                 var bordrofis = erp.CekSenetBordrolari.Where(p => p.ID == FisId).FirstOrDefault();
 
+                if (!Erp.MenuSilmeYetkileriniKontrolEt("FormCekSenetBordrolari", -1, erpsistem, userId))
+                {
+                    var hataM = "Yetki Sorunu.Yetkiniz Yok!";
+                    return new IslemResult() { hata = true, mesaj = hataM };
+                }
+
 
 
 
@@ -878,33 +884,6 @@ namespace RenraLix.Utilities
                     var hata = "İlgili Tarih Kitlenmiş!.İlgili Tarih Kitlenmiş İşlem Yapılamaz!";
                     return new IslemResult() { hata = true, mesaj = hata };
                 }
-
-                if (bordrofis.Muhasebelesti == true)
-                {
-                    var muhfisler = new List<int>();
-                    var detaylarmuhk = erp.MuhasebeFisDetaylari.Where(v => v.KaynakBelgeTuru == (int)Erp.MuhasebeFisi_KaynakBelgeTuru.CekSenetBordrolari && v.KaynakBelgeReferans == bordrofis.ID);
-                    foreach (var detaymuhk in detaylarmuhk)
-                    {
-                        if (!muhfisler.Contains(detaymuhk.FisId.Value))
-                        {
-                            muhfisler.Add(detaymuhk.FisId.Value);
-                        }
-                    }
-                    if (!muhfisler.Contains(bordrofis.MuhasebeFisId.Value))
-                    {
-                        muhfisler.Add(bordrofis.MuhasebeFisId.Value);
-                    }
-                    foreach (var muhfisbul in muhfisler)
-                    {
-                        var islemsonuc = MuhasebeFisiSil(muhfisbul, sirketKodu, erpsistem, erp, userId);
-                        if (islemsonuc.hata)
-                        {
-                            return islemsonuc;
-                        }
-                    }
-                }
-
-
 
                 if (bordrofis.Turu == (short)Erp.CekSenetBordro_Turu.CekAlisBordrosu || bordrofis.Turu == (short)Erp.CekSenetBordro_Turu.CekSatisBordrosu || bordrofis.Turu == (short)Erp.CekSenetBordro_Turu.SenetAlindiBordrosu || bordrofis.Turu == (short)Erp.CekSenetBordro_Turu.SenetVerildiBordrosu)
                 {
@@ -967,6 +946,33 @@ namespace RenraLix.Utilities
                     }
                 }
 
+
+
+
+                if (bordrofis.Muhasebelesti == true)
+                {
+                    var muhfisler = new List<int>();
+                    var detaylarmuhk = erp.MuhasebeFisDetaylari.Where(v => v.KaynakBelgeTuru == (int)Erp.MuhasebeFisi_KaynakBelgeTuru.CekSenetBordrolari && v.KaynakBelgeReferans == bordrofis.ID);
+                    foreach (var detaymuhk in detaylarmuhk)
+                    {
+                        if (!muhfisler.Contains(detaymuhk.FisId.Value))
+                        {
+                            muhfisler.Add(detaymuhk.FisId.Value);
+                        }
+                    }
+                    if (!muhfisler.Contains(bordrofis.MuhasebeFisId.Value))
+                    {
+                        muhfisler.Add(bordrofis.MuhasebeFisId.Value);
+                    }
+                    foreach (var muhfisbul in muhfisler)
+                    {
+                        var islemsonuc = MuhasebeFisiSil(muhfisbul, sirketKodu, erpsistem, erp, userId);
+                        if (islemsonuc.hata)
+                        {
+                            return islemsonuc;
+                        }
+                    }
+                }
 
 
 
