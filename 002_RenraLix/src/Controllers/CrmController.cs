@@ -235,12 +235,6 @@ namespace RenraLix.Controllers
             using (var erpSistem = authResult.ErpSistem)
             using (var erp = authResult.Erp)
             {
-                int filtrePlasiyerId = 0;
-                if (authResult.User.MobilTemsilciKullanimi == true && authResult.User.MobilTemsilciId.HasValue)
-                {
-                    filtrePlasiyerId = authResult.User.MobilTemsilciId.Value;
-                }
-
                 var kullanici = authResult.User;
                 bool yeniKayitMi = request.Id == 0;
 
@@ -253,7 +247,7 @@ namespace RenraLix.Controllers
                 }
                 else
                 {
-                    kayit = erp.CrmGorusmeAksiyon.FirstOrDefault(x => x.Id == request.Id && (filtrePlasiyerId == 0 || x.CrmGorusmeId == 0 || erp.CrmMusteriGorusme.Any(g => g.Id == x.CrmGorusmeId && g.PlasiyerId == filtrePlasiyerId)));
+                    kayit = DegistirilebilirAksiyonlar(erp, authResult.User).FirstOrDefault(x => x.Id == request.Id);
                     if (kayit == null)
                     {
                         return BadRequest("Güncellenecek aksiyon bulunamadı.");
@@ -297,6 +291,21 @@ namespace RenraLix.Controllers
             }
         }
 
+        /// <summary>
+        /// The actions a user may change or delete: one restricted to his own meetings reaches only
+        /// their actions, and those of registered accounts, which belong to no meeting.
+        /// </summary>
+        private static IQueryable<CrmGorusmeAksiyon> DegistirilebilirAksiyonlar(Erp_EntitiyEntities erp, Kullanicilar kullanici)
+        {
+            int filtrePlasiyerId = 0;
+            if (kullanici.MobilTemsilciKullanimi == true && kullanici.MobilTemsilciId.HasValue)
+            {
+                filtrePlasiyerId = kullanici.MobilTemsilciId.Value;
+            }
+
+            return erp.CrmGorusmeAksiyon.Where(x => filtrePlasiyerId == 0 || x.CrmGorusmeId == 0 || erp.CrmMusteriGorusme.Any(g => g.Id == x.CrmGorusmeId && g.PlasiyerId == filtrePlasiyerId));
+        }
+
         [HttpDelete]
         public IHttpActionResult RemoveCrmMusteriGorusmeAksiyonu(int id)
         {
@@ -314,13 +323,7 @@ namespace RenraLix.Controllers
             using (var erpSistem = authResult.ErpSistem)
             using (var erp = authResult.Erp)
             {
-                int filtrePlasiyerId = 0;
-                if (authResult.User.MobilTemsilciKullanimi == true && authResult.User.MobilTemsilciId.HasValue)
-                {
-                    filtrePlasiyerId = authResult.User.MobilTemsilciId.Value;
-                }
-
-                var kayit = erp.CrmGorusmeAksiyon.FirstOrDefault(x => x.Id == id && (filtrePlasiyerId == 0 || x.CrmGorusmeId == 0 || erp.CrmMusteriGorusme.Any(g => g.Id == x.CrmGorusmeId && g.PlasiyerId == filtrePlasiyerId)));
+                var kayit = DegistirilebilirAksiyonlar(erp, authResult.User).FirstOrDefault(x => x.Id == id);
                 if (kayit == null)
                 {
                     return BadRequest("Silinecek aksiyon bulunamadı.");
